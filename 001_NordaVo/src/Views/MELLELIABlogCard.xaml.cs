@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace NordaVo.Views {
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MELLELIABlogCard : ContentView {
+
+        /// <summary>
+        /// Sets no BindingContext, so bindings resolve against the parent's context.
+        /// </summary>
+        public MELLELIABlogCard() {
+            InitializeComponent();
+        }
+
+    };
+
+};

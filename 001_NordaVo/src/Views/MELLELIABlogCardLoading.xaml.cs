@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace NordaVo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MELLELIABlogCardLoading : ContentView
+    {
+        /// <summary>
+        /// Layout only; the placeholders animate while the inherited IsBlogDataLoading binding is
+        /// true.
+        /// </summary>
+        public MELLELIABlogCardLoading()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using NordaVo.Model;
+using NordaVo.ViewModel;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace NordaVo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NotificationPreferencesList : ContentView
+    {
+        public NotificationPreferencesList()
+        {
+            InitializeComponent();
+        }
+
+        void OnExpandCollapseTapped(object sender, System.EventArgs e)
+        {
+            //toggle visibility
+            var titleGrid = sender as Grid;
+            // Indices follow the child order in the XAML template: 0 title label, 1 toggle image,
+            // 2 divider, 3 and 4 subtitle labels, 5 message list. Reordering or adding children
+            // there breaks this.
+            titleGrid.Children[2].IsVisible = ! titleGrid.Children[2].IsVisible;
+            titleGrid.Children[3].IsVisible = ! titleGrid.Children[3].IsVisible;
+            titleGrid.Children[4].IsVisible = ! titleGrid.Children[4].IsVisible;
+            titleGrid.Children[5].IsVisible = ! titleGrid.Children[5].IsVisible;
+
+            //change image
+            var grid = titleGrid;
+            var toggleImage = grid.Children[1] as Image;
+            // Child 2 was just toggled, so its visibility tells whether the card is now expanded.
+            toggleImage.Source = grid.Children[2].IsVisible ? "collapse.png" : "expand.png";
+        }
+
+        void OnCheckboxTapped(object sender, System.EventArgs e)
+        {
+            var checkbox = sender as Image;
+            if (checkbox != null)
+            {
+                // The image inherits its message row's binding context, so each tap flips only
+                // that message.
+                var notification = checkbox.BindingContext as NotificationMessage;
+                if (notification != null)
+                {
+                    //toggle
+                    notification.IsSelected = !notification.IsSelected;
+
+                    //set checkbox image
+                    checkbox.Source = notification.IsSelected ? "checkboxOn.png" : "checkboxOff.png";
+                }
+            }
+        }
+    }
+}

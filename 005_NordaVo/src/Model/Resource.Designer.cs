@@ -1,0 +1,6 @@
+namespace NordaVo.Model
+{
+    public class Resource : _Microsoft.Android.Resource.Designer.Resource
+    {
+    }
+}

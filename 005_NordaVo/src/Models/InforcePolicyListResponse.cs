@@ -1,0 +1,9 @@
+namespace NordaVo.Models;
+/// <summary>
+/// Policies are read from "elements".
+/// </summary>
+public class InforcePolicyListResponse
+{
+    [JsonProperty("elements")]
+    public List<InforcePolicySummary> InforcePolicyList { get; set; }
+}
