@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using NordaVo.Constants;
+using NordaVo.ServerConstants;
 using NordaVo.Helpers;
 using NordaVo.Interfaces;
 using NordaVo.Model;

@@ -1,6 +1,6 @@
 using NordaVo.Model;
 
-namespace NordaVo.Constants;
+namespace NordaVo.ServerConstants;
 
 public class APIConstants
 {

@@ -1,6 +1,6 @@
 using NordaVo.Helpers;
 
-namespace NordaVo.Constants;
+namespace NordaVo.ServerConstants;
 
 //Disable Warning, consider adding default values or initializing by constructors
 #pragma warning disable CS8618

@@ -1,4 +1,4 @@
-namespace NordaVo.Constants;
+namespace NordaVo.ServerConstants;
 
 /// <summary>
 /// Forwards each member to MAUI's static VersionTracking so callers can depend on IVersionTracking

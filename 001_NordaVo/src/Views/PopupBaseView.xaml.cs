@@ -2,7 +2,7 @@ using NordaVo.Resources.Styles;
 using Syncfusion.Maui.Popup;
 using NordaVo.Model.Popup;
 using System.Text.Json;
-using NordaVo.Constants;
+using NordaVo.ServerConstants;
 using NordaVo.Utility;
 using Microsoft.Extensions.Logging;
 using NordaVo.Helpers;

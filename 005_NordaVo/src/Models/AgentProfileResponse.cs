@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 namespace NordaVo.Models;
 /// <summary>
 /// One titled block of the agent profile; Index, FootNotes and HasFootNotes are ignored by JSON and

@@ -1,5 +1,4 @@
 namespace NordaVo.Models;
-using NordaVo.ViewModels.Reports;
 
 /// <summary>
 /// Free-text search over commissions for the given agent numbers.

@@ -1,5 +1,4 @@
 namespace NordaVo.Models;
-using NordaVo.ViewModels;
 
 /// <summary>
 /// Commission summary for each company, with an overall total formatted by the service.

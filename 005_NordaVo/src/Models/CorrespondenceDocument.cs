@@ -10,6 +10,16 @@ namespace NordaVo.Models
     public class CorrespondenceDocument
     {
         /// <summary>
+        /// Which documents a request asks for by their viewed state.
+        /// </summary>
+        public enum DocumentFilterType
+        {
+            Unviewed,
+            Viewed,
+            Both
+        }
+
+        /// <summary>
         /// Gets or Sets the Document Icon
         /// </summary>
         /// <value>The document icon.</value>

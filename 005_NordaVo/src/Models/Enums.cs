@@ -32,7 +32,8 @@ namespace NordaVo.Models
         Password,
         Picker,
         Search,
-        Text
+        Text,
+        CompletePicker
     }
 
     /// <summary>
@@ -48,6 +49,8 @@ namespace NordaVo.Models
         Category,
         QuickFilter,
         Search,
+        Options,
+        MoreFilterCell
     }
 
     public enum NetworkStatus
@@ -94,7 +97,46 @@ namespace NordaVo.Models
         TransferDetails,
         VideoPlayer,
         WebForms,
-        WritingAgents
+        WritingAgents,
+        // Pages that the view models name and no view serves yet.
+        NewBusinessContactsPage,
+        PolicyNotFoundPage,
+        NBPolicyNotFoundPage,
+        BusinessProtection,
+        MSA,
+        // The other spellings of the same pages, as NavigationService and the view models name them.
+        CHANGE_PASSWORD = ChangePassword, ChangePasswordPage = ChangePassword, SettingsChangePassword = ChangePassword,
+        CLIENT_ACTIVITIES = ClientActivities,
+        CLIENT_DETAILS = ClientDetails, ClientInformationDetails = ClientDetails,
+        CLIENT_INFORMATION = ClientInformation,
+        CLIENT_INTELLIGENCE = ClientIntelligence, ClientIntelligenceCategory = ClientIntelligence, ClientIntelligencePage = ClientIntelligence,
+        CLIENT_POLICY_DETAILS = ClientPolicyDetails, PolicyDetailsClientView = ClientPolicyDetails, InforceSummaryPage = ClientPolicyDetails,
+        COMMISSION_GROSS_DETAILS = CommissionGrossDetails, CommissionGrossDetailsPage = CommissionGrossDetails,
+        COMMISSIONS = Commissions, CommissionsPage = Commissions,
+        CONTACT_INFORMATION = ContactInformation, ContactInformationPage = ContactInformation, EditContactInformationPage = ContactInformation,
+        FORGOT_PASSWORD = ForgotPassword, ForgotPasswordPage = ForgotPassword,
+        FORGOT_USERNAME = ForgotUsername, ForgotUserNamePage = ForgotUsername, ForgotUsernamePage = ForgotUsername,
+        HOME = Home,
+        INBOX_MESSAGES = Inbox, InboxMessagesPage = Inbox, InboxPage = Inbox,
+        INCENTIVE_DETAILS = IncentiveDetails, IncentiveDetailsPage = IncentiveDetails,
+        INCENTIVES = Incentives, IncentivesPage = Incentives, Incentive = Incentives,
+        LOGIN = Login,
+        MAILING_PREFERENCES = MailingPreferences, PolicyDelivery = MailingPreferences, PolicyDeliveryPage = MailingPreferences,
+        NEW_BUSINESS = NewBusiness, NewBusinessPage = NewBusiness, SearchPolicies = NewBusiness,
+        NEW_BUSINESS_POLICY_DETAILS = NewBusinessPolicyDetails, NewBusinessPolicyDetailsPage = NewBusinessPolicyDetails, NBPolicyDetailsPage = NewBusinessPolicyDetails, NBMessagesPage = NewBusinessPolicyDetails, NewBizDetailsPage = NewBusinessPolicyDetails,
+        NEW_BUSINESS_REQUIREMENT_HISTORY = NewBusinessRequirementHistory, NewBusinessRequirementStatusPage = NewBusinessRequirementHistory,
+        PORTAL_CONTENT = PortalContent,
+        PREFERENCES = Preferences,
+        PREVIEW_DOCUMENT = PreviewDocument, PreviewDocumentPage = PreviewDocument, UploadRequirementPage = PreviewDocument,
+        RESET_PASSWORD = ResetPassword, ResetPasswordPage = ResetPassword,
+        SERVICE_FORMS = ServiceForms, ServiceFormsPage = ServiceForms,
+        SHOW_PDF = ShowPdf, ShowPdfPage = ShowPdf, DocumentViewPage = ShowPdf,
+        SUPPORT = Support, SupportPage = Support,
+        TRAINING = Training, TrainingListPage = Training,
+        TRANSFER_DETAILS = TransferDetails, TransferDetailsPage = TransferDetails, NewBusinessTransferDetailsPage = TransferDetails,
+        VIDEO_PLAYER = VideoPlayer, VideoPlayerPage = VideoPlayer,
+        WEB_FORMS = WebForms, WebFormsPage = WebForms,
+        WRITING_AGENTS_LIST = WritingAgents, WriritingAgentListPage = WritingAgents
     }
 
     /// <summary>
@@ -183,7 +225,83 @@ namespace NordaVo.Models
         UploadDocuments,
         UserActivityData,
         UserActivityEvent,
-        WritingAgents
+        WritingAgents,
+        // The names the managers use.
+        CiCaseListing,
+        CiHpPageCount,
+        CiSearch,
+        CorrespondenceDocumentTypes,
+        CorrespondenceDocuments,
+        DeviceRegister,
+        FetchGLIRProjections,
+        FetchNewBusinessSearchResults,
+        GetAgentProfile,
+        GetCommissionCalendar,
+        GetCommissionCalendarCompanyList,
+        GetCommissionDetailsSearch,
+        GetCommissionGrossDetails,
+        GetCommissionStatement,
+        GetCommissionStatementCompanyList,
+        GetCommissions,
+        GetDownlineAgentsCount,
+        GetHomePageData,
+        GetIncentives,
+        GetInforceCaseArchive,
+        GetMailingPreference,
+        GetNBCaseTracker,
+        GetNBCountWithNewMessages,
+        GetNBMessages,
+        GetNBPolicyDetails,
+        GetNBPolicyDocuments,
+        GetNBPolicyList,
+        GetNBPolicyUnreadStatus,
+        GetNBThirdPartyRequirementHistory,
+        GetNewsFeed,
+        GetPreferences,
+        GetSitecoreAppConfiguration,
+        GetTrainingEvents,
+        GetTransferOriginsReport,
+        GetTransferPolicyReport,
+        GetTransferReport,
+        GetTransferSearchResults,
+        GetUserContacts,
+        GetWritingAgentsList,
+        InForcePolicyDetails,
+        IncentivesCreditInfo,
+        IncentivesSearchResults,
+        InterestCredited,
+        InvokeCallbackRequest,
+        IsPreferenceAvailable,
+        MELLELIA_APP_CLIENT_INFORMATION,
+        MELLELIA_APP_CUSTOMER_POLICY_SEARCH,
+        MELLELIA_CORE_SERVICE,
+        MELLELIA_GET_PAPERLESS_PREFERENCE,
+        MarkMessageAsRead,
+        NBUnlockOrResendReqeust,
+        PendingAllocation,
+        PostNBMessage,
+        PostNBMessageWithUpload,
+        RequestPolicyPromise,
+        RequestPolicyRole,
+        TransactionTypes,
+        UpdateMailingPreference,
+        UpdatePreferences,
+        UplineCommission
+    }
+
+    /// <summary>
+    /// User activity event ids that the view models log by name.
+    /// </summary>
+    public enum UserActivityTypeEnum
+    {
+        /// <summary>
+        /// Customer relations callback requested (support).
+        /// </summary>
+        crc = 305,
+        /// <summary>
+        /// File preview viewed (document upload preview).
+        /// </summary>
+        flpv = 306
     }
 
     /// <summary>
@@ -193,6 +311,9 @@ namespace NordaVo.Models
     {
         Get,
         Post,
-        Put
+        Put,
+        GET = Get,
+        POST = Post,
+        PostWithString
     }
 }

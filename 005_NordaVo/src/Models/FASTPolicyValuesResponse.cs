@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 namespace NordaVo.Models;
 
 /// <summary>

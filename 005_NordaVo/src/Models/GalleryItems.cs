@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 namespace NordaVo.Models;
 /// <summary>
 /// Derives from BaseModel so that clearing the new flag updates bound views.

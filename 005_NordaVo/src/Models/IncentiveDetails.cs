@@ -1,5 +1,5 @@
+using Newtonsoft.Json;
 namespace NordaVo.Models;
-using NordaVo.ViewModels.Reports;
 
 /// <summary>
 /// Requests one filtered page of credit history for an incentive program.

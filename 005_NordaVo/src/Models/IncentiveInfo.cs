@@ -30,6 +30,10 @@ namespace NordaVo.Models
         /// </summary>
         public bool IsConferenceOfChampions => !string.IsNullOrWhiteSpace(IncentiveName) && IncentiveName.ToUpper().Contains("CONFERENCE OF CHAMPION");
         /// <summary>
+        /// Gets a value indicating whether the incentive is an NLFC program.
+        /// </summary>
+        public bool IsNLFC => !string.IsNullOrWhiteSpace(IncentiveName) && IncentiveName.ToUpper().Contains("NLFC");
+        /// <summary>
         /// Gets or sets a value indicating whether this instance is DRALENEX.
         /// </summary>
         public bool IsDRALENEX => !string.IsNullOrWhiteSpace(IncentiveName) && IncentiveName.ToUpper().Contains("AFFILIATED BROKERAGE");

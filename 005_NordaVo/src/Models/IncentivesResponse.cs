@@ -1,5 +1,5 @@
+using Newtonsoft.Json;
 namespace NordaVo.Models;
-using NordaVo.ViewModels;
 
 /// <summary>
 /// Incentive standings for the agent, along with the freeze flags that control the note shown in

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 namespace NordaVo.Models;
 /// <summary>
 /// Requests interest credited for a policy over a date range, sent as strings.

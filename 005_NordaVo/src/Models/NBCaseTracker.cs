@@ -1,4 +1,4 @@
-using NordaVo.ViewModels.PolicyRequirements;
+using Newtonsoft.Json;
 
 namespace NordaVo.Models
 {

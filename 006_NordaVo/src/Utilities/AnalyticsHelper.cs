@@ -50,7 +50,7 @@ namespace NordaVo.Utilities
 			MainThread.BeginInvokeOnMainThread(() => GoogleAnalyticsHandler.LogExceptions(description, "UA-00000000-0"));
 		}
 
-		public static void LogEventsToGoogleAnalytics(string action, string category, string label, long value)
+		public static void LogEventsToGoogleAnalytics(string action, string category, string label, long value = 0)
 		{
 			MainThread.BeginInvokeOnMainThread(() => GoogleAnalyticsHandler.LogEvents(action, category, label, value, "UA-00000000-0"));
 		}

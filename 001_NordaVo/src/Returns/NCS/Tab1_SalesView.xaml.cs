@@ -1,5 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
-using NordaVo.Constants;
+using NordaVo.ServerConstants;
 using NordaVo.TypedResourceHelper;
 using NordaVo.Utility;
 using NordaVo.ViewModel;
