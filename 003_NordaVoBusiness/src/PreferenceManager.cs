@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
-using NordaVo.Data.Client;
-using NordaVo.Data.Services;
 using NordaVo.Models;
 using NordaVo.Utilities;
 

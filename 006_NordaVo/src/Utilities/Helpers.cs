@@ -27,15 +27,6 @@ namespace NordaVo.Utilities
 
         #endregion
 
-        #region Properties
-
-        /// <summary>
-        /// Gets or sets the key of Encrypt and Decrypt, a setting that the host hands in at start.
-        /// </summary>
-        public static string EncryptionKey { get; set; }
-
-        #endregion
-
         #region Device and platform
 
         /// <summary>
@@ -508,13 +499,13 @@ namespace NordaVo.Utilities
 
         private static Aes CreateAes()
         {
-            if (string.IsNullOrEmpty(EncryptionKey))
+            if (string.IsNullOrEmpty(AppSettings.EncryptionKey))
             {
                 throw new InvalidOperationException("The encryption key setting is not set.");
             }
 
             Aes aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(EncryptionKey));
+            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(AppSettings.EncryptionKey));
             return aes;
         }
 

@@ -194,8 +194,7 @@ namespace NordaVo.ViewModels
 
             await Navigator.NavigateTo(PageName.CommissionGrossDetailsPage, new object[] { commission, grossType });
 
-            // The activity log call is not awaited, so navigation does not wait on it.
-            _ = UserActivityLogHandler.LogUserActivity(269, commission.CompanyName + " " + grossType);
+            UserActivityLogHandler.LogUserActivity(269, commission.CompanyName + " " + grossType);
 
             IsLoading = false;
         }

@@ -162,7 +162,7 @@ namespace NordaVo.ViewModels
 
             UserActivityLogHandler.LogUserActivity(UserActivityIds.INBOX_MESSAGE_AS_READ, message.PolicyNumber);
             //Mark the message as read
-            _ = InboxHandler.UpdateInboxMessagesAsRead(policyNumber: message.PolicyNumber, messageIds: message.MessageIds);
+            _ = InboxHandler.UpdateInboxMessagesAsRead(policyNumber: message.PolicyNumber, messageIdList: message.MessageIds);
         }
         private async Task ExecuteRightNavigationCommand()
         {
@@ -171,7 +171,7 @@ namespace NordaVo.ViewModels
             Navigator.IsBusy = IsLoading = true;
             try
             {
-                await InboxHandler.UpdateInboxMessagesAsRead(markAllAsRead: true);
+                await InboxHandler.UpdateInboxMessagesAsRead(null, null, clearAll: true);
                 InboxMessageList = new ObservableCollection<InboxMessage>();
                 HasInboxMessages= false;
                 TitleCount = string.Empty;

@@ -610,7 +610,7 @@ namespace NordaVo.ViewModels
             // The continuation runs on a thread-pool thread, not the UI thread. It only writes
             // private fields; the banner menu reads them after waiting on this task.
             nbPolicyDocumentsTask = Task.Factory
-                    .StartNew(() => NewBusinessHandler.GetNBPolicyDocuments(NBPolicyInfo.PolicyNumber).Result)
+                    .StartNew(() => NewBusinessHandler.GetNBPolicyDocuments(NBPolicyInfo.PolicyNumber, "").Result)
                     .ContinueWith((serviceResponse) =>
                     {
                         ServiceResponse<CorrespondenceDocs> response = serviceResponse.Result;
@@ -1462,7 +1462,7 @@ namespace NordaVo.ViewModels
                     MoreFilters = baseFilters
                 };
 
-                var serviceResponse = await TransferHandler.GetNBTransferReport(transferFilters);
+                var serviceResponse = await TransferHandler.GetNBTransferReport(transferFilters, 0);
                 // An empty report leaves the user on this page without a message.
                 if (serviceResponse.Result is null || !serviceResponse.Result.TransferList.HasValidItem(true))
                 {

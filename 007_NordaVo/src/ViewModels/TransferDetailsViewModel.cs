@@ -134,7 +134,7 @@ public class TransferDetailsViewModel : BaseViewModel
                 MoreFilters = baseFilters
             };
 
-            var serviceResponse = await TransferHandler.GetNBTransferReport(moduleFilters);
+            var serviceResponse = await TransferHandler.GetNBTransferReport(moduleFilters, 0);
             // Both flags passed as true; their meaning belongs to the base class.
             bool isServiceSuccessful = HandleServiceCallErrors(serviceResponse, true, true);
 

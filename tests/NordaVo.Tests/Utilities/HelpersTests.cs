@@ -11,7 +11,7 @@ namespace NordaVo.Tests.Utilities
     {
         public HelpersTests()
         {
-            Helpers.EncryptionKey = "tests-key";
+            AppSettings.EncryptionKey = "tests-key";
         }
 
         [Fact]

@@ -1,0 +1,47 @@
+using Microsoft.Extensions.DependencyInjection;
+using NordaVo.Business;
+using NordaVo.Business.Interfaces;
+using NordaVo.Data;
+using NordaVo.Framework;
+using NordaVo.Utilities;
+
+namespace NordaVo
+{
+    /// <summary>
+    /// Builds the app: what the phone platform calls at start.
+    /// </summary>
+    public static class MauiProgram
+    {
+        #region Public methods
+
+        /// <summary>
+        /// Registers the app's own services: the log, the managers, the repositories and the timer.
+        /// </summary>
+        public static IServiceCollection RegisterAppServices(this IServiceCollection services)
+        {
+            services.AddSingleton<IAppLogService, AppLogService>();
+            services.AddSingleton<IAppTimerHandler, AppTimerHandler>();
+
+            services.AddSingleton<IAgentManager, AgentManager>();
+            services.AddSingleton<IAuthenticationManager, AuthenticationManager>();
+            services.AddSingleton<IClientInformationManager, ClientInformationManager>();
+            services.AddSingleton<IClientIntelligenceManager, ClientIntelligenceManager>();
+            services.AddSingleton<IClientPolicyManager, ClientPolicyManager>();
+            services.AddSingleton<ICommissionsManager, CommissionsManager>();
+            services.AddSingleton<IConfigurationManager, ConfigurationManager>();
+            services.AddSingleton<IInboxManager, InboxManager>();
+            services.AddSingleton<IIncentivesManager, IncentivesManager>();
+            services.AddSingleton<INewBusinessManager, NewBusinessManager>();
+            services.AddSingleton<IPreferenceManager, PreferenceManager>();
+            services.AddSingleton<ITransferManager, TransferManager>();
+            services.AddSingleton<IUserActivityLogManager, UserActivityLogManager>();
+
+            services.AddSingleton<IConfigurationRepository, ConfigurationRepository>();
+            services.AddSingleton<IUserLoginInfoRepository, UserLoginInfoRepository>();
+            services.AddSingleton<IUserActivityRepository, UserActivityRepository>();
+            return services;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the agents' web services: builds the web app with every endpoint. The sign-in service is
+// under /signin/, the news blog under /blog/ and the portal content service under /portal/.
+namespace AgentServices
+{
+    /// <summary>
+    /// Builds the stand-in web app.
+    /// </summary>
+    public static class AgentServicesHost
+    {
+        /// <summary>
+        /// Builds the app over the seeded data of the Data folder; the key decrypts what the app encrypts.
+        /// </summary>
+        public static WebApplication Build(string[] args, string encryptionKey)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            builder.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("AgentServices", LogLevel.Information);
+            builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
+            builder.Services.AddSingleton(new Store(Path.Combine(AppContext.BaseDirectory, "Data"), encryptionKey));
+
+            WebApplication app = builder.Build();
+            SignInEndpoints.Map(app.MapGroup("/signin"));
+            EnterpriseEndpoints.Map(app);
+            ContentEndpoints.Map(app.MapGroup("/portal"));
+            UserActivityEndpoints.Map(app);
+            return app;
+        }
+    }
+}

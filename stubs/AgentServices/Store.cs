@@ -1,0 +1,169 @@
+// Stand-in for the agents' web services: the seeded data, the sessions, and the Decrypt of what the app
+// encrypts (AES with the app's key, the IV before the cipher text, in Base64).
+using System.Collections.Concurrent;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace AgentServices
+{
+    /// <summary>
+    /// An agent of the seeded data, with the login and the profile the services answer with.
+    /// </summary>
+    public class Agent
+    {
+        public string UserName { get; set; }
+        public string Password { get; set; }
+        public string LastName { get; set; }
+        public string Email { get; set; }
+        public bool Disabled { get; set; }
+        public DateTime LastPasswordReset { get; set; }
+        public List<string> DownlineAgents { get; set; } = new();
+        public List<JsonObject> MfaContacts { get; set; } = new();
+        public JsonObject Profile { get; set; }
+    }
+
+    /// <summary>
+    /// The seeded data and what the services remember between calls.
+    /// </summary>
+    public class Store
+    {
+        #region fieldvariables
+
+        private static readonly JsonNodeOptions CaseInsensitive = new() { PropertyNameCaseInsensitive = true };
+
+        private readonly string dataFolder;
+        private readonly byte[] key;
+
+        #endregion
+
+        #region Constructor
+
+        public Store(string dataFolder, string encryptionKey)
+        {
+            if (string.IsNullOrEmpty(encryptionKey))
+            {
+                throw new InvalidOperationException("The encryption key setting is not set.");
+            }
+
+            this.dataFolder = dataFolder;
+            key = SHA256.HashData(Encoding.UTF8.GetBytes(encryptionKey));
+            Agents = JsonSerializer.Deserialize<List<Agent>>(File.ReadAllText(Path.Combine(dataFolder, "agents.json")))
+                                   .ToDictionary(agent => agent.UserName, StringComparer.OrdinalIgnoreCase);
+        }
+
+        #endregion
+
+        #region Properties
+
+        public Dictionary<string, Agent> Agents { get; }
+
+        /// <summary>
+        /// Gets the agents of the access tokens and of the refresh tokens given out.
+        /// </summary>
+        public ConcurrentDictionary<string, Agent> AccessTokens { get; } = new();
+
+        public ConcurrentDictionary<string, Agent> RefreshTokens { get; } = new();
+
+        /// <summary>
+        /// Gets the passcodes sent, by user name.
+        /// </summary>
+        public ConcurrentDictionary<string, string> Passcodes { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Gets the activities logged, and the devices registered for notifications, by user name.
+        /// </summary>
+        public ConcurrentDictionary<string, List<JsonObject>> Activities { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+        public ConcurrentDictionary<string, string> Devices { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+        #endregion
+
+        #region Public methods
+
+        /// <summary>
+        /// Gets a seeded data file as JSON.
+        /// </summary>
+        public JsonNode ReadData(string fileName) => JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, fileName)));
+
+        /// <summary>
+        /// Reads a request body as JSON whose property names ignore case.
+        /// </summary>
+        public static async Task<JsonNode> ReadBody(HttpRequest request)
+        {
+            using var reader = new StreamReader(request.Body);
+            string body = await reader.ReadToEndAsync();
+            return string.IsNullOrWhiteSpace(body) ? null : JsonNode.Parse(body, CaseInsensitive);
+        }
+
+        /// <summary>
+        /// Decrypts a value the app encrypted; unescapes it first when it was escaped for a URL.
+        /// </summary>
+        public string Decrypt(string value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+
+            byte[] data = Convert.FromBase64String(value.Contains('%') ? Uri.UnescapeDataString(value) : value);
+            using Aes aes = Aes.Create();
+            aes.Key = key;
+            return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(16), data.AsSpan(0, 16)));
+        }
+
+        /// <summary>
+        /// Gets the signed-in agent of the request's access token, or null.
+        /// </summary>
+        public Agent SignedInAgent(HttpRequest request)
+        {
+            string authorization = request.Headers.Authorization.ToString();
+            return authorization.StartsWith("Bearer ") && AccessTokens.TryGetValue(authorization[7..], out Agent agent) ? agent : null;
+        }
+
+        /// <summary>
+        /// Gets the agent the request acts for: the one of its UserId header, which must be the signed-in agent
+        /// or one of its downline agents; else null.
+        /// </summary>
+        public Agent ActingAgent(HttpRequest request)
+        {
+            Agent signedIn = SignedInAgent(request);
+            if (signedIn == null)
+            {
+                return null;
+            }
+
+            string userId = request.Headers["UserId"].ToString();
+            string actingId = string.IsNullOrEmpty(userId) ? signedIn.UserName : Decrypt(userId);
+            if (string.Equals(actingId, signedIn.UserName, StringComparison.OrdinalIgnoreCase))
+            {
+                return signedIn;
+            }
+
+            return signedIn.DownlineAgents.Contains(actingId, StringComparer.OrdinalIgnoreCase) && Agents.TryGetValue(actingId, out Agent downline) ? downline : null;
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// The answers the endpoints share.
+    /// </summary>
+    public static class Answers
+    {
+        public const string TECHNICAL_DIFFICULTIES = "We are sorry! Due to technical difficulties, we are unable to process your request at this time.";
+
+        /// <summary>
+        /// An error with its message, as the app reads it.
+        /// </summary>
+        public static IResult Error(int statusCode, string message) => Results.Json(new { ErrorCode = statusCode.ToString(), ErrorMessage = message }, statusCode: statusCode);
+
+        public static IResult Unauthorized() => Error(401, "Your session has expired. Please sign in again.");
+
+        /// <summary>
+        /// Gets a property of a JSON object whatever the case of its name, as text.
+        /// </summary>
+        public static string Text(this JsonNode node, string name) => node?[name]?.ToString();
+    }
+}

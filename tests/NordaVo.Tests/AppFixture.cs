@@ -1,0 +1,48 @@
+using System.Net;
+using System.Net.Sockets;
+using AgentServices;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using NordaVo.Utilities;
+using Xunit;
+
+namespace NordaVo.Tests
+{
+    /// <summary>
+    /// Starts the services stand-in on 127.0.0.1 and the app's services as the app registers them.
+    /// </summary>
+    public sealed class AppFixture : IAsyncLifetime
+    {
+        public const string EncryptionKey = "tests-key";
+
+        private WebApplication services;
+
+        public Store Store => services.Services.GetRequiredService<Store>();
+
+        public async Task InitializeAsync()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            string address = $"http://127.0.0.1:{port}/";
+            services = AgentServicesHost.Build(new[] { "--urls", address }, EncryptionKey);
+            await services.StartAsync();
+
+            AppSettings.ServicesAddress = address;
+            AppSettings.HostAddresses["login.agents.example"] = address + "signin/";
+            AppSettings.HostAddresses["svcs.agentportal.example/la/agentservices"] = address + "portal/";
+            AppSettings.HostAddresses["agentblog.example"] = address + "blog/";
+            AppSettings.EncryptionKey = EncryptionKey;
+            DependencyProvider.Instance.Initialize(new ServiceCollection().RegisterAppServices().BuildServiceProvider());
+        }
+
+        public async Task DisposeAsync() => await services.DisposeAsync();
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
