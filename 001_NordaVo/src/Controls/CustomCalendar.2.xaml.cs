@@ -1,7 +1,5 @@
 using Microsoft.Maui.Controls.Shapes;
-using NordaVo.Model;
-using NordaVo.ViewModel;
-using static NordaVo.Model.WebServiceModelClasses;
+using NordaVo.Models;
 
 namespace NordaVo.Controls;
 public partial class CustomCalendar : ContentView
@@ -13,11 +11,6 @@ public partial class CustomCalendar : ContentView
 	private CollectionView yearMonthSelection;
 	private CustomButton cancelButton;
 	private CustomButton doneButton;
-
-	public CustomCalendar()
-	{
-		InitializeComponent();
-	}
 
 	/// <summary>
 	/// Returns default (null for reference types, transparent black for Color) when there is no

@@ -1,3 +1,4 @@
+using NordaVo.Models;
 using System.Runtime.CompilerServices;
 
 namespace NordaVo.Controls;
@@ -36,6 +37,53 @@ public partial class CustomCalendar : ContentView
             cell.IsEnabled = false;
             return cell;
         });
+    }
+
+    /// <summary>
+    /// Template for a weekday of the header
+    /// </summary>
+    private object CreateWeekHeaderItem()
+    {
+        var label = new Label { Style = GetResource<Style>("Label12RegularGray8Gray6Style"), HorizontalTextAlignment = TextAlignment.Center };
+        label.SetBinding(Label.TextProperty, "Text");
+        return label;
+    }
+
+    /// <summary>
+    /// Template for a day cell: a tap selects it
+    /// </summary>
+    private object CreateDayItem() => CreateSelectableCell(40d);
+
+    /// <summary>
+    /// Template for a year or month cell: a tap selects it
+    /// </summary>
+    private object CreateYearMonthItem() => CreateSelectableCell(60d);
+
+    /// <summary>
+    /// A cell filled green while its item is selected and greyed while disabled.
+    /// </summary>
+    private CustomCalendarCell CreateSelectableCell(double diameter)
+    {
+        var cell = new CustomCalendarCell { HeightRequest = diameter, CellDiameter = diameter };
+        cell.SetBinding(CustomCalendarCell.CellTextProperty, "Text");
+        cell.CellTapped += OnCellSelected;
+        cell.BindingContextChanged += (sender, e) =>
+        {
+            if (cell.BindingContext is not CalendarCell item)
+            {
+                return;
+            }
+
+            void ApplySelection()
+            {
+                cell.CellFillColor = item.IsSelected ? GetResource<Color>("Green1") : Colors.Transparent;
+                cell.CellTextColor = item.IsDisabled ? GetResource<Color>("Gray5") : item.IsSelected ? Colors.White : GetResource<Color>("Gray9");
+            }
+
+            item.PropertyChanged += (s, args) => ApplySelection();
+            ApplySelection();
+        };
+        return cell;
     }
 
     #endregion

@@ -8,6 +8,11 @@ public partial class CustomCalendar : ContentView
 {
 	public event EventHandler<TappedEventArgs> CloseCalendarTapped;
 
+	/// <summary>
+	/// Occurs when the left or right arrow moves the calendar to another page.
+	/// </summary>
+	public event EventHandler LeftRightClicked;
+
 	enum CalendarSelection
 	{
 		Day,
@@ -129,6 +134,8 @@ public partial class CustomCalendar : ContentView
             default:
                 break;
         }
+
+        LeftRightClicked?.Invoke(this, EventArgs.Empty);
     }
 
     private void OnCellSelected(object sender, EventArgs e)

@@ -262,7 +262,7 @@ public partial class CustomEntry : ContentView
                 if (IsEntryDisabled is true)
                 {
                     entry.SetAppThemeColor(Entry.TextColorProperty, Color.FromArgb("#72767D"), Color.FromArgb("#898C8F"));
-                    borderFrame.SetAppThemeColor(Frame.BorderColorProperty, Color.FromArgb("#D4D8E1"), Color.FromArgb("#616365"));
+                    borderFrame.SetAppThemeColor(Microsoft.Maui.Controls.Frame.BorderColorProperty, Color.FromArgb("#D4D8E1"), Color.FromArgb("#616365"));
                 }
                 else
                 {

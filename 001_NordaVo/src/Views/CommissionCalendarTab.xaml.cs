@@ -21,7 +21,7 @@ public partial class CommissionCalendarTab : ContentView
         ContentScrolled?.Invoke(sender, e);
     }
 
-    public NordaVo.Controls.ViewOnlyCalendar Calendar => calendar;
+    public NordaVo.Controls.CustomCalendar Calendar => calendar;
     
     public event EventHandler? CommissionCalendarMonthChanged;
     private void OnCalendarMonthChanged(object? sender, EventArgs e)
