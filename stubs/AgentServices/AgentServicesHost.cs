@@ -8,14 +8,15 @@ namespace AgentServices
     public static class AgentServicesHost
     {
         /// <summary>
-        /// Builds the app over the seeded data of the Data folder; the key decrypts what the app encrypts.
+        /// Builds the app over the seeded data of the data folder (the Data folder beside it unless another is
+        /// given); the key decrypts what the app encrypts.
         /// </summary>
-        public static WebApplication Build(string[] args, string encryptionKey)
+        public static WebApplication Build(string[] args, string encryptionKey, string dataFolder = null)
         {
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("AgentServices", LogLevel.Information);
             builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
-            builder.Services.AddSingleton(new Store(Path.Combine(AppContext.BaseDirectory, "Data"), encryptionKey));
+            builder.Services.AddSingleton(new Store(dataFolder ?? Path.Combine(AppContext.BaseDirectory, "Data"), encryptionKey));
 
             WebApplication app = builder.Build();
             SignInEndpoints.Map(app.MapGroup("/signin"));

@@ -122,9 +122,12 @@ namespace NordaVo.Platform
 
         public string Name => "NordaVo";
 
-        public string VersionString => "1.0";
+        /// <summary>
+        /// Gets or sets the version of the app installed.
+        /// </summary>
+        public string VersionString { get; set; } = "1.0";
 
-        public Version Version => new(1, 0);
+        public Version Version => Version.Parse(VersionString);
 
         public string BuildString => "1";
 

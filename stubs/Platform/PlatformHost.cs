@@ -15,13 +15,18 @@ namespace NordaVo.Platform
     public static class PlatformHost
     {
         /// <summary>
+        /// Gets the app's and device's information that the platform gives.
+        /// </summary>
+        public static StandInAppAndDeviceInfo Info { get; } = new StandInAppAndDeviceInfo();
+
+        /// <summary>
         /// Installs the platform, with the app's files in the folder.
         /// </summary>
         public static void Install(string folder)
         {
             DispatcherProvider.SetCurrent(new StandInDispatcherProvider());
             var fileSystem = new StandInFileSystem(folder);
-            var info = new StandInAppAndDeviceInfo();
+            var info = Info;
             SetInternal(typeof(FileSystem), "SetCurrent", fileSystem);
             SetInternal(typeof(Preferences), "SetDefault", new StandInStore(Path.Combine(fileSystem.AppDataDirectory, "preferences.json")));
             SetInternal(typeof(SecureStorage), "SetDefault", new StandInStore(Path.Combine(fileSystem.AppDataDirectory, "securestorage.json")));

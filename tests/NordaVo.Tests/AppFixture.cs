@@ -9,7 +9,8 @@ using Xunit;
 namespace NordaVo.Tests
 {
     /// <summary>
-    /// Starts the services stand-in on 127.0.0.1 and the app's services as the app registers them.
+    /// Starts the services stand-in on 127.0.0.1, over a copy of its seeded data that a test may change, and
+    /// the app's services as the app registers them.
     /// </summary>
     public sealed class AppFixture : IAsyncLifetime
     {
@@ -19,15 +20,26 @@ namespace NordaVo.Tests
 
         public Store Store => services.Services.GetRequiredService<Store>();
 
+        /// <summary>
+        /// Gets the folder of the stand-in's data copy.
+        /// </summary>
+        public string DataFolder { get; } = Directory.CreateTempSubdirectory("nordavo-services").FullName;
+
         public async Task InitializeAsync()
         {
+            UiHelpers.StartApp();
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Data")))
+            {
+                File.Copy(file, Path.Combine(DataFolder, Path.GetFileName(file)));
+            }
+
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
             string address = $"http://127.0.0.1:{port}/";
-            services = AgentServicesHost.Build(new[] { "--urls", address }, EncryptionKey);
+            services = AgentServicesHost.Build(new[] { "--urls", address }, EncryptionKey, DataFolder);
             await services.StartAsync();
 
             AppSettings.ServicesAddress = address;

@@ -1,16 +1,11 @@
-using NordaVo.Model;
-using NordaVo.Utility;
-using NordaVo.ViewModel;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 
 public partial class HomeView : LoggedInBaseView
 {
-    public HomeView(HomeViewModel viewModel)
+    public HomeView()
     {
-        // Set before InitializeComponent so XAML bindings resolve immediately against the view
-        // model.
-        BindingContext = viewModel;
         InitializeComponent();
     }
 }

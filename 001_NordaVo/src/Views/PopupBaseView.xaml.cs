@@ -1,27 +1,16 @@
-using NordaVo.Resources.Styles;
-using Syncfusion.Maui.Popup;
-using NordaVo.Model.Popup;
 using System.Text.Json;
-using NordaVo.ServerConstants;
-using NordaVo.Utility;
 using Microsoft.Extensions.Logging;
-using NordaVo.Helpers;
 using NordaVo.Business;
 using System.Threading.Channels;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
-using Syncfusion.XlsIO.Converter;
-using NordaVo.Views.Popups;
 using System.ComponentModel;
 
 namespace NordaVo.Views;
 
 public abstract partial class PopupBaseView : Grid
 {
-    Syncfusion.Maui.Popup.SfPopup confirmationActionsPopup;
     Microsoft.Extensions.Logging.ILogger<PopupBaseView> _logger;
-    IPopupServices _popupService;
-    IToastMessageService _toastMessageService;
 
     /// <summary>
     /// Base for popups. PopupContent is hosted in popupContentHolder. Each command property, once

@@ -1,6 +1,5 @@
 using NordaVo.Models;
 using NordaVo.Utilities;
-using NordaVo.Utility;
 using System.Collections.ObjectModel;
 
 namespace NordaVo.ViewModels;

@@ -58,7 +58,7 @@ public class PortalContentViewModel : BaseViewModel
 		}
 		catch (Exception e)
 		{
-			_ = Logger.LogError(e);
+			Logger.LogError(e);
 			IsLoading = IsGifLoading = false;
 		}
 	}
@@ -123,7 +123,7 @@ public class PortalContentViewModel : BaseViewModel
 		}
 		catch (Exception e)
 		{
-			_ = Logger.LogError(e);
+			Logger.LogError(e);
 		}
 		finally
 		{

@@ -4,7 +4,7 @@ using Microsoft.Maui.Controls;
 using NordaVo.Business;
 using NordaVo.Models;
 using NordaVo.Utilities;
-using NordaVo.Utilities.Constants;
+using static NordaVo.Utilities.Constants;
 
 namespace NordaVo.ViewModels
 {
@@ -262,7 +262,7 @@ namespace NordaVo.ViewModels
         {
             var serviceResponse = await PreferenceHandler.GetNotificationPreferences();
 
-            if (!HandleServiceCallErrors(serviceResponse, showErrorAlert: true))
+            if (!HandleServiceCallErrors(serviceResponse, showErrorPopup: true))
                 return;
 
             preferencesDetails = serviceResponse.Result;
