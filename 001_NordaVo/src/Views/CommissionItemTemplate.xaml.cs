@@ -1,5 +1,5 @@
 using System;
-using NordaVo.Model;
+using NordaVo.Models;
 
 namespace NordaVo.Views;
 

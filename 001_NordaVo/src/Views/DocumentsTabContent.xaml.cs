@@ -1,4 +1,4 @@
-using ModelLibrary = NordaVo.Model;
+using ModelLibrary = NordaVo.Models;
 using ViewModels = NordaVo.ViewModels;
 using Microsoft.Maui.Controls.Xaml;
 

@@ -1,4 +1,3 @@
-using NordaVo.Utility;
 
 namespace NordaVo.Views;
 

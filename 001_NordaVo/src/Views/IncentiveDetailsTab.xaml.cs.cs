@@ -213,6 +213,54 @@ public partial class IncentiveDetailsTab : ContentView
 
     void OnContentScrolled(object sender, ScrolledEventArgs e)
     {
-        scrollOfset = (Grid.GetRow(grdTop) == 1) ? e.ScrollY : e.ScrollY + 3500;
+        ContentScrolled?.Invoke(sender, e);
+    }
+
+    public ScrollView ContentScrollView => scrollView;
+
+    public event EventHandler<ScrolledEventArgs> ContentScrolled;
+
+    /// <summary>
+    /// One key and value row of an incentive dictionary, the value in the given style.
+    /// </summary>
+    static View CreateKeyValueRow(string valueStyle)
+    {
+        var grid = new Grid
+        {
+            ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) },
+            ColumnSpacing = 10
+        };
+        var key = new Label { Style = (Style)FromResources("Label12RegularGray9Gray6Style") };
+        key.SetBinding(Label.TextProperty, "Key");
+        grid.Children.Add(key);
+        var value = new Label { Style = (Style)FromResources(valueStyle), HorizontalTextAlignment = TextAlignment.End };
+        value.SetBinding(Label.TextProperty, "Value");
+        Grid.SetColumn(value, 1);
+        grid.Children.Add(value);
+        return grid;
+    }
+
+    class QualificationItemTemplate
+    {
+        public IncentiveDetailsTab root;
+        public object LoadDataTemplate() => CreateKeyValueRow("Label12BoldDark1Gray2Style");
+    }
+
+    class QuotaItemTemplate
+    {
+        public IncentiveDetailsTab root;
+        public object LoadDataTemplate() => CreateKeyValueRow("Label12BoldDark1Gray2Style");
+    }
+
+    class CreditsItemTemplate
+    {
+        public IncentiveDetailsTab root;
+        public object LoadDataTemplate() => CreateKeyValueRow("Label12BoldGreen1Style");
+    }
+
+    class CreditsAdditionalItemTemplate
+    {
+        public IncentiveDetailsTab root;
+        public object LoadDataTemplate() => CreateKeyValueRow("Label12BoldGray9Gray2Style");
     }
 }

@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls.Xaml;
 using NordaVo.Controls;
 using NordaVo.Models;
-using NordaVo.Utility;
 using NordaVo.ViewModels;
 using System.Collections.ObjectModel;
 

@@ -1,4 +1,4 @@
-using NordaVo.ViewModel;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 

@@ -1,5 +1,6 @@
 using NordaVo.Controls;
-using NordaVo.Model;
+using NordaVo.Models;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 

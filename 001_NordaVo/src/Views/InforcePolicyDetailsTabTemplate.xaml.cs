@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using NordaVo.Controls;
-using NordaVo.Helpers;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Controls.Xaml;
 
@@ -20,6 +19,86 @@ public partial class InforcePolicyDetailsTabTemplate : ContentView
     public InforcePolicyDetailsTabTemplate()
     {
         InitializeComponent();
+        OnOverlayTapped(this, null);
+    }
+
+    public ScrollView ContentScrollView => scrollView;
+
+    public event EventHandler<ScrolledEventArgs> ContentScrolled;
+
+    private void OnContentScrolled(object sender, ScrolledEventArgs e)
+    {
+        OnOverlayTapped(sender, null);
+        ContentScrolled?.Invoke(sender, e);
+    }
+
+    /// <summary>
+    /// Hides the tooltip and the overlay that closes it.
+    /// </summary>
+    public void OnOverlayTapped(object sender, EventArgs e)
+    {
+        overlay.IsVisible = tooltipPointer.IsVisible = tooltipLayout.IsVisible = false;
+    }
+
+    private object LoadFootNoteTemplate()
+    {
+        var label = new Label { Style = GetResource("Label12RegularGray8Style") as Style };
+        label.SetBinding(Label.TextProperty, new Binding("."));
+        return label;
+    }
+
+    private View CreatePolicyFieldView()
+    {
+        var grid = new Grid
+        {
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star)
+            },
+            ColumnSpacing = 5
+        };
+        grid.SetBinding(IsVisibleProperty, new Binding("Hidden", converter: (IValueConverter)FindResource("InverseBoolean")));
+
+        var name = new Label { Style = GetResource("Label12RegularGray8Style") as Style };
+        name.SetBinding(Label.TextProperty, new Binding("FieldName"));
+        grid.Children.Add(name);
+
+        var tooltipIcon = new Image { Source = ImageSource.FromFile("info_icon.png"), HeightRequest = 16, VerticalOptions = LayoutOptions.Start };
+        Grid.SetColumn(tooltipIcon, 1);
+        tooltipIcon.SetBinding(IsVisibleProperty, new Binding("HasTooltip"));
+        var tap = new TapGestureRecognizer();
+        tap.Tapped += OnTooltipTapped;
+        tooltipIcon.GestureRecognizers.Add(tap);
+        grid.Children.Add(tooltipIcon);
+
+        var value = new Label { Style = GetResource("Label14BoldGray9WhiteStyle") as Style, HorizontalTextAlignment = TextAlignment.End };
+        Grid.SetColumn(value, 2);
+        value.SetBinding(Label.TextProperty, new Binding("FieldValue"));
+        grid.Children.Add(value);
+        return grid;
+    }
+
+    /// <summary>
+    /// Shows the field's tooltip under its icon, with the pointer at the icon.
+    /// </summary>
+    private void OnTooltipTapped(object sender, TappedEventArgs e)
+    {
+        if (sender is not View icon || icon.BindingContext is not Models.Field field)
+            return;
+
+        double x = 0, y = 0;
+        for (Microsoft.Maui.Controls.Element element = icon; element is VisualElement visual && element != scrollView.Content; element = element.Parent)
+        {
+            x += visual.X;
+            y += visual.Y;
+        }
+
+        tooltipLabel.Text = field.Tooltip;
+        tooltipPointer.Margin = new Thickness(x + icon.Width / 2 - 16, y + icon.Height, 0, 0);
+        tooltipLayout.Margin = new Thickness(10, y + icon.Height + 20, 10, 0);
+        overlay.IsVisible = tooltipPointer.IsVisible = tooltipLayout.IsVisible = true;
     }
 
     /// <summary>
@@ -66,8 +145,8 @@ public partial class InforcePolicyDetailsTabTemplate : ContentView
         AutomationProperties.SetIsInAccessibleTree(subSectionList, true);
         subSectionList.SetBinding(CustomListView.ItemSourceProperty, "SubSections");
         subSectionList.ItemSpacing = 10;
-        subSectionList.SetValue(Layout.PaddingProperty, new Thickness(0));
-        subSectionList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(LoadSubSectionTemplate));
+        subSectionList.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(0));
+        subSectionList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(CreatePolicySectionView));
         grid.Children.Add(subSectionList);
 
         var footNoteList = new CustomListView();
@@ -76,7 +155,7 @@ public partial class InforcePolicyDetailsTabTemplate : ContentView
         footNoteList.SetBinding(VisualElement.IsVisibleProperty, "HasFootNotes");
         footNoteList.SetBinding(CustomListView.ItemSourceProperty, "FootNotes");
         footNoteList.ItemSpacing = 10;
-        footNoteList.SetValue(Layout.PaddingProperty, new Thickness(0));
+        footNoteList.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(0));
         footNoteList.Margin = new Thickness(10, 15, 10, 10);
         footNoteList.SetValue(CustomListView.ItemTemplateProperty, new DataTemplate(LoadFootNoteTemplate));
         grid.Children.Add(footNoteList);
@@ -118,7 +197,7 @@ public partial class InforcePolicyDetailsTabTemplate : ContentView
         };
         Grid.SetRowSpan(tooltipLayout, 2);
         tooltipLayout.SetAppThemeColor(VisualElement.BackgroundColorProperty, GetColor("Dark1"), GetColor("Gray2"));
-        tooltipLayout.SetAppThemeColor(Frame.BorderColorProperty, GetColor("Dark1"), GetColor("Gray2"));
+        tooltipLayout.SetAppThemeColor(Microsoft.Maui.Controls.Frame.BorderColorProperty, GetColor("Dark1"), GetColor("Gray2"));
 
         tooltipLabel = new Label
         {

@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls.Xaml;
-using NordaVo.Model;
-using NordaVo.Utility.ExtensionMethod;
-using NordaVo.ViewModel;
+using NordaVo.Models;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 

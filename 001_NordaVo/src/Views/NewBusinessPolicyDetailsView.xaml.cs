@@ -1,5 +1,4 @@
 using NordaVo.Models;
-using NordaVo.Utility;
 using NordaVo.ViewModels;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

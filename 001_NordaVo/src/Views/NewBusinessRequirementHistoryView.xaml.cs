@@ -1,5 +1,5 @@
-using NordaVo.Model;
-using NordaVo.ViewModel;
+using NordaVo.Models;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 

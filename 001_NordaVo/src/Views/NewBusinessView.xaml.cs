@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using CommunityToolkit.Maui.Views;
 using NordaVo.Controls;
 using NordaVo.Models;
 using NordaVo.ViewModels;

@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls.Xaml;
-using NordaVo.Utility;
 
 namespace NordaVo.Views
 {

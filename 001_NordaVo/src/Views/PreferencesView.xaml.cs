@@ -1,5 +1,4 @@
-using NordaVo.AppResources;
-using NordaVo.ViewModel;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 

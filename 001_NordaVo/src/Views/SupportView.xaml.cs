@@ -1,6 +1,5 @@
-using NordaVo.Interfaces;
 using NordaVo.Utilities;
-using NordaVo.ViewModel;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
 

@@ -1,0 +1,20 @@
+using NordaVo.ViewModels;
+
+namespace NordaVo.Views;
+
+/// <summary>
+/// One inbox message; a tap opens the messages of its policy.
+/// </summary>
+public partial class InboxMessageTemplate : ContentView
+{
+    public InboxMessageTemplate()
+    {
+        InitializeComponent();
+    }
+
+    private async void OnMessageTapped(object sender, TappedEventArgs e)
+    {
+        if (BindingContext is InboxMessage message && Parent?.Parent?.BindingContext is InboxMessagesViewModel viewModel)
+            await viewModel.NavigateToNBMessages(message.PolicyDetails);
+    }
+}

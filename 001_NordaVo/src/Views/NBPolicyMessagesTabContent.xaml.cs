@@ -1,0 +1,46 @@
+using NordaVo.ViewModels;
+
+namespace NordaVo.Views;
+
+/// <summary>
+/// The messages tab of a new business policy, with its message entry.
+/// </summary>
+public partial class NBPolicyMessagesTabContent : ContentView
+{
+    public NBPolicyMessagesTabContent()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Gets the tab's scroll view.
+    /// </summary>
+    public ScrollView ContentScrollView => scrollView;
+
+    /// <summary>
+    /// Scrolls to the newest message.
+    /// </summary>
+    public void ScrollToEnd(bool animated) => scrollView.ScrollToAsync(0, scrollView.ContentSize.Height, animated);
+
+    /// <summary>
+    /// Shows the message topics.
+    /// </summary>
+    public Task ExpandMessageCategoryLayout(object sender)
+    {
+        messageCategoryLayout.IsVisible = true;
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Hides the message topics.
+    /// </summary>
+    public void CollapseMessageCategoryLayout() => messageCategoryLayout.IsVisible = false;
+
+    private async void OnSendTapped(object sender, EventArgs e)
+    {
+        if (BindingContext is NewBusinessPolicyDetailsViewModel viewModel)
+        {
+            await viewModel.SendMessage();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace NordaVo.Views;
+
+/// <summary>
+/// A requirement of a new business policy, with its upload and reply.
+/// </summary>
+public partial class NBPolicyRequirementTemplate : ContentView
+{
+    public NBPolicyRequirementTemplate()
+    {
+        InitializeComponent();
+    }
+
+    public event EventHandler UploadClicked;
+
+    public event EventHandler ReplyClicked;
+
+    private void OnUploadTapped(object sender, EventArgs e) => UploadClicked?.Invoke(this, e);
+
+    private void OnReplyTapped(object sender, EventArgs e) => ReplyClicked?.Invoke(this, e);
+}

@@ -1,0 +1,12 @@
+namespace NordaVo.Views;
+
+/// <summary>
+/// A featured video.
+/// </summary>
+public partial class VideoPlayerView : LoggedInBaseView
+{
+    public VideoPlayerView()
+    {
+        InitializeComponent();
+    }
+}
