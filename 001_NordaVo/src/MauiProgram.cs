@@ -3,6 +3,7 @@ using NordaVo.Business;
 using NordaVo.Business.Interfaces;
 using NordaVo.Data;
 using NordaVo.Framework;
+using NordaVo.Handlers;
 using NordaVo.Utilities;
 
 namespace NordaVo
@@ -12,7 +13,35 @@ namespace NordaVo
     /// </summary>
     public static class MauiProgram
     {
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets what the platform registers: its own IPlatformUtilities and IGoogleAnalytics.
+        /// </summary>
+        public static Action<IServiceCollection> PlatformServices { get; set; }
+
+        #endregion
+
         #region Public methods
+
+        /// <summary>
+        /// Builds the app with its services, the platform's and the sign-in web view's mapping. The services
+        /// address and the encryption key are in AppSettings, set by the host first.
+        /// </summary>
+        public static MauiApp CreateMauiApp()
+        {
+            var builder = MauiApp.CreateBuilder();
+            builder.UseMauiApp<App>();
+            builder.Services.RegisterAppServices();
+            builder.Services.AddSingleton<INavigationService, NavigationService>();
+            builder.Services.AddSingleton<IPageLocator, PageLocator>();
+            PlatformServices?.Invoke(builder.Services);
+            Auth0WebViewHandler.InitializeAuth0WebView();
+
+            MauiApp mauiApp = builder.Build();
+            DependencyProvider.Instance.Initialize(mauiApp.Services);
+            return mauiApp;
+        }
 
         /// <summary>
         /// Registers the app's own services: the log, the managers, the repositories and the timer.

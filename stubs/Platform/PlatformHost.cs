@@ -1,11 +1,19 @@
 // Stand-in for the phone platform: installs the dispatcher and the Essentials into MAUI, as the phone
 // does before it starts the app.
 using System.Reflection;
+using System.Collections.Concurrent;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.ApplicationModel.Communication;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Media;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
+using NordaVo.Utilities;
 
 namespace NordaVo.Platform
 {
@@ -18,6 +26,39 @@ namespace NordaVo.Platform
         /// Gets the app's and device's information that the platform gives.
         /// </summary>
         public static StandInAppAndDeviceInfo Info { get; } = new StandInAppAndDeviceInfo();
+
+        /// <summary>
+        /// Gets the browser, dialler, pickers and screen of the device.
+        /// </summary>
+        public static StandInDevice Device { get; } = new StandInDevice();
+
+        /// <summary>
+        /// Gets what the platform was asked to do and cannot here, in order: "browser url", "dial number", ...
+        /// </summary>
+        public static ConcurrentBag<string> Actions { get; } = new();
+
+        /// <summary>
+        /// Points the app at the services stand-in at the address, with the key it decrypts with.
+        /// </summary>
+        public static void UseServices(string address, string encryptionKey)
+        {
+            address = address.EndsWith('/') ? address : address + "/";
+            AppSettings.ServicesAddress = address;
+            AppSettings.HostAddresses["login.agents.example"] = address + "signin/";
+            AppSettings.HostAddresses["svcs.agentportal.example/la/agentservices"] = address + "portal/";
+            AppSettings.HostAddresses["agentblog.example"] = address + "blog/";
+            AppSettings.EncryptionKey = encryptionKey;
+        }
+
+        /// <summary>
+        /// Starts the app as the phone does: builds it, then opens its window.
+        /// </summary>
+        public static Window Start()
+        {
+            MauiApp mauiApp = MauiProgram.CreateMauiApp();
+            var application = mauiApp.Services.GetRequiredService<IApplication>();
+            return (Window)application.CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+        }
 
         /// <summary>
         /// Installs the platform, with the app's files in the folder.
@@ -33,6 +74,19 @@ namespace NordaVo.Platform
             SetInternal(typeof(Connectivity), "SetCurrent", new StandInConnectivity());
             SetInternal(typeof(AppInfo), "SetCurrent", info);
             SetInternal(typeof(DeviceInfo), "SetCurrent", info);
+            SetInternal(typeof(DeviceDisplay), "SetCurrent", Device);
+            SetInternal(typeof(Browser), "SetDefault", Device);
+            SetInternal(typeof(Launcher), "SetDefault", Device);
+            SetInternal(typeof(Email), "SetDefault", Device);
+            SetInternal(typeof(PhoneDialer), "SetDefault", Device);
+            SetInternal(typeof(Clipboard), "SetDefault", Device);
+            SetInternal(typeof(MediaPicker), "SetDefault", Device);
+            SetInternal(typeof(FilePicker), "SetDefault", Device);
+            typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { (Func<bool>)(() => true), (Action<Action>)(action => action()) });
+            MauiProgram.PlatformServices = services => services
+                .AddSingleton<IPlatformUtilities, StandInPlatformUtilities>()
+                .AddSingleton<IGoogleAnalytics, StandInGoogleAnalytics>();
         }
 
         private static void SetInternal(Type essential, string method, object implementation)

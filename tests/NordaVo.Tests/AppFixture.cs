@@ -3,8 +3,11 @@ using System.Net.Sockets;
 using AgentServices;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using NordaVo.Utilities;
+using NordaVo.Platform;
 using Xunit;
+
+// Tests that start the app run one at a time: the app keeps static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace NordaVo.Tests
 {
@@ -42,13 +45,14 @@ namespace NordaVo.Tests
             services = AgentServicesHost.Build(new[] { "--urls", address }, EncryptionKey, DataFolder);
             await services.StartAsync();
 
-            AppSettings.ServicesAddress = address;
-            AppSettings.HostAddresses["login.agents.example"] = address + "signin/";
-            AppSettings.HostAddresses["svcs.agentportal.example/la/agentservices"] = address + "portal/";
-            AppSettings.HostAddresses["agentblog.example"] = address + "blog/";
-            AppSettings.EncryptionKey = EncryptionKey;
-            DependencyProvider.Instance.Initialize(new ServiceCollection().RegisterAppServices().BuildServiceProvider());
+            PlatformHost.UseServices(address, EncryptionKey);
+            PlatformHost.Start();
         }
+
+        /// <summary>
+        /// Starts the app as example/ does and gives the page it opens on.
+        /// </summary>
+        public Page StartApp() => ((NavigationPage)PlatformHost.Start().Page).CurrentPage;
 
         public async Task DisposeAsync() => await services.DisposeAsync();
     }

@@ -1,5 +1,7 @@
 using System.Reflection;
+using NordaVo.Controls;
 using NordaVo.Platform;
+using Xunit;
 
 namespace NordaVo.Tests
 {
@@ -21,16 +23,58 @@ namespace NordaVo.Tests
         public static App StartApp() => app.Value;
 
         /// <summary>
-        /// Taps a view: runs the tap recognizers it has.
+        /// Taps a view: runs the tap recognizers of it, or of the first view in it that has some.
         /// </summary>
         public static void Tap(View view)
         {
+            view = Find<View>(view, touched => touched.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
             MethodInfo sendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
             foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
             {
                 sendTapped.Invoke(tap, new object[] { view, null });
             }
         }
+
+        /// <summary>
+        /// Finds the first view of the type on the screen under root that matches.
+        /// </summary>
+        public static T Find<T>(IVisualTreeElement root, Func<T, bool> match = null) where T : class
+        {
+            if (root is T found && (match == null || match(found)))
+            {
+                return found;
+            }
+
+            return root.GetVisualChildren().Select(child => Find(child, match)).FirstOrDefault(view => view != null);
+        }
+
+        /// <summary>
+        /// Taps the button with the text.
+        /// </summary>
+        public static void TapButton(IVisualTreeElement root, string text) => Tap(Find<CustomButton>(root, button => button.Text == text));
+
+        /// <summary>
+        /// Types the text into the entry with the header.
+        /// </summary>
+        public static void Type(IVisualTreeElement root, string header, string text) => Find<CustomEntry>(root, entry => entry.HeaderText == header).EntryText = text;
+
+        /// <summary>
+        /// Waits, up to ten seconds, until what a tap started has happened.
+        /// </summary>
+        public static async Task WaitUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 200 && !done(); i++)
+            {
+                await Task.Delay(50);
+            }
+
+            Assert.True(done(), "What the tap started did not finish.");
+        }
+
+        /// <summary>
+        /// Gives the page the app shows now.
+        /// </summary>
+        public static Page CurrentPage => App.Navigation.NavigationStack[^1];
 
         /// <summary>
         /// Gives a view its size, as the platform's layout does.

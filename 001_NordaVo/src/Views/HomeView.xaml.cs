@@ -32,7 +32,7 @@ public partial class HomeView : LoggedInBaseView
 
     private void OnFeaturedVideoCarouselFlipped(object sender, CurrentItemChangedEventArgs e) => HomeVM?.UpdateCarouselScrollIndicator(carouselFeaturedVideos.Position);
 
-    private void OnNewsFeedTapped(object sender, TappedEventArgs e)
+    private void OnNewsFeedTapped(object sender, EventArgs e)
     {
         if ((sender as BindableObject)?.BindingContext is NewsFeed feed && !string.IsNullOrWhiteSpace(feed.Link))
             HomeVM?.OpenInAppWebViewer(feed.Link);

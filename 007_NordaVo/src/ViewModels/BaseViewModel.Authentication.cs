@@ -167,10 +167,10 @@ namespace NordaVo.ViewModels
         /// </summary>
         public void InitializeMFAPopup()
         {
+            OnPropertyChanged(nameof(MfaContacts));
             SelectedMfaContact = MfaContacts.FirstOrDefault();
             Passcode = MfaErrorText = string.Empty;
             IsPasscodeSent = false;
-            OnPropertyChanged(nameof(MfaContacts));
             IsMFAPopupVisible = true;
         }
 

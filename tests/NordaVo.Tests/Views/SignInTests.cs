@@ -1,0 +1,148 @@
+using NordaVo.Business;
+using NordaVo.Controls;
+using NordaVo.Models;
+using NordaVo.Utilities;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// The sign-in jobs, from the app's start on the sign-in page, through its entries and buttons.
+    /// </summary>
+    [Collection("App")]
+    public class SignInTests
+    {
+        private readonly AppFixture fixture;
+
+        public SignInTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task SignInWithThePasscodeOpensTheHomePage()
+        {
+            var login = (LoginView)fixture.StartApp();
+            var viewModel = (LoginViewModel)login.BindingContext;
+
+            await SignIn(login, "JSMITH", "Agent#2024");
+            await WaitUntil(() => viewModel.IsMFAPopupVisible);
+            await EnterPasscode(Find<MFAPopup>(login), viewModel, "JSMITH");
+
+            await WaitUntil(() => CurrentPage is HomeView);
+            Assert.IsType<HomeViewModel>(CurrentPage.BindingContext);
+            Assert.Equal(string.Empty, viewModel.LoginPassword);
+        }
+
+        [Fact]
+        public async Task AWrongPasswordShowsTheMessageAndAnEmptyFieldItsError()
+        {
+            var login = (LoginView)fixture.StartApp();
+            var viewModel = (LoginViewModel)login.BindingContext;
+
+            await SignIn(login, "JSMITH", "wrong");
+            await WaitUntil(() => !string.IsNullOrEmpty(viewModel.ErrorText));
+            Assert.Equal("The User ID or Password that you entered is incorrect. Please try logging in again.", viewModel.ErrorText);
+
+            await SignIn(login, "JSMITH", "");
+            Assert.Equal("Please enter your password", login.FindByName<CustomEntry>("entryPassword").ErrorText);
+            Assert.Equal(string.Empty, login.FindByName<CustomEntry>("entryUsername").ErrorText);
+            Assert.False(viewModel.IsMFAPopupVisible);
+        }
+
+        [Fact]
+        public async Task ForgotUserNameSendsTheUserNameToTheEmail()
+        {
+            var login = fixture.StartApp();
+            TapButton(login, "Forgot Username?");
+            await WaitUntil(() => CurrentPage is ForgotUserNameView);
+            var page = CurrentPage;
+
+            Type(page, "Last Name", "Smith");
+            Type(page, "Email", "john.smith@agents.example");
+            TapButton(page, "Continue");
+
+            var viewModel = (BaseViewModel)page.BindingContext;
+            await WaitUntil(() => viewModel.DisplayPopup);
+            Assert.Equal("Username Retrieved", viewModel.AlertTitle);
+        }
+
+        [Fact]
+        public async Task ForgotPasswordResetsThePasswordAfterThePasscode()
+        {
+            fixture.Store.Agents["MWILLIAMS"].Password = "Manager#2024";
+            var login = fixture.StartApp();
+            TapButton(login, "Forgot Password?");
+            await WaitUntil(() => CurrentPage is ForgotPasswordView);
+            var page = CurrentPage;
+            var viewModel = (BaseViewModel)page.BindingContext;
+
+            Type(page, "Username", "MWILLIAMS");
+            Type(page, "Email", "maria.williams@agents.example");
+            TapButton(page, "Continue");
+            await WaitUntil(() => viewModel.IsMFAPopupVisible);
+            await EnterPasscode(Find<MFAPopup>(page), viewModel, "MWILLIAMS");
+
+            await WaitUntil(() => CurrentPage is ResetPasswordView);
+            var reset = CurrentPage;
+            var resetViewModel = (BaseViewModel)reset.BindingContext;
+            Type(reset, "New Password", "Renewed#2025");
+            Type(reset, "Confirm New Password", "Renewed#2025");
+            TapButton(reset, "Continue");
+
+            await WaitUntil(() => resetViewModel.DisplayPopup);
+            Assert.Equal("Password Changed", resetViewModel.AlertTitle);
+            Assert.Equal("Renewed#2025", fixture.Store.Agents["MWILLIAMS"].Password);
+            fixture.Store.Agents["MWILLIAMS"].Password = "Manager#2024";
+        }
+
+        [Fact]
+        public async Task ChangePasswordFromPreferencesChangesIt()
+        {
+            fixture.StartApp();
+            fixture.Store.Agents["JSMITH"].Password = "Agent#2024";
+            await DependencyProvider.Instance.GetInstance<IAuthenticationManager>().Authenticate("JSMITH", "Agent#2024", null);
+            await DependencyProvider.Instance.GetInstance<INavigationService>().NavigateTo(PageName.Preferences);
+            Tap(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Change Password"));
+            await WaitUntil(() => CurrentPage is ChangePasswordView);
+            var page = CurrentPage;
+            var viewModel = (BaseViewModel)page.BindingContext;
+
+            Type(page, "Current Password", "Agent#2024");
+            Type(page, "New Password", "Changed#2025");
+            Type(page, "Confirm New Password", "Changed#2025");
+            TapButton(page, "Continue");
+
+            await WaitUntil(() => viewModel.IsSuccessPopupVisible);
+            Assert.Equal("Changed#2025", fixture.Store.Agents["JSMITH"].Password);
+            fixture.Store.Agents["JSMITH"].Password = "Agent#2024";
+        }
+
+        private static async Task SignIn(Page login, string username, string password)
+        {
+            login.FindByName<CustomEntry>("entryUsername").EntryText = username;
+            login.FindByName<CustomEntry>("entryPassword").EntryText = password;
+            Tap(login.FindByName<View>("buttonLogin"));
+            await WaitUntil(() => !((BaseViewModel)login.BindingContext).IsLoading);
+        }
+
+        /// <summary>
+        /// Sends the passcode to the first contact, reads it where the services stand-in keeps it, types it
+        /// into the passcode boxes and verifies it.
+        /// </summary>
+        private async Task EnterPasscode(MFAPopup popup, BaseViewModel viewModel, string username)
+        {
+            TapButton(popup, "SEND PASSCODE");
+            await WaitUntil(() => viewModel.IsPasscodeSent);
+
+            string passcode = fixture.Store.Passcodes[username];
+            var cells = popup.FindByName<PasscodeEntry>("passcodeEntry").FindByName<CustomListView>("entryCellList").Children.Cast<Grid>().ToList();
+            for (int i = 0; i < passcode.Length; i++)
+            {
+                ((Entry)cells[i].Children[0]).Text = passcode[i].ToString();
+            }
+
+            TapButton(popup, "VERIFY");
+        }
+    }
+}
