@@ -23,6 +23,7 @@ namespace AgentServices
             EnterpriseEndpoints.Map(app);
             ContentEndpoints.Map(app.MapGroup("/portal"));
             UserActivityEndpoints.Map(app);
+            HomeEndpoints.Map(app);
             return app;
         }
     }

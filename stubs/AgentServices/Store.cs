@@ -49,6 +49,7 @@ namespace AgentServices
 
             this.dataFolder = dataFolder;
             key = SHA256.HashData(Encoding.UTF8.GetBytes(encryptionKey));
+            Business = ReadData("business.json").AsObject();
             Agents = JsonSerializer.Deserialize<List<Agent>>(File.ReadAllText(Path.Combine(dataFolder, "agents.json")))
                                    .ToDictionary(agent => agent.UserName, StringComparer.OrdinalIgnoreCase);
         }
@@ -77,6 +78,11 @@ namespace AgentServices
         public ConcurrentDictionary<string, List<JsonObject>> Activities { get; } = new(StringComparer.OrdinalIgnoreCase);
 
         public ConcurrentDictionary<string, string> Devices { get; } = new(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Gets each agent's business (new business, in force, transfers, commissions, ...), by user name.
+        /// </summary>
+        public JsonObject Business { get; }
 
         #endregion
 
@@ -116,6 +122,14 @@ namespace AgentServices
         /// <summary>
         /// Gets the signed-in agent of the request's access token, or null.
         /// </summary>
+        /// <summary>
+        /// Gets the items of one kind of the agent's business: "NewBusiness", "Commissions", ...
+        /// </summary>
+        public List<JsonObject> BusinessOf(Agent agent, string kind)
+        {
+            return Business[agent.UserName]?[kind]?.AsArray().Select(item => item.AsObject()).ToList() ?? new List<JsonObject>();
+        }
+
         public Agent SignedInAgent(HttpRequest request)
         {
             string authorization = request.Headers.Authorization.ToString();
@@ -165,5 +179,9 @@ namespace AgentServices
         /// Gets a property of a JSON object whatever the case of its name, as text.
         /// </summary>
         public static string Text(this JsonNode node, string name) => node?[name]?.ToString();
+
+        public static double Number(this JsonNode node, string name) => node?[name]?.GetValue<double>() ?? 0;
+
+        public static bool Flag(this JsonNode node, string name) => node?[name]?.GetValue<bool>() ?? false;
     }
 }

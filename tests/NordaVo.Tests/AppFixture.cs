@@ -4,7 +4,11 @@ using AgentServices;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using NordaVo.Platform;
+using NordaVo.Controls;
+using NordaVo.ViewModels;
+using NordaVo.Views;
 using Xunit;
+using static NordaVo.Tests.UiHelpers;
 
 // Tests that start the app run one at a time: the app keeps static state.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -53,6 +57,49 @@ namespace NordaVo.Tests
         /// Starts the app as example/ does and gives the page it opens on.
         /// </summary>
         public Page StartApp() => ((NavigationPage)PlatformHost.Start().Page).CurrentPage;
+
+        /// <summary>
+        /// Starts the app and signs in on its sign-in page, with the passcode, to the home page.
+        /// </summary>
+        public async Task<HomeView> SignInToHome(string username, string password, Action beforeSignIn = null)
+        {
+            Page login = StartApp();
+            beforeSignIn?.Invoke();
+            await SignIn(login, username, password);
+            await WaitUntil(() => ((BaseViewModel)login.BindingContext).IsMFAPopupVisible);
+            await EnterPasscode(Find<MFAPopup>(login), (BaseViewModel)login.BindingContext, username);
+            await WaitUntil(() => App.Navigation.NavigationStack.OfType<HomeView>().Any());
+            return App.Navigation.NavigationStack.OfType<HomeView>().First();
+        }
+
+        public static async Task SignIn(Page login, string username, string password)
+        {
+            login.FindByName<CustomEntry>("entryUsername").EntryText = username;
+            login.FindByName<CustomEntry>("entryPassword").EntryText = password;
+            Tap(login.FindByName<View>("buttonLogin"));
+            await WaitUntil(() => !((BaseViewModel)login.BindingContext).IsLoading);
+        }
+
+        /// <summary>
+        /// Sends the passcode to the first contact, reads it where the services stand-in keeps it, types it
+        /// into the passcode boxes and verifies it.
+        /// </summary>
+        public async Task EnterPasscode(MFAPopup popup, BaseViewModel viewModel, string username)
+        {
+            // The sign-in page prepares the passcode boxes 100 ms after the popup shows.
+            await Task.Delay(200);
+            TapButton(popup, "SEND PASSCODE");
+            await WaitUntil(() => viewModel.IsPasscodeSent);
+
+            string passcode = Store.Passcodes[username];
+            var cells = popup.FindByName<PasscodeEntry>("passcodeEntry").FindByName<CustomListView>("entryCellList").Children.Cast<Grid>().ToList();
+            for (int i = 0; i < passcode.Length; i++)
+            {
+                ((Entry)cells[i].Children[0]).Text = passcode[i].ToString();
+            }
+
+            TapButton(popup, "VERIFY");
+        }
 
         public async Task DisposeAsync() => await services.DisposeAsync();
     }

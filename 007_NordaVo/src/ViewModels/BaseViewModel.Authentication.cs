@@ -35,6 +35,7 @@ namespace NordaVo.ViewModels
         private AppMaintenanceConfiguration appMaintenanceInfo;
         private ContactInfo selectedMfaContact;
         private ICommand navigateToLoginCommand, sendPasscodeCommand, verifyPasscodeCommand, closeMfaPopupCommand;
+        private ICommand enableBiometricsLoginCommand, deviceSettingsCommand, cancelSetupBiometricsLoginCommand;
 
         #endregion
 
@@ -136,6 +137,15 @@ namespace NordaVo.ViewModels
         /// Gets the command that checks the passcode typed.
         /// </summary>
         public ICommand VerifyPasscodeCommand => verifyPasscodeCommand ??= new Command(async () => await VerifyPasscode());
+
+        /// <summary>
+        /// Gets the commands of the biometric sign-in setup popup: enable, open the device settings, cancel.
+        /// </summary>
+        public ICommand EnableBiometricsLoginCommand => enableBiometricsLoginCommand ??= new Command(async () => await CheckDeviceSettingsAndSaveBiometricsLoginFlag());
+
+        public ICommand DeviceSettingsCommand => deviceSettingsCommand ??= new Command(() => AppInfo.Current.ShowSettingsUI());
+
+        public ICommand CancelSetupBiometricsLoginCommand => cancelSetupBiometricsLoginCommand ??= new Command(() => IsSetupBiometricsLoginPopupVisible = false);
 
         public ICommand CloseMfaPopupCommand => closeMfaPopupCommand ??= new Command(() => IsMFAPopupVisible = false);
 

@@ -25,9 +25,9 @@ namespace NordaVo.Tests.Views
             var login = (LoginView)fixture.StartApp();
             var viewModel = (LoginViewModel)login.BindingContext;
 
-            await SignIn(login, "JSMITH", "Agent#2024");
+            await AppFixture.SignIn(login, "JSMITH", "Agent#2024");
             await WaitUntil(() => viewModel.IsMFAPopupVisible);
-            await EnterPasscode(Find<MFAPopup>(login), viewModel, "JSMITH");
+            await fixture.EnterPasscode(Find<MFAPopup>(login), viewModel, "JSMITH");
 
             await WaitUntil(() => CurrentPage is HomeView);
             Assert.IsType<HomeViewModel>(CurrentPage.BindingContext);
@@ -40,11 +40,11 @@ namespace NordaVo.Tests.Views
             var login = (LoginView)fixture.StartApp();
             var viewModel = (LoginViewModel)login.BindingContext;
 
-            await SignIn(login, "JSMITH", "wrong");
+            await AppFixture.SignIn(login, "JSMITH", "wrong");
             await WaitUntil(() => !string.IsNullOrEmpty(viewModel.ErrorText));
             Assert.Equal("The User ID or Password that you entered is incorrect. Please try logging in again.", viewModel.ErrorText);
 
-            await SignIn(login, "JSMITH", "");
+            await AppFixture.SignIn(login, "JSMITH", "");
             Assert.Equal("Please enter your password", login.FindByName<CustomEntry>("entryPassword").ErrorText);
             Assert.Equal(string.Empty, login.FindByName<CustomEntry>("entryUsername").ErrorText);
             Assert.False(viewModel.IsMFAPopupVisible);
@@ -81,7 +81,7 @@ namespace NordaVo.Tests.Views
             Type(page, "Email", "maria.williams@agents.example");
             TapButton(page, "Continue");
             await WaitUntil(() => viewModel.IsMFAPopupVisible);
-            await EnterPasscode(Find<MFAPopup>(page), viewModel, "MWILLIAMS");
+            await fixture.EnterPasscode(Find<MFAPopup>(page), viewModel, "MWILLIAMS");
 
             await WaitUntil(() => CurrentPage is ResetPasswordView);
             var reset = CurrentPage;
@@ -102,7 +102,9 @@ namespace NordaVo.Tests.Views
             fixture.StartApp();
             fixture.Store.Agents["JSMITH"].Password = "Agent#2024";
             await DependencyProvider.Instance.GetInstance<IAuthenticationManager>().Authenticate("JSMITH", "Agent#2024", null);
-            await DependencyProvider.Instance.GetInstance<INavigationService>().NavigateTo(PageName.Preferences);
+            var navigator = DependencyProvider.Instance.GetInstance<INavigationService>();
+            await navigator.NavigateTo(PageName.Preferences);
+            await WaitUntil(() => !navigator.IsBusy);
             Tap(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Change Password"));
             await WaitUntil(() => CurrentPage is ChangePasswordView);
             var page = CurrentPage;
@@ -116,33 +118,6 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => viewModel.IsSuccessPopupVisible);
             Assert.Equal("Changed#2025", fixture.Store.Agents["JSMITH"].Password);
             fixture.Store.Agents["JSMITH"].Password = "Agent#2024";
-        }
-
-        private static async Task SignIn(Page login, string username, string password)
-        {
-            login.FindByName<CustomEntry>("entryUsername").EntryText = username;
-            login.FindByName<CustomEntry>("entryPassword").EntryText = password;
-            Tap(login.FindByName<View>("buttonLogin"));
-            await WaitUntil(() => !((BaseViewModel)login.BindingContext).IsLoading);
-        }
-
-        /// <summary>
-        /// Sends the passcode to the first contact, reads it where the services stand-in keeps it, types it
-        /// into the passcode boxes and verifies it.
-        /// </summary>
-        private async Task EnterPasscode(MFAPopup popup, BaseViewModel viewModel, string username)
-        {
-            TapButton(popup, "SEND PASSCODE");
-            await WaitUntil(() => viewModel.IsPasscodeSent);
-
-            string passcode = fixture.Store.Passcodes[username];
-            var cells = popup.FindByName<PasscodeEntry>("passcodeEntry").FindByName<CustomListView>("entryCellList").Children.Cast<Grid>().ToList();
-            for (int i = 0; i < passcode.Length; i++)
-            {
-                ((Entry)cells[i].Children[0]).Text = passcode[i].ToString();
-            }
-
-            TapButton(popup, "VERIFY");
         }
     }
 }

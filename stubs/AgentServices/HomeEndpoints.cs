@@ -1,0 +1,115 @@
+// Stand-in for what the home page asks of the services: the overview of the agent's business, the downline
+// count, the unread new-business messages, the client-intelligence counts and the news blog's posts, all
+// worked out from the seeded data.
+using System.Text.Json.Nodes;
+
+namespace AgentServices
+{
+    /// <summary>
+    /// The home page's endpoints.
+    /// </summary>
+    public static class HomeEndpoints
+    {
+        public const int NEWS_PAGE_SIZE = 10;
+
+        public static void Map(WebApplication app)
+        {
+            app.MapGet("/app-agent-enterprise/v1/landingpagedata", (HttpRequest request, Store store) =>
+                store.ActingAgent(request) is Agent agent ? Results.Json(Overview(store, agent)) : Answers.Unauthorized());
+
+            app.MapGet("/app-agent-enterprise/v1/downlineagentinfo", (HttpRequest request, Store store) =>
+                store.SignedInAgent(request) is Agent agent ? Results.Json(new { DownlineAgentsCount = agent.DownlineAgents.Count }) : Answers.Unauthorized());
+
+            app.MapPost("/app-agent-newbusiness/v1/countofureadmessagepolicies", (HttpRequest request, Store store) =>
+                store.ActingAgent(request) is Agent agent
+                    ? Results.Text(store.BusinessOf(agent, "NewBusiness").Count(policy => policy.Number("UnreadMessages") > 0).ToString())
+                    : Answers.Unauthorized());
+
+            app.MapPost("/app-agent-appservice/v1/getcihomepagecounts", (HttpRequest request, Store store) =>
+            {
+                if (store.ActingAgent(request) is not Agent agent)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                List<JsonObject> cases = store.BusinessOf(agent, "CICases");
+                return Results.Json(new
+                {
+                    Clientcount = cases.Select(item => item.Text("ClientName")).Distinct().Count(),
+                    TotalEventcount = cases.Count,
+                    CategoryList = cases.GroupBy(item => item.Text("Category")).Select(group => new { Category = group.Key, TotalCount = group.Count().ToString() })
+                });
+            });
+
+            app.MapGet("/blog/wp-json/wp/v2/posts/", (int? sticky, int? page, Store store) =>
+            {
+                IEnumerable<JsonNode> posts = store.ReadData("news.json").AsArray().OrderByDescending(post => post.Text("date"));
+                return Results.Json(sticky == 1
+                    ? posts.Where(post => post.Flag("sticky"))
+                    : posts.Skip(((page ?? 1) - 1) * NEWS_PAGE_SIZE).Take(NEWS_PAGE_SIZE));
+            });
+        }
+
+        /// <summary>
+        /// The overview of the agent's business: new business, in force, transfers, commissions and incentives.
+        /// </summary>
+        public static object Overview(Store store, Agent agent)
+        {
+            List<JsonObject> newBusiness = store.BusinessOf(agent, "NewBusiness");
+            List<JsonObject> inforce = store.BusinessOf(agent, "Inforce");
+            List<JsonObject> transfers = store.BusinessOf(agent, "Transfers");
+            List<JsonObject> commissions = store.BusinessOf(agent, "Commissions");
+            List<JsonObject> calendar = store.BusinessOf(agent, "CommissionCalendar");
+            var transferPolicies = transfers.GroupBy(item => item.Text("PolicyNumber")).ToList();
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+            return new
+            {
+                AgentNewBusinessCases = new
+                {
+                    TotalNumberOfCases = newBusiness.Count,
+                    TotalAnnualPremium = newBusiness.Sum(item => item.Number("AnnualPremium")),
+                    TotalModalPremium = newBusiness.Sum(item => item.Number("ModalPremium")),
+                    TotalPendingNbCount = newBusiness.Count(item => item.Text("Status") == "Pending"),
+                    TotalBusinessAtRiskCount = newBusiness.Count(item => item.Flag("AtRisk")),
+                    TotalPendingRequirementsCount = newBusiness.Count(item => item.Number("PendingRequirements") > 0),
+                    TotalPendingeDeliveryCount = newBusiness.Count(item => item.Text("EDeliveryStatus") == "Pending"),
+                    TotalPendingEFTCount = newBusiness.Count(item => item.Flag("PendingEFT"))
+                },
+                AgentInforceCases = new { TotalAnnualPremium = inforce.Sum(item => item.Number("AnnualPremium")), TotalCases = inforce.Count },
+                Transfer = new
+                {
+                    TransferCases = transferPolicies.Count,
+                    TotalAAP = transferPolicies.Sum(policy => policy.First().Number("AAP")),
+                    TotalAmountExpected = transfers.Sum(item => item.Number("FundExpected")),
+                    MultiTransferPolicyCount = transferPolicies.Count(policy => policy.Count() > 1),
+                    TransfersOver90DayCount = transfers.Count(item => item.Number("DaysOpen") > 90),
+                    TransfersBelow30DayCount = transfers.Count(item => item.Number("DaysOpen") < 30),
+                    InternalExchangeTransferCount = transfers.Count(item => item.Flag("Internal")),
+                    TermConversionCount = transfers.Count(item => item.Flag("TermConversion"))
+                },
+                Commissions = new
+                {
+                    TotalPendingCommission = commissions.Where(item => item.Text("Type") == "pendinggross").Sum(item => item.Number("GrossPaid")),
+                    TotalPayableCommission = commissions.Where(item => item.Text("Type") == "payablegross").Sum(item => item.Number("GrossPaid")),
+                    PaymentDate = calendar.Select(item => item.Text("CommissionPayDate")).Where(date => string.CompareOrdinal(date, today) >= 0).DefaultIfEmpty("0001-01-01").Min(),
+                    CutOffDate = calendar.Select(item => item.Text("CommissionCutOffDate")).Where(date => string.CompareOrdinal(date, today) >= 0).DefaultIfEmpty("0001-01-01").Min()
+                },
+                IncentiveSummaryList = store.BusinessOf(agent, "Incentives").Select(item =>
+                {
+                    double total = item.Number("LifeCredits") + item.Number("AnnuityCredits");
+                    return new
+                    {
+                        ProgramName = item.Text("ProgramName"),
+                        LifeQuota = item.Number("LifeQuota"),
+                        Quotas = item.Number("Quotas"),
+                        LifeCredits = item.Number("LifeCredits"),
+                        AnnuityCredits = item.Number("AnnuityCredits"),
+                        TotalCredits = total,
+                        PercentageAchieved = item.Number("Quotas") > 0 ? Math.Round(total * 100 / item.Number("Quotas"), 2) : 0
+                    };
+                })
+            };
+        }
+    }
+}

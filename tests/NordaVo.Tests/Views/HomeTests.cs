@@ -1,0 +1,78 @@
+using NordaVo.Business;
+using NordaVo.Utilities;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// The home page after sign-in: the agent's overview and counts, the walkthrough, deep links and the banner.
+    /// </summary>
+    [Collection("App")]
+    public class HomeTests
+    {
+        private readonly AppFixture fixture;
+
+        public HomeTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task HomeShowsTheAgentsOverviewAndCounts()
+        {
+            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
+            await WaitUntil(() => !home.IsCardsLoading && home.NewsFeeds?.Count == 3 && home.PinnedNewsFeeds != null);
+
+            Assert.Equal(3, home.AgentOverview.AgentNewBusinessCases.TotalNumberOfCases);
+            Assert.Equal(57100, home.AgentOverview.AgentNewBusinessCases.TotalAnnualPremium);
+            Assert.Equal(2, home.AgentOverview.AgentInforceCases.TotalCases);
+            Assert.Equal(1, home.AgentOverview.Transfer.TransferCases);
+            Assert.Equal(7460, home.AgentOverview.Commissions.TotalPendingCommission);
+            Assert.Equal(890, home.AgentOverview.Commissions.TotalPayableCommission);
+            Assert.Equal(3, home.CIClientCount);
+            Assert.Equal(3, home.CIEventCount);
+            Assert.Equal(2, BusinessFacade.Instance.NBUnreadMessagePolicyCount);
+            Assert.Single(home.PinnedNewsFeeds);
+            Assert.Equal("2026 Conference of Champions", home.IncentiveInfo.ProgramName);
+            Assert.True(home.IsMarketingBannerVisible || home.MarketingBannerInfo == null);
+        }
+
+        [Fact]
+        public async Task AnAgentNewToThisPhoneSeesTheWalkthrough()
+        {
+            await fixture.SignInToHome("JSMITH", "Agent#2024");
+            var home = (HomeViewModel)(await fixture.SignInToHome("MWILLIAMS", "Manager#2024")).BindingContext;
+
+            Assert.True(home.IsNewUserWalkthroughVisible);
+            Assert.True(home.IsWalkthroughStep1Visible);
+        }
+
+        [Fact]
+        public async Task ADeepLinkBeforeSignInOpensItsScreenAfterHome()
+        {
+            await fixture.SignInToHome("JSMITH", "Agent#2024", beforeSignIn: () =>
+            {
+                DependencyProvider.Instance.GetInstance<IConfigurationManager>().ClearLoginData();
+                App.NavigateToDeepLink("newbusiness?SectionName=Inbox").Wait();
+            });
+
+            await WaitUntil(() => App.Navigation.NavigationStack.OfType<InboxMessagesView>().Any());
+            Assert.Null(BusinessFacade.Instance.DeepLink);
+        }
+
+        [Fact]
+        public async Task AClosedBannerStaysClosed()
+        {
+            HomeView page = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            var home = (HomeViewModel)page.BindingContext;
+            await WaitUntil(() => home.IsMarketingBannerVisible);
+
+            Tap(Find<MarketingBanner>(page).FindByName<View>("closeButton") ?? Find<View>(Find<MarketingBanner>(page), view => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any(tap => tap.Command == home.MarketingBannerCloseCommand)));
+            Assert.False(home.IsMarketingBannerVisible);
+
+            var again = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
+            await WaitUntil(() => !again.IsCardsLoading);
+            Assert.False(again.IsMarketingBannerVisible);
+        }
+    }
+}
