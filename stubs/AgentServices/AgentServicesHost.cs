@@ -24,6 +24,7 @@ namespace AgentServices
             ContentEndpoints.Map(app.MapGroup("/portal"));
             UserActivityEndpoints.Map(app);
             HomeEndpoints.Map(app);
+            CommissionEndpoints.Map(app);
             return app;
         }
     }

@@ -1,0 +1,67 @@
+using NordaVo.Controls;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// Commissions from the home page: the gross by company, one company's policies, the statements and the
+    /// commission calendar, as the services stand-in works them out from the seeded commissions.
+    /// </summary>
+    [Collection("App")]
+    public class CommissionsTests
+    {
+        private readonly AppFixture fixture;
+
+        public CommissionsTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task PayableCommissionOpensOnThePayableTabAndLeadsToTheCompanysPolicies()
+        {
+            CommissionsView page = await OpenCommissions("Payable Commission");
+            var commissions = (CommissionsViewModel)page.BindingContext;
+            await WaitUntil(() => commissions.FlipToPayableCommissionsTab);
+
+            Assert.Equal(1, page.FindByName<TabbedCarouselView>("carouselView").CurrentPosition);
+            Assert.Equal(new[] { "NordaVo Life", "NordaVo Annuity" }, commissions.PendingGross.Commissions.Select(item => item.CompanyName));
+            Assert.Single(commissions.PayableGross.Commissions);
+            Assert.Equal("$890.00", commissions.PayableGross.TotalGrossCommissions);
+
+            var carousel = page.FindByName<TabbedCarouselView>("carouselView");
+            Tap(Find<GrossSummaryCardTemplate>(carousel.ItemSource[1].CarouselItemTemplate));
+            await WaitUntil(() => CurrentPage is CommissionGrossDetailsView);
+            var details = (CommissionGrossDetailsViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => details.GrossDetailsList?.Count == 2);
+            Assert.Equal(new[] { "L7000303", "L6000111" }, details.GrossDetailsList.Select(item => item.PolicyNumber));
+        }
+
+        [Fact]
+        public async Task TheStatementsAndTheCalendarTabsFillFromTheServices()
+        {
+            CommissionsView page = await OpenCommissions("Pending Commission");
+            var commissions = (CommissionsViewModel)page.BindingContext;
+            var carousel = page.FindByName<TabbedCarouselView>("carouselView");
+
+            carousel.CurrentPosition = 2;
+            await WaitUntil(() => commissions.CommissionStatement?.Count == 3 && !commissions.IsStatementLoading);
+            Assert.Equal("2026-12-03", commissions.CommissionStatement[0].PaymentDate);
+
+            carousel.CurrentPosition = 3;
+            await WaitUntil(() => commissions.CalendarCompanyList?.Count == 2 && !commissions.IsCalendarLoading);
+            Assert.Equal("NordaVo Life", commissions.SelectedCompany);
+        }
+
+        private async Task<CommissionsView> OpenCommissions(string widgetTitle)
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            Tap(Find<CommissionWidgetTemplate>(home, widget => widget.CommissionTitle == widgetTitle));
+            await WaitUntil(() => CurrentPage is CommissionsView);
+            var page = (CommissionsView)CurrentPage;
+            await WaitUntil(() => ((CommissionsViewModel)page.BindingContext).PayableGross?.Commissions != null);
+            return page;
+        }
+    }
+}
