@@ -25,6 +25,7 @@ namespace AgentServices
             UserActivityEndpoints.Map(app);
             HomeEndpoints.Map(app);
             CommissionEndpoints.Map(app);
+            ClientEndpoints.Map(app);
             return app;
         }
     }

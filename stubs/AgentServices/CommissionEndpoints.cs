@@ -129,12 +129,14 @@ namespace AgentServices
             items.Skip((Math.Max((int)body.Number("PageIndex"), 1) - 1) * PAGE_SIZE).Take(PAGE_SIZE);
 
         /// <summary>
-        /// Whether any search text is in any of the values; no search text matches all.
+        /// Whether any search text is in any of the values, each of its words in any order ("Foster, Dana"
+        /// finds "Dana Foster"); no search text matches all.
         /// </summary>
         public static bool Matches(JsonNode searchFilter, params string[] values)
         {
             List<string> texts = searchFilter?.AsArray().Select(text => text?.ToString()).Where(text => !string.IsNullOrWhiteSpace(text)).ToList();
-            return texts == null || texts.Count == 0 || texts.Any(text => values.Any(value => value?.Contains(text, StringComparison.OrdinalIgnoreCase) == true));
+            return texts == null || texts.Count == 0 || texts.Any(text => values.Any(value => value != null
+                && text.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).All(word => value.Contains(word, StringComparison.OrdinalIgnoreCase))));
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace AgentServices
                 List<JsonObject> cases = store.BusinessOf(agent, "CICases");
                 return Results.Json(new
                 {
-                    Clientcount = cases.Select(item => item.Text("ClientName")).Distinct().Count(),
+                    Clientcount = cases.Select(item => item.Text("CustomerName")).Distinct().Count(),
                     TotalEventcount = cases.Count,
                     CategoryList = cases.GroupBy(item => item.Text("Category")).Select(group => new { Category = group.Key, TotalCount = group.Count().ToString() })
                 });

@@ -67,8 +67,10 @@ namespace NordaVo.Tests
             beforeSignIn?.Invoke();
             await SignIn(login, username, password);
             await WaitUntil(() => ((BaseViewModel)login.BindingContext).IsMFAPopupVisible);
-            await EnterPasscode(Find<MFAPopup>(login), (BaseViewModel)login.BindingContext, username);
-            await WaitUntil(() => App.Navigation.NavigationStack.OfType<HomeView>().Any());
+            var viewModel = (BaseViewModel)login.BindingContext;
+            await EnterPasscode(Find<MFAPopup>(login), viewModel, username);
+            await WaitUntil(() => App.Navigation.NavigationStack.OfType<HomeView>().Any() || !string.IsNullOrEmpty(viewModel.MfaErrorText));
+            Assert.True(string.IsNullOrEmpty(viewModel.MfaErrorText), "The passcode was refused: " + viewModel.MfaErrorText);
             return App.Navigation.NavigationStack.OfType<HomeView>().First();
         }
 

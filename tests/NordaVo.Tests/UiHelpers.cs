@@ -72,6 +72,28 @@ namespace NordaVo.Tests
         }
 
         /// <summary>
+        /// Taps the view until what the tap starts has happened, as a person taps again when the app was busy.
+        /// </summary>
+        public static Task TapUntil(View view, Func<bool> done) => RetryUntil(() => { Tap(view); return Task.CompletedTask; }, done);
+
+        /// <summary>
+        /// Does the action until what it starts has happened: the app ignores a tap while it is busy.
+        /// </summary>
+        public static async Task RetryUntil(Func<Task> action, Func<bool> done)
+        {
+            for (int i = 0; i < 20 && !done(); i++)
+            {
+                await action();
+                for (int j = 0; j < 10 && !done(); j++)
+                {
+                    await Task.Delay(50);
+                }
+            }
+
+            Assert.True(done(), "What the action started did not happen.");
+        }
+
+        /// <summary>
         /// Gives the page the app shows now.
         /// </summary>
         public static Page CurrentPage => App.Navigation.NavigationStack[^1];

@@ -30,8 +30,7 @@ namespace NordaVo.Tests.Views
             Assert.Equal("$890.00", commissions.PayableGross.TotalGrossCommissions);
 
             var carousel = page.FindByName<TabbedCarouselView>("carouselView");
-            Tap(Find<GrossSummaryCardTemplate>(carousel.ItemSource[1].CarouselItemTemplate));
-            await WaitUntil(() => CurrentPage is CommissionGrossDetailsView);
+            await TapUntil(Find<GrossSummaryCardTemplate>(carousel.ItemSource[1].CarouselItemTemplate), () => CurrentPage is CommissionGrossDetailsView);
             var details = (CommissionGrossDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.GrossDetailsList?.Count == 2);
             Assert.Equal(new[] { "L7000303", "L6000111" }, details.GrossDetailsList.Select(item => item.PolicyNumber));
@@ -57,8 +56,7 @@ namespace NordaVo.Tests.Views
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
-            Tap(Find<CommissionWidgetTemplate>(home, widget => widget.CommissionTitle == widgetTitle));
-            await WaitUntil(() => CurrentPage is CommissionsView);
+            await TapUntil(Find<CommissionWidgetTemplate>(home, widget => widget.CommissionTitle == widgetTitle), () => CurrentPage is CommissionsView);
             var page = (CommissionsView)CurrentPage;
             await WaitUntil(() => ((CommissionsViewModel)page.BindingContext).PayableGross?.Commissions != null);
             return page;

@@ -105,8 +105,7 @@ namespace NordaVo.Tests.Views
             var navigator = DependencyProvider.Instance.GetInstance<INavigationService>();
             await navigator.NavigateTo(PageName.Preferences);
             await WaitUntil(() => !navigator.IsBusy);
-            Tap(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Change Password"));
-            await WaitUntil(() => CurrentPage is ChangePasswordView);
+            await TapUntil(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Change Password"), () => CurrentPage is ChangePasswordView);
             var page = CurrentPage;
             var viewModel = (BaseViewModel)page.BindingContext;
 

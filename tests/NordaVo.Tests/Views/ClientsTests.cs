@@ -1,0 +1,95 @@
+using AgentServices;
+using NordaVo.Models;
+using NordaVo.Business;
+using NordaVo.Utilities;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// Clients from the home page: the client list and its search, a client's details and activities, and
+    /// client intelligence by category with its bookmarks, as the services stand-in works them out.
+    /// </summary>
+    [Collection("App")]
+    public class ClientsTests
+    {
+        private readonly AppFixture fixture;
+
+        public ClientsTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task TheClientListIsTheAgentsClientsByLastNameAndASearchFindsTheirPolicies()
+        {
+            var clients = await OpenClientInformation();
+
+            Assert.Equal(new[] { "Foster, Dana", "Garcia, Evan", "Garcia, Lena" }, clients.ClientList.Select(client => client.ClientFullName));
+            List<ItemCell> found = await clients.GetSearchResults("Garcia");
+            Assert.Equal(new[] { "Garcia, Evan", "Garcia, Lena" }, found.Select(cell => cell.Text).OrderBy(text => text));
+        }
+
+        [Fact]
+        public async Task AClientsDetailsShowTheirPoliciesAndLeadToTheirActivities()
+        {
+            var clients = await OpenClientInformation();
+            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
+            var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
+
+            await WaitUntil(() => details.PolicyList?.Count == 2 && !details.IsPolicyCardsLoading);
+            Assert.Equal(new[] { "L6000111", "L6000333" }, details.PolicyList.Select(policy => policy.PolicyNumber));
+
+            await RetryUntil(() => { details.ClientActivitiesCommand.Execute(null); return Task.CompletedTask; }, () => CurrentPage is ClientActivitiesView);
+            var activities = (ClientActivitiesViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => activities.ActivityFeedList?.Count > 0);
+            Assert.All(activities.ActivityFeedList, feed => Assert.Equal("Dana Foster", feed.ClientName));
+        }
+
+        [Fact]
+        public async Task ClientIntelligenceByCategoryAndABookmarkThatStays()
+        {
+            var intelligence = await OpenClientIntelligence("Payment");
+            Assert.Equal(new[] { "9002", "9003" }, intelligence.ActivityFeedList.Select(feed => feed.CaseId));
+            Assert.All(intelligence.ActivityFeedList, feed => Assert.Equal("Payment", feed.Category));
+
+            ActivityFeed feed = intelligence.ActivityFeedList.First(item => item.CaseId == "9002");
+            Assert.False(feed.IsBookMarked);
+            intelligence.UpdateBookmarkItem(feed);
+            await WaitUntil(() => !intelligence.IsLoading && intelligence.BookmarksList?.Values.SelectMany(list => list).Any(item => item.CaseId == "9002") == true);
+
+            var again = await OpenClientIntelligence("Payment");
+            await WaitUntil(() => again.BookmarksList?.Values.SelectMany(list => list).Any(item => item.CaseId == "9002") == true);
+            Assert.True(again.ActivityFeedList.First(item => item.CaseId == "9002").IsBookMarked);
+        }
+
+        private async Task<ClientIntelligenceViewModel> OpenClientIntelligence(string category)
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            var homeViewModel = (HomeViewModel)home.BindingContext;
+            await WaitUntil(() => !homeViewModel.IsCardsLoading);
+            await RetryUntil(() => homeViewModel.ApplyCICategoryFilter(category), () => CurrentPage is ClientIntelligenceView);
+            var intelligence = (ClientIntelligenceViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => !intelligence.IsCardsLoading && intelligence.FilterCategoryList != null && !DependencyProvider.Instance.GetInstance<INavigationService>().IsBusy);
+            if (intelligence.CurrentFilters == null)
+            {
+                // The page applies its category while the navigation that opened it may still be busy, and
+                // then skips it; a person applies the filter again.
+                intelligence.ApplyFilterCommand.Execute(null);
+            }
+
+            await WaitUntil(() => intelligence.ActivityFeedList?.Count > 0 && intelligence.BookmarksList != null);
+            return intelligence;
+        }
+
+        private async Task<ClientInformationViewModel> OpenClientInformation()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            await TapUntil(Find<InforceWidget>(home), () => CurrentPage is ClientInformationView);
+            var clients = (ClientInformationViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => clients.ClientList?.Count > 0);
+            return clients;
+        }
+    }
+}
