@@ -26,6 +26,7 @@ namespace AgentServices
             HomeEndpoints.Map(app);
             CommissionEndpoints.Map(app);
             ClientEndpoints.Map(app);
+            IncentiveInboxEndpoints.Map(app);
             return app;
         }
     }

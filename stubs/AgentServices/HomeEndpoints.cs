@@ -97,16 +97,17 @@ namespace AgentServices
                 },
                 IncentiveSummaryList = store.BusinessOf(agent, "Incentives").Select(item =>
                 {
-                    double total = item.Number("LifeCredits") + item.Number("AnnuityCredits");
+                    IncentiveInboxEndpoints.Totals totals = IncentiveInboxEndpoints.Total(item);
+                    double total = totals.Life + totals.Annuity;
                     return new
                     {
                         ProgramName = item.Text("ProgramName"),
                         LifeQuota = item.Number("LifeQuota"),
-                        Quotas = item.Number("Quotas"),
-                        LifeCredits = item.Number("LifeCredits"),
-                        AnnuityCredits = item.Number("AnnuityCredits"),
+                        Quotas = item.Number("Requirement"),
+                        LifeCredits = totals.Life,
+                        AnnuityCredits = totals.Annuity,
                         TotalCredits = total,
-                        PercentageAchieved = item.Number("Quotas") > 0 ? Math.Round(total * 100 / item.Number("Quotas"), 2) : 0
+                        PercentageAchieved = item.Number("Requirement") > 0 ? Math.Round(total * 100 / item.Number("Requirement"), 2) : 0
                     };
                 })
             };

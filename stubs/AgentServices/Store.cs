@@ -180,7 +180,8 @@ namespace AgentServices
         /// </summary>
         public static string Text(this JsonNode node, string name) => node?[name]?.ToString();
 
-        public static double Number(this JsonNode node, string name) => node?[name]?.GetValue<double>() ?? 0;
+        public static double Number(this JsonNode node, string name) =>
+            node?[name] is JsonNode value ? double.Parse(value.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture) : 0;
 
         public static bool Flag(this JsonNode node, string name) => node?[name]?.GetValue<bool>() ?? false;
     }

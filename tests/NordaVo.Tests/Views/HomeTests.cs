@@ -31,7 +31,8 @@ namespace NordaVo.Tests.Views
             Assert.Equal(890, home.AgentOverview.Commissions.TotalPayableCommission);
             Assert.Equal(3, home.CIClientCount);
             Assert.Equal(3, home.CIEventCount);
-            Assert.Equal(2, BusinessFacade.Instance.NBUnreadMessagePolicyCount);
+            Assert.Equal("2", home.NBQuickFilters.Last().FilterCount);
+            Assert.Equal("1", home.NBQuickFilters.First(filter => filter.FilterTitle == "Issued, Pending EFT").FilterCount);
             Assert.Single(home.PinnedNewsFeeds);
             Assert.Equal("2026 Conference of Champions", home.IncentiveInfo.ProgramName);
             Assert.True(home.IsMarketingBannerVisible || home.MarketingBannerInfo == null);

@@ -1,0 +1,80 @@
+using NordaVo.Controls;
+using NordaVo.Models;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// Incentives from the home page and the inbox from the header, as the services stand-in works them out
+    /// from the seeded credits and messages.
+    /// </summary>
+    [Collection("App")]
+    public class IncentivesInboxTests
+    {
+        private readonly AppFixture fixture;
+
+        public IncentivesInboxTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task IncentivesShowTheProgressWorkedOutFromTheCreditsAndTheirHistoryFilters()
+        {
+            HomeView home = await SignIn();
+            await TapUntil(Find<CustomButton>(home, button => button.Text == "View All"), () => CurrentPage is IncentivesView);
+            var incentives = (IncentivesViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => incentives.IncentivesInfo?.IncentivesList?.Count == 1);
+
+            IncentiveInfo incentive = incentives.IncentivesInfo.IncentivesList[0];
+            Assert.Equal("2026 Conference of Champions", incentive.IncentiveName);
+            Assert.Equal("60,000", incentive.Target);
+            Assert.Equal("9,600", incentive.Achieved);
+            Assert.Equal("2,500", incentive.CreditsInfo["Annuity"]);
+
+            await RetryUntil(() => incentives.ViewIncentiveDetails(incentive), () => CurrentPage is IncentiveDetailsView);
+            var details = (IncentiveDetailsViewModel)CurrentPage.BindingContext;
+            details.FillCreditHistoryTab();
+            await WaitUntil(() => details.CreditHistory?.Count == 3 && !details.IsCardsLoading);
+
+            details.FilterCategoryList[0].CategoryItemsList.First(item => item.Text == "Life").IsSelected = true;
+            details.ApplyFilterCommand.Execute(null);
+            await WaitUntil(() => details.CreditHistory?.Count == 2);
+            Assert.Equal(new[] { "L7000101", "L7000303" }, details.CreditHistory.Select(item => item.PolicyNumber));
+        }
+
+        [Fact]
+        public async Task TheInboxListsUnreadMessagesByPolicyAndMarksThemRead()
+        {
+            HomeView home = await SignIn();
+            fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").ForEach(message => message["IsRead"] = false);
+            var inboxIcon = Find<Grid>(home, grid => grid.Children.OfType<Image>().Any(image => AutomationProperties.GetName(image)?.StartsWith("Inbox") == true));
+            await TapUntil(inboxIcon, () => CurrentPage is InboxMessagesView);
+            var inbox = (InboxMessagesViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => inbox.InboxMessageList?.Count == 2);
+
+            Assert.Equal(new[] { "L7000101", "L7000303" }, inbox.InboxMessageList.Select(message => message.PolicyNumber));
+            Assert.Equal(2, inbox.InboxMessageList[0].MessageIds.Count);
+
+            Tap(Find<Label>(Find<InboxMessageTemplate>(CurrentPage), label => label.Text == "Mark as read"));
+            await WaitUntil(() => fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").Count(message => (bool)message["IsRead"]) == 2);
+            Assert.Single(inbox.InboxMessageList);
+
+            inbox.RightNavigationCommand.Execute(null);
+            await WaitUntil(() => fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").All(message => (bool)message["IsRead"]));
+            Assert.Empty(inbox.InboxMessageList);
+            Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
+
+            // The other tests read the seeded unread messages.
+            fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").ForEach(message => message["IsRead"] = false);
+            fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness").ForEach(policy => policy["UnreadMessages"] = policy["PolicyNumber"].ToString() == "A8000202" ? 0 : 1);
+        }
+
+        private async Task<HomeView> SignIn()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            return home;
+        }
+    }
+}
