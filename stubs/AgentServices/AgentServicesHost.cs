@@ -27,6 +27,7 @@ namespace AgentServices
             CommissionEndpoints.Map(app);
             ClientEndpoints.Map(app);
             IncentiveInboxEndpoints.Map(app);
+            NewBusinessEndpoints.Map(app);
             return app;
         }
     }
