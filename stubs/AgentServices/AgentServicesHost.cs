@@ -28,6 +28,7 @@ namespace AgentServices
             ClientEndpoints.Map(app);
             IncentiveInboxEndpoints.Map(app);
             NewBusinessEndpoints.Map(app);
+            PreferenceEndpoints.Map(app);
             return app;
         }
     }

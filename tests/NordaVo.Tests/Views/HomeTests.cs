@@ -57,8 +57,7 @@ namespace NordaVo.Tests.Views
                 App.NavigateToDeepLink("newbusiness?SectionName=Inbox").Wait();
             });
 
-            await WaitUntil(() => App.Navigation.NavigationStack.OfType<InboxMessagesView>().Any());
-            Assert.Null(BusinessFacade.Instance.DeepLink);
+            await WaitUntil(() => App.Navigation.NavigationStack.OfType<InboxMessagesView>().Any() && BusinessFacade.Instance.DeepLink == null);
         }
 
         [Fact]

@@ -56,19 +56,25 @@ namespace NordaVo.Tests.Views
             Assert.Equal(new[] { "L7000101", "L7000303" }, inbox.InboxMessageList.Select(message => message.PolicyNumber));
             Assert.Equal(2, inbox.InboxMessageList[0].MessageIds.Count);
 
-            Tap(Find<Label>(Find<InboxMessageTemplate>(CurrentPage), label => label.Text == "Mark as read"));
-            await WaitUntil(() => fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").Count(message => (bool)message["IsRead"]) == 2);
-            Assert.Single(inbox.InboxMessageList);
+            try
+            {
+                Tap(Find<Label>(Find<InboxMessageTemplate>(CurrentPage), label => label.Text == "Mark as read"));
+                await WaitUntil(() => Messages().Count(message => (bool)message["IsRead"]) == 2);
+                Assert.Single(inbox.InboxMessageList);
 
-            inbox.RightNavigationCommand.Execute(null);
-            await WaitUntil(() => fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").All(message => (bool)message["IsRead"]));
-            Assert.Empty(inbox.InboxMessageList);
-            Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
-
-            // The other tests read the seeded unread messages.
-            fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").ForEach(message => message["IsRead"] = false);
-            fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness").ForEach(policy => policy["UnreadMessages"] = policy["PolicyNumber"].ToString() == "A8000202" ? 0 : 1);
+                inbox.RightNavigationCommand.Execute(null);
+                await WaitUntil(() => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
+                Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
+            }
+            finally
+            {
+                // The other tests read the seeded unread messages.
+                Messages().ForEach(message => message["IsRead"] = false);
+                fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness").ForEach(policy => policy["UnreadMessages"] = policy["PolicyNumber"].ToString() == "A8000202" ? 0 : 1);
+            }
         }
+
+        private List<System.Text.Json.Nodes.JsonObject> Messages() => fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages");
 
         private async Task<HomeView> SignIn()
         {

@@ -112,9 +112,7 @@ namespace NordaVo.Tests.Views
             Type(page, "Current Password", "Agent#2024");
             Type(page, "New Password", "Changed#2025");
             Type(page, "Confirm New Password", "Changed#2025");
-            TapButton(page, "Continue");
-
-            await WaitUntil(() => viewModel.IsSuccessPopupVisible);
+            await TapUntil(Find<CustomButton>(page, button => button.Text == "Continue"), () => viewModel.IsSuccessPopupVisible);
             Assert.Equal("Changed#2025", fixture.Store.Agents["JSMITH"].Password);
             fixture.Store.Agents["JSMITH"].Password = "Agent#2024";
         }

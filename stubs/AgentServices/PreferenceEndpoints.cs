@@ -1,0 +1,63 @@
+// Stand-in for the preference and agent services: notification preferences that a save replaces and later
+// reads return, and the writing agents (the downline) searched and paged.
+using System.Text.Json.Nodes;
+
+namespace AgentServices
+{
+    /// <summary>
+    /// The preference and writing-agent endpoints.
+    /// </summary>
+    public static class PreferenceEndpoints
+    {
+        public static void Map(WebApplication app)
+        {
+            app.MapPost("/app-agent-appservice/v1/ispreferenceavailable", (HttpRequest request, Store store) =>
+                store.SignedInAgent(request) is Agent agent ? Results.Json(store.Business[agent.UserName]?["Preferences"] != null) : Answers.Unauthorized());
+
+            app.MapGet("/app-agent-appservice/v1/notifications/{userId}/getuserpreferences", (string userId, HttpRequest request, Store store) =>
+            {
+                Agent agent = store.ActingAgent(request);
+                return agent == null ? Answers.Unauthorized() : Results.Json(store.Business[agent.UserName]?["Preferences"]);
+            });
+
+            app.MapPost("/app-agent-appservice/v1/notifications/addupdateuserpreferences", async (HttpRequest request, Store store) =>
+            {
+                JsonNode body = await Store.ReadBody(request);
+                if (store.ActingAgent(request) is not Agent agent)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                if (string.IsNullOrWhiteSpace(body.Text("MobileNo")))
+                {
+                    return Answers.Error(400, "A mobile number is required for text alerts.");
+                }
+
+                var saved = (JsonObject)store.Business[agent.UserName]["Preferences"];
+                saved["NotificationPreferences"] = body["NotificationPreferences"]?.DeepClone();
+                saved["MobileNo"] = body.Text("MobileNo");
+                saved["UserConfirmed"] = body.Flag("UserConfirmed");
+                return Results.Json(true);
+            });
+
+            app.MapGet("/app-agent-enterprise/v1/writingagents", (int? pageindex, string filterText, HttpRequest request, Store store) =>
+            {
+                if (store.SignedInAgent(request) is not Agent agent)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                List<JsonObject> downline = agent.DownlineAgents.Where(store.Agents.ContainsKey).Select(name => store.Agents[name].Profile)
+                    .Where(profile => string.IsNullOrWhiteSpace(filterText) || profile["ProfileInfo"].Text("FullName").Contains(filterText, StringComparison.OrdinalIgnoreCase))
+                    .OrderBy(profile => profile["ProfileInfo"].Text("LastName"))
+                    .ToList();
+                return Results.Json(new
+                {
+                    TotalNumberOfRecords = downline.Count.ToString(),
+                    WritingAgentList = downline.Skip(Math.Max((pageindex ?? 1) - 1, 0) * 20).Take(20)
+                        .Select(profile => new { FullName = profile["ProfileInfo"].Text("FullName"), UserId = profile.Text("UserName") })
+                });
+            });
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using NordaVo.Business;
+using NordaVo.Models;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// The More menu: preferences that a save keeps, acting for a writing agent, and signing out.
+    /// </summary>
+    [Collection("App")]
+    public class MoreMenuTests
+    {
+        private readonly AppFixture fixture;
+
+        public MoreMenuTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task ChangedNotificationPreferencesAreSavedAndReadBack()
+        {
+            PreferencesViewModel preferences = await OpenPreferences();
+            NotificationItem alert = preferences.NotificationCategoryList.SelectMany(category => category.NotificationList).First(item => item.NotificationSubTypeId == 21);
+            Assert.False(alert.Optin.IsSMSSelected);
+
+            alert.Optin.IsSMSSelected = true;
+            preferences.OnDisappearing();
+            await WaitUntil(Saved21);
+
+            PreferencesViewModel again = await OpenPreferences();
+            Assert.True(again.NotificationCategoryList.SelectMany(category => category.NotificationList).First(item => item.NotificationSubTypeId == 21).Optin.IsSMSSelected);
+        }
+
+        [Fact]
+        public async Task AManagerActsForAWritingAgentAndSeesTheirBusiness()
+        {
+            HomeView home = await fixture.SignInToHome("MWILLIAMS", "Manager#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            await TapUntil(Find<Label>(home, label => label.Text == "Switch Role"), () => CurrentPage is WritingAgentsListView);
+            var agents = (WritingAgentsListViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => agents.WritingAgentsList?.Count == 1);
+
+            await TapUntil(Find<View>(CurrentPage, view => view.BindingContext is WritingAgent && view.GestureRecognizers.Count > 0), () => CurrentPage is HomeView);
+            var actingHome = (HomeViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => !actingHome.IsCardsLoading && actingHome.AgentOverview != null);
+
+            Assert.Equal("JSMITH", BusinessFacade.Instance.DownlineAgentUserId);
+            Assert.Equal(3, actingHome.AgentOverview.AgentNewBusinessCases.TotalNumberOfCases);
+            BusinessFacade.Instance.DownlineAgentUserId = null;
+        }
+
+        [Fact]
+        public async Task SignOutReturnsToTheSignInPageAndLogsTheSignOut()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            await TapUntil(Find<Label>(home, label => label.Text == "Sign Out"), () => CurrentPage is LoginView);
+
+            Assert.Null(BusinessFacade.Instance.AgentProfile);
+            await WaitUntil(() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) && activities.Any(item => item.ToJsonString().Contains("102")));
+        }
+
+        private bool Saved21() => fixture.Store.Business["JSMITH"]["Preferences"]["NotificationPreferences"]["Category"].AsArray()
+            .SelectMany(category => category["NotificationSubCategory"].AsArray()).Any(item => (int)item["NotificationSubTypeId"] == 21 && (bool)item["Optin"]["IsSMSSelected"]);
+
+        private async Task<PreferencesViewModel> OpenPreferences()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            await TapUntil(Find<Label>(home, label => label.Text == "Preferences"), () => CurrentPage is PreferencesView);
+            var preferences = (PreferencesViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => preferences.NotificationCategoryList?.Count > 0 && !preferences.IsCardsLoading);
+            return preferences;
+        }
+    }
+}
