@@ -1,6 +1,7 @@
 // Stand-in for what the home page asks of the services: the overview of the agent's business, the downline
-// count, the unread new-business messages, the client-intelligence counts and the news blog's posts, all
-// worked out from the seeded data.
+// count, the unread new-business messages, the client-intelligence counts, the news blog's posts and its
+// training events, all worked out from the seeded data.
+using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace AgentServices
@@ -41,6 +42,9 @@ namespace AgentServices
                 });
             });
 
+            app.MapGet("/blog/wp-json/tribe/events/v1/events/", (int? page, int? per_page, string start_date, string end_date, Store store) =>
+                Results.Json(TrainingEvents(store, page ?? 1, per_page ?? 10, start_date, end_date)));
+
             app.MapGet("/blog/wp-json/wp/v2/posts/", (int? sticky, int? page, Store store) =>
             {
                 IEnumerable<JsonNode> posts = store.ReadData("news.json").AsArray().OrderByDescending(post => post.Text("date"));
@@ -48,6 +52,28 @@ namespace AgentServices
                     ? posts.Where(post => post.Flag("sticky"))
                     : posts.Skip(((page ?? 1) - 1) * NEWS_PAGE_SIZE).Take(NEWS_PAGE_SIZE));
             });
+        }
+
+        /// <summary>
+        /// The blog's training events from the start date (today unless given) to the end date, paged; each
+        /// seeded event is a number of days from today.
+        /// </summary>
+        public static object TrainingEvents(Store store, int page, int perPage, string startDate, string endDate)
+        {
+            DateTime from = DateTime.TryParse(startDate, CultureInfo.InvariantCulture, out DateTime start) ? start.Date : DateTime.Today;
+            DateTime? to = DateTime.TryParse(endDate, CultureInfo.InvariantCulture, out DateTime end) ? end.Date.AddDays(1) : null;
+            List<JsonObject> events = store.ReadData("events.json").AsArray().Select(item =>
+            {
+                var trainingEvent = (JsonObject)item.DeepClone();
+                DateTime begins = DateTime.Today.AddDays(item.Number("DaysFromToday")).AddHours(item.Number("Hour"));
+                trainingEvent["start_date"] = begins.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                trainingEvent["end_date"] = begins.AddMinutes(item.Number("Minutes")).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                return trainingEvent;
+            }).Where(item => string.CompareOrdinal(item.Text("start_date"), from.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)) >= 0
+                             && (to == null || string.CompareOrdinal(item.Text("start_date"), to.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)) < 0))
+              .ToList();
+            perPage = Math.Max(perPage, 1);
+            return new { events = events.Skip((Math.Max(page, 1) - 1) * perPage).Take(perPage), total_pages = (events.Count + perPage - 1) / perPage };
         }
 
         /// <summary>

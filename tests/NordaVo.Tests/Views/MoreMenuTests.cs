@@ -61,6 +61,21 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) && activities.Any(item => item.ToJsonString().Contains("102")));
         }
 
+        [Fact]
+        public async Task TrainingListsTheComingWebinarsAndThoseOfADay()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            await TapUntil(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
+            var training = (TrainingViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
+
+            Assert.Equal(4, training.GroupedTrainingList.Values.Sum(list => list.Count));
+            await training.FillTrainingListForTheMonth(DateTime.Today.AddDays(2));
+            training.FillTrainingListForTheDate(DateTime.Today.AddDays(2));
+            Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
+        }
+
         private bool Saved21() => fixture.Store.Business["JSMITH"]["Preferences"]["NotificationPreferences"]["Category"].AsArray()
             .SelectMany(category => category["NotificationSubCategory"].AsArray()).Any(item => (int)item["NotificationSubTypeId"] == 21 && (bool)item["Optin"]["IsSMSSelected"]);
 
