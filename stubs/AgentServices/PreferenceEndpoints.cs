@@ -1,5 +1,6 @@
 // Stand-in for the preference and agent services: notification preferences that a save replaces and later
-// reads return, and the writing agents (the downline) searched and paged.
+// reads return, the support desk's call-back requests, kept, and the writing agents (the downline) searched
+// and paged.
 using System.Text.Json.Nodes;
 
 namespace AgentServices
@@ -38,6 +39,23 @@ namespace AgentServices
                 saved["MobileNo"] = body.Text("MobileNo");
                 saved["UserConfirmed"] = body.Flag("UserConfirmed");
                 return Results.Json(true);
+            });
+
+            app.MapPost("/app-agent-appservice/v1/callbacknotifications/updatenotification", async (HttpRequest request, Store store) =>
+            {
+                JsonNode body = await Store.ReadBody(request);
+                if (store.ActingAgent(request) is null)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                if (new[] { "UserName", "ContactNumber", "TimeSlot", "Description" }.Any(name => string.IsNullOrWhiteSpace(body.Text(name))))
+                {
+                    return Answers.Error(400, "The call-back request is missing its contact number, time or description.");
+                }
+
+                store.Callbacks.Enqueue(body.AsObject());
+                return Results.Json("true");
             });
 
             app.MapGet("/app-agent-enterprise/v1/writingagents", (int? pageindex, string filterText, HttpRequest request, Store store) =>

@@ -80,6 +80,11 @@ namespace AgentServices
         public ConcurrentDictionary<string, string> Devices { get; } = new(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
+        /// Gets the call-back requests sent to the support desk, in order.
+        /// </summary>
+        public ConcurrentQueue<JsonObject> Callbacks { get; } = new();
+
+        /// <summary>
         /// Gets each agent's business (new business, in force, transfers, commissions, ...), by user name.
         /// </summary>
         public JsonObject Business { get; }

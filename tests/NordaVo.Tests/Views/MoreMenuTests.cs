@@ -1,4 +1,5 @@
 using NordaVo.Business;
+using NordaVo.Controls;
 using NordaVo.Models;
 using NordaVo.ViewModels;
 using NordaVo.Views;
@@ -74,6 +75,28 @@ namespace NordaVo.Tests.Views
             await training.FillTrainingListForTheMonth(DateTime.Today.AddDays(2));
             training.FillTrainingListForTheDate(DateTime.Today.AddDays(2));
             Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
+        }
+
+        [Fact]
+        public async Task ACallBackRequestWithAnEmptyFieldIsRefusedAndAFullOneSent()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            var homeViewModel = (HomeViewModel)home.BindingContext;
+            await WaitUntil(() => !homeViewModel.IsCardsLoading);
+            await RetryUntil(() => homeViewModel.NavigateToMenuItemPage(PageName.Support), () => CurrentPage is SupportView);
+            Page page = CurrentPage;
+            var support = (SupportViewModel)page.BindingContext;
+
+            Type(page, "Phone Number *", "5155550100");
+            var bestTime = Find<CustomEntry>(page, entry => entry.HeaderText == "Best Time to Call *");
+            bestTime.EntryText = bestTime.PickerSource[0];
+            await TapUntil(Find<CustomButton>(page, button => button.Text == "Call Back"), () => !string.IsNullOrEmpty(support.ErrorText));
+            Assert.Equal("Please enter a brief description.", support.ErrorText);
+            Assert.Empty(fixture.Store.Callbacks);
+
+            Find<CustomEditor>(page).EditorText = "Alice Carter, L7000101: the draft date.";
+            await TapUntil(Find<CustomButton>(page, button => button.Text == "Call Back"), () => support.IsSuccessPopupVisible);
+            Assert.Contains(fixture.Store.Callbacks, request => request["Description"].ToString() == "Alice Carter, L7000101: the draft date." && request["UserName"].ToString().EndsWith("#A20001"));
         }
 
         private bool Saved21() => fixture.Store.Business["JSMITH"]["Preferences"]["NotificationPreferences"]["Category"].AsArray()
