@@ -29,6 +29,7 @@ namespace AgentServices
             IncentiveInboxEndpoints.Map(app);
             NewBusinessEndpoints.Map(app);
             PreferenceEndpoints.Map(app);
+            PolicyEndpoints.Map(app);
             return app;
         }
     }

@@ -47,6 +47,26 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        public async Task APolicysOverviewAndTransactionsComeFromItsDetails()
+        {
+            var clients = await OpenClientInformation();
+            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
+            var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => details.PolicyList?.Count == 2 && !details.IsPolicyCardsLoading);
+
+            await RetryUntil(() => details.Navigator.NavigateTo(PageName.ClientPolicyDetails, details.PolicyList.First(policy => policy.PolicyNumber == "L6000111")), () => CurrentPage is ClientPolicyDetailsView);
+            var policy = (ClientPolicyDetailsViewModel)CurrentPage.BindingContext;
+            List<Section> sections = await policy.GetClientPolicyDetails();
+            Assert.Equal(new[] { "Policy", "Values" }, sections.Select(section => section.Title));
+            Assert.Equal(new[] { "Basic Info", "Policy Information", "Owner", "Insured" }, sections[0].SubSections.Select(card => card.Title));
+            Assert.Contains(sections[0].SubSections[1].Fields, field => field.FieldName == "Status" && field.FieldValue == "Active");
+            Assert.Equal("3200.00", sections[1].SubSections[0].Fields[0].FieldValue);
+
+            Assert.True(await policy.FillTransactionsTab());
+            Assert.Equal(3, policy.GroupedTransactionsList.Values.Sum(list => list.Count));
+        }
+
+        [Fact]
         public async Task ClientIntelligenceByCategoryAndABookmarkThatStays()
         {
             var intelligence = await OpenClientIntelligence("Payment");
