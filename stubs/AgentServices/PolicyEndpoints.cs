@@ -1,7 +1,10 @@
 // Stand-in for the in-force policy services: a policy's details, as titled sections of fields made from
-// the seeded policy, and its transactions filtered by posting dates and payment methods, paged.
+// the seeded policy, its transactions filtered by posting dates and payment methods, paged, its
+// correspondence, and a PDF of a document made from its data.
 using System.Globalization;
 using System.Text.Json.Nodes;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 
 namespace AgentServices
 {
@@ -64,6 +67,53 @@ namespace AgentServices
                 return Results.Json(new { TransactionHistoryDetails = transactions.Skip(pageIndex * CommissionEndpoints.PAGE_SIZE).Take(CommissionEndpoints.PAGE_SIZE) });
             });
 
+            foreach (string kind in new[] { "getclientcorrespondence", "getannuitycorrespondence" })
+            {
+                app.MapPost("/app-agentservices/correspondence/" + kind, async (HttpRequest request, Store store) =>
+                {
+                    JsonNode body = await Store.ReadBody(request);
+                    if (store.ActingAgent(request) is not Agent agent)
+                    {
+                        return Answers.Unauthorized();
+                    }
+
+                    JsonObject policy = Policy(store, agent, body.Text("FilterValue"));
+                    string type = body.Text("DocumentType");
+                    return Results.Json((policy?["Documents"]?.AsArray() ?? new JsonArray())
+                        .Where(item => string.IsNullOrEmpty(type) || type == "ALL" || item.Text("DocumentType") == type)
+                        .OrderByDescending(item => item.Text("DocumentDate"))
+                        .Select(item =>
+                        {
+                            var document = (JsonObject)item.DeepClone();
+                            document["PolicyNumber"] = policy.Text("PolicyNumber");
+                            return document;
+                        }));
+                });
+            }
+
+            app.MapGet("/app-agentservices/correspondence/getdocumenttypes/{policyNumber}/v1", (string policyNumber, HttpRequest request, Store store) =>
+                store.ActingAgent(request) is Agent agent
+                    ? Results.Json((Policy(store, agent, policyNumber)?["Documents"]?.AsArray() ?? new JsonArray()).Select(item => item.Text("DocumentType")).Distinct())
+                    : Answers.Unauthorized());
+
+            app.MapPost("/app-agent-newbusiness/v1/renderdocument", async (HttpRequest request, Store store) =>
+            {
+                JsonNode body = await Store.ReadBody(request);
+                if (store.SignedInAgent(request) is not Agent signedIn)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                string id = store.Decrypt(body.Text("Id"));
+                var found = new[] { signedIn.UserName }.Concat(signedIn.DownlineAgents).Where(store.Agents.ContainsKey)
+                    .SelectMany(name => store.BusinessOf(store.Agents[name], "Policies"))
+                    .SelectMany(policy => (policy["Documents"]?.AsArray() ?? new JsonArray()).Select(document => (Policy: policy, Document: (JsonObject)document)))
+                    .FirstOrDefault(pair => pair.Document.Text("DocumentHandle") == id);
+                return found.Document == null
+                    ? Answers.Error(404, "The document was not found.")
+                    : Results.File(RenderDocument(found.Policy, found.Document), "application/pdf");
+            });
+
             app.MapPost("/app-agentservices/inforce/gettransactiontypes", async (HttpRequest request, Store store) =>
             {
                 JsonNode body = await Store.ReadBody(request);
@@ -75,6 +125,34 @@ namespace AgentServices
                 JsonArray transactions = Policy(store, agent, body.Text("PolicyNumber"))?["Transactions"]?.AsArray() ?? new JsonArray();
                 return Results.Json(new { TransactionFilterList = transactions.Select(item => item.Text("PaymentMethod")).Distinct() });
             });
+        }
+
+        /// <summary>
+        /// A PDF of the document: its type, policy, client and date, one line each.
+        /// </summary>
+        private static byte[] RenderDocument(JsonObject policy, JsonObject document)
+        {
+            using var pdf = new PdfDocument();
+            PdfPage page = pdf.AddPage();
+            using (XGraphics graphics = XGraphics.FromPdfPage(page))
+            {
+                var font = new XFont("DejaVu Sans", 12);
+                string[] lines =
+                {
+                    document.Text("DocumentType"),
+                    $"Policy {policy.Text("PolicyNumber")}",
+                    $"Owner {policy.Text("OwnerClientName")}",
+                    $"Dated {DateTime.Parse(document.Text("DocumentDate"), CultureInfo.InvariantCulture):MM/dd/yyyy}"
+                };
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    graphics.DrawString(lines[i], font, XBrushes.Black, new XPoint(50, 60 + (i * 20)));
+                }
+            }
+
+            using var stream = new MemoryStream();
+            pdf.Save(stream, false);
+            return stream.ToArray();
         }
 
         private static JsonObject Policy(Store store, Agent agent, string policyNumber) =>

@@ -49,13 +49,7 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task APolicysOverviewAndTransactionsComeFromItsDetails()
         {
-            var clients = await OpenClientInformation();
-            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
-            var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => details.PolicyList?.Count == 2 && !details.IsPolicyCardsLoading);
-
-            await RetryUntil(() => details.Navigator.NavigateTo(PageName.ClientPolicyDetails, details.PolicyList.First(policy => policy.PolicyNumber == "L6000111")), () => CurrentPage is ClientPolicyDetailsView);
-            var policy = (ClientPolicyDetailsViewModel)CurrentPage.BindingContext;
+            ClientPolicyDetailsViewModel policy = await OpenPolicy("L6000111");
             List<Section> sections = await policy.GetClientPolicyDetails();
             Assert.Equal(new[] { "Policy", "Values" }, sections.Select(section => section.Title));
             Assert.Equal(new[] { "Basic Info", "Policy Information", "Owner", "Insured" }, sections[0].SubSections.Select(card => card.Title));
@@ -64,6 +58,33 @@ namespace NordaVo.Tests.Views
 
             Assert.True(await policy.FillTransactionsTab());
             Assert.Equal(3, policy.GroupedTransactionsList.Values.Sum(list => list.Count));
+        }
+
+        [Fact]
+        public async Task APolicysDocumentOpensAsThePdfTheServicesMadeOfIt()
+        {
+            ClientPolicyDetailsViewModel policy = await OpenPolicy("L6000111");
+            Assert.True(await policy.FillDocumentsTab());
+            Assert.Equal(new[] { "Premium Notice", "Annual Statement" }, policy.DocumentCollection.Select(document => document.DocumentType));
+
+            await RetryUntil(() => { policy.DocumentClickCommand.Execute(policy.DocumentCollection[1]); return Task.CompletedTask; }, () => CurrentPage is ShowPdfView);
+            var pdf = (ShowPdfViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => !pdf.IsLoading && !string.IsNullOrEmpty(pdf.DocumentName));
+
+            Assert.True(pdf.IsDocumentAvailable);
+            string path = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "pdf", System.Net.WebUtility.UrlEncode(pdf.DocumentName));
+            using PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(path, PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly);
+            Assert.Equal(1, document.PageCount);
+        }
+
+        private async Task<ClientPolicyDetailsViewModel> OpenPolicy(string policyNumber)
+        {
+            var clients = await OpenClientInformation();
+            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
+            var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => details.PolicyList?.Count == 2 && !details.IsPolicyCardsLoading);
+            await RetryUntil(() => details.Navigator.NavigateTo(PageName.ClientPolicyDetails, details.PolicyList.First(policy => policy.PolicyNumber == policyNumber)), () => CurrentPage is ClientPolicyDetailsView);
+            return (ClientPolicyDetailsViewModel)CurrentPage.BindingContext;
         }
 
         [Fact]
