@@ -1,6 +1,6 @@
 // Stand-in for the preference and agent services: notification preferences that a save replaces and later
-// reads return, the support desk's call-back requests, kept, and the writing agents (the downline) searched
-// and paged.
+// reads return, mailing preferences likewise, the support desk's call-back requests, kept, and the writing
+// agents (the downline) searched and paged.
 using System.Text.Json.Nodes;
 
 namespace AgentServices
@@ -56,6 +56,32 @@ namespace AgentServices
 
                 store.Callbacks.Enqueue(body.AsObject());
                 return Results.Json("true");
+            });
+
+            app.MapPost("/app-agent-appservice/v1/getmailingpreferences", (HttpRequest request, Store store) =>
+                store.ActingAgent(request) is Agent agent ? Results.Json(store.BusinessOf(agent, "MailingPreferences")) : Answers.Unauthorized());
+
+            app.MapPost("/app-agent-appservice/v1/updatemailingpreferences", async (HttpRequest request, Store store) =>
+            {
+                JsonNode body = await Store.ReadBody(request);
+                if (store.ActingAgent(request) is not Agent agent)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                List<JsonObject> saved = store.BusinessOf(agent, "MailingPreferences").SelectMany(agency => agency["Preferences"].AsArray().Select(item => item.AsObject())).ToList();
+                foreach (JsonNode preference in body.AsArray())
+                {
+                    JsonObject match = saved.FirstOrDefault(item => item.Text("AgentNumber") == preference.Text("AgentNumber") && item.Text("AgencyNumber") == preference.Text("AgencyNumber"));
+                    if (match == null)
+                    {
+                        return Answers.Error(404, "The agent number is not in this agency.");
+                    }
+
+                    match["MailingPreference"] = preference["MailingPreference"]?.DeepClone();
+                }
+
+                return Results.Json(body);
             });
 
             app.MapGet("/app-agent-enterprise/v1/writingagents", (int? pageindex, string filterText, HttpRequest request, Store store) =>

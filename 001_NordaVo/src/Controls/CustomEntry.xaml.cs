@@ -431,7 +431,7 @@ public partial class CustomEntry : ContentView
     void OnCustomEntryTextChanged(object? sender, TextChangedEventArgs e)
     {
         // MAUI implementation of entry switches focus between fields when new text is pasted. Using below check to restrict the event invocation.
-        if (e.OldTextValue == e.NewTextValue)
+        if ((e.OldTextValue ?? string.Empty) == (e.NewTextValue ?? string.Empty))
         {
             return;
         }

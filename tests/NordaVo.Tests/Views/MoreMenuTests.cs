@@ -99,6 +99,30 @@ namespace NordaVo.Tests.Views
             Assert.Contains(fixture.Store.Callbacks, request => request["Description"].ToString() == "Alice Carter, L7000101: the draft date." && request["UserName"].ToString().EndsWith("#A20001"));
         }
 
+        [Fact]
+        public async Task AChangedPolicyDeliveryChoiceIsSavedAndReadBack()
+        {
+            MailingPreferencesViewModel mailing = await OpenMailingPreferences();
+            Assert.True(mailing.DeliveryAddressList.First(address => address.AddressOwner == "Agent").IsLifeSelected);
+            Assert.True(mailing.DeliveryAddressList.First(address => address.AddressOwner == "Agency").IsAnnuitySelected);
+
+            await mailing.UpdateAddressPreferences("Life", "O");
+            Assert.True(mailing.DeliveryAddressList.First(address => address.AddressOwner == "Client").IsLifeSelected);
+
+            MailingPreferencesViewModel again = await OpenMailingPreferences();
+            Assert.True(again.DeliveryAddressList.First(address => address.AddressOwner == "Client").IsLifeSelected);
+            Assert.True(again.DeliveryAddressList.First(address => address.AddressOwner == "Agency").IsAnnuitySelected);
+        }
+
+        private async Task<MailingPreferencesViewModel> OpenMailingPreferences()
+        {
+            await OpenPreferences();
+            await TapUntil(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Policy Delivery"), () => CurrentPage is MailingPreferencesView);
+            var mailing = (MailingPreferencesViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => mailing.DeliveryAddressList?.Count == 3);
+            return mailing;
+        }
+
         private bool Saved21() => fixture.Store.Business["JSMITH"]["Preferences"]["NotificationPreferences"]["Category"].AsArray()
             .SelectMany(category => category["NotificationSubCategory"].AsArray()).Any(item => (int)item["NotificationSubTypeId"] == 21 && (bool)item["Optin"]["IsSMSSelected"]);
 
