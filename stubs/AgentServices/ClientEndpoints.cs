@@ -55,11 +55,7 @@ namespace AgentServices
                 string text = body.Text("CallReasons") ?? string.Empty;
                 return text == "CATEGORY"
                     ? Results.Json(new { CiCallCategories = cases.Select(item => item.Text("Category")).Distinct().OrderBy(category => category) })
-                    : Results.Json(new
-                    {
-                        CustomerNames = cases.Select(item => item.Text("CustomerName")).Where(name => name.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct(),
-                        PolicyNumbers = cases.Select(item => item.Text("PolicyNumber")).Where(number => number.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct()
-                    });
+                    : Results.Json(CommissionEndpoints.SearchResults(cases, "CustomerName", text));
             });
 
             app.MapPost("/app-agent-appservice/v1/cicaselisting", async (HttpRequest request, Store store) =>

@@ -67,11 +67,7 @@ namespace AgentServices
 
                 string text = body.Text("SearchString") ?? string.Empty;
                 List<JsonObject> items = Gross(store, agent, body.Text("CommissionsType"));
-                return Results.Json(new
-                {
-                    CustomerNames = items.Select(item => item.Text("InsuredOrAnnuitantName")).Where(name => name.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct(),
-                    PolicyNumbers = items.Select(item => item.Text("PolicyNumber")).Where(number => number.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct()
-                });
+                return Results.Json(SearchResults(items, "InsuredOrAnnuitantName", text));
             });
 
             commissions.MapGet("/calendar/companies", (HttpRequest request, Store store) =>
@@ -121,6 +117,15 @@ namespace AgentServices
 
         private static List<JsonObject> Gross(Store store, Agent agent, string grossType) =>
             store.BusinessOf(agent, "Commissions").Where(item => item.Text("Type") == grossType).ToList();
+
+        /// <summary>
+        /// The client names (in the name field) and policy numbers of the items that hold the search text.
+        /// </summary>
+        public static object SearchResults(List<JsonObject> items, string nameField, string text) => new
+        {
+            CustomerNames = items.Select(item => item.Text(nameField)).Where(name => name.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct(),
+            PolicyNumbers = items.Select(item => item.Text("PolicyNumber")).Where(number => number.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct()
+        };
 
         /// <summary>
         /// The items of the request's page (PageIndex from 1), PAGE_SIZE to a page.

@@ -89,11 +89,7 @@ namespace AgentServices
 
                 string text = body.Text("SearchString") ?? string.Empty;
                 List<JsonObject> credits = Credits(store, agent, body.Text("IncentiveProgramName"));
-                return Results.Json(new
-                {
-                    CustomerNames = credits.Select(item => item.Text("InsuredOrAnnuitantName")).Where(name => name.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct(),
-                    PolicyNumbers = credits.Select(item => item.Text("PolicyNumber")).Where(number => number.Contains(text, StringComparison.OrdinalIgnoreCase)).Distinct()
-                });
+                return Results.Json(CommissionEndpoints.SearchResults(credits, "InsuredOrAnnuitantName", text));
             });
 
             app.MapPost("/app-agent-newbusiness/v1/getlatestunreadmessages", async (HttpRequest request, Store store) =>

@@ -155,6 +155,29 @@ public partial class LoggedInBaseView : BaseView
     /// <summary>
     /// Closes the detail content.
     /// </summary>
+    /// <summary>
+    /// Makes the view model's NavigateBack go back inside the web view while it can, and only then leave the
+    /// screen.
+    /// </summary>
+    protected void GoBackWithin(WebView webView)
+    {
+        CurrentViewModel.PropertyChanged += async (sender, e) =>
+        {
+            if (e.PropertyName == nameof(BaseViewModel.NavigateBack) && CurrentViewModel.NavigateBack)
+            {
+                CurrentViewModel.NavigateBack = false;
+                if (webView.CanGoBack)
+                {
+                    webView.GoBack();
+                }
+                else
+                {
+                    await CurrentViewModel.Navigator.NavigateBack();
+                }
+            }
+        };
+    }
+
     protected void OnCloseDetailContent(object sender, EventArgs e)
     {
         CurrentViewModel.OpenDetailContent = false;

@@ -3,24 +3,12 @@ namespace NordaVo.Views;
 /// <summary>
 /// A message thread of a new business policy, with its reply entry.
 /// </summary>
-public partial class NBPolicyMessageThread : ContentView
+public partial class NBPolicyMessageThread : MessagePanel
 {
     public NBPolicyMessageThread()
     {
         InitializeComponent();
     }
-
-    public event EventHandler CloseTapped;
-
-    public event EventHandler MessageEntryAttachIconClicked;
-
-    public event EventHandler MessageEntrySendIconClicked;
-
-    public void OnCloseTapped(object sender, EventArgs e) => CloseTapped?.Invoke(sender, e);
-
-    private void OnAttachIconClicked(object sender, EventArgs e) => MessageEntryAttachIconClicked?.Invoke(sender, e);
-
-    private void OnSendIconClicked(object sender, EventArgs e) => MessageEntrySendIconClicked?.Invoke(sender, e);
 
     /// <summary>
     /// Scrolls to the newest message.

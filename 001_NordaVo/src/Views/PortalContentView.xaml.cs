@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using NordaVo.ViewModels;
 
 namespace NordaVo.Views;
@@ -23,24 +22,7 @@ public partial class PortalContentView : LoggedInBaseView
     public override void InitializeControls()
     {
         base.InitializeControls();
-        CurrentViewModel.PropertyChanged += OnViewModelPropertyChanged;
-    }
-
-    private async void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-        // The page goes back inside the portal page before leaving the screen.
-        if (e.PropertyName == nameof(BaseViewModel.NavigateBack) && CurrentViewModel.NavigateBack)
-        {
-            CurrentViewModel.NavigateBack = false;
-            if (webView.CanGoBack)
-            {
-                webView.GoBack();
-            }
-            else
-            {
-                await CurrentViewModel.Navigator.NavigateBack();
-            }
-        }
+        GoBackWithin(webView);
     }
 
     private async void OnWebViewNavigated(object sender, WebNavigatedEventArgs e)
