@@ -1,6 +1,6 @@
 // Stand-in for the preference and agent services: notification preferences that a save replaces and later
-// reads return, mailing preferences likewise, the support desk's call-back requests, kept, and the writing
-// agents (the downline) searched and paged.
+// reads return, mailing preferences likewise, the mobile number of the profile, the support desk's call-back
+// requests, kept, and the writing agents (the downline) searched and paged.
 using System.Text.Json.Nodes;
 
 namespace AgentServices
@@ -82,6 +82,34 @@ namespace AgentServices
                 }
 
                 return Results.Json(body);
+            });
+
+            app.MapPost("/app-agent-enterprise/v1/updateagentprofile", async (HttpRequest request, Store store) =>
+            {
+                JsonNode body = await Store.ReadBody(request);
+                if (store.ActingAgent(request) is not Agent agent)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                string mobile = body.Text("MobilePhone");
+                if (string.IsNullOrWhiteSpace(mobile) || mobile.Count(char.IsDigit) < 10)
+                {
+                    return Answers.Error(400, "A valid mobile number is required.");
+                }
+
+                JsonArray contacts = agent.Profile["Contacts"] as JsonArray ?? (JsonArray)(agent.Profile["Contacts"] = new JsonArray());
+                JsonNode contact = contacts.FirstOrDefault(item => item.Text("ContactType") == "MobilePhone");
+                if (contact == null)
+                {
+                    contacts.Add(new JsonObject { ["ContactType"] = "MobilePhone", ["ContactInfo"] = mobile });
+                }
+                else
+                {
+                    contact["ContactInfo"] = mobile;
+                }
+
+                return Results.Json(new { content = new { transactionid = Guid.NewGuid().ToString(), success = true }, status = new { message = "The profile is updated.", code = 200 } });
             });
 
             app.MapGet("/app-agent-enterprise/v1/writingagents", (int? pageindex, string filterText, HttpRequest request, Store store) =>
