@@ -59,7 +59,8 @@ namespace NordaVo.Tests
         public Page StartApp() => ((NavigationPage)PlatformHost.Start().Page).CurrentPage;
 
         /// <summary>
-        /// Starts the app and signs in on its sign-in page, with the passcode, to the home page.
+        /// Starts the app and signs in on its sign-in page, with the passcode, to the home page, once its cards have
+        /// loaded.
         /// </summary>
         public async Task<HomeView> SignInToHome(string username, string password, Action beforeSignIn = null)
         {
@@ -71,7 +72,9 @@ namespace NordaVo.Tests
             await EnterPasscode(Find<MFAPopup>(login), viewModel, username);
             await WaitUntil(() => App.Navigation.NavigationStack.OfType<HomeView>().Any() || !string.IsNullOrEmpty(viewModel.MfaErrorText));
             Assert.True(string.IsNullOrEmpty(viewModel.MfaErrorText), "The passcode was refused: " + viewModel.MfaErrorText);
-            return App.Navigation.NavigationStack.OfType<HomeView>().First();
+            HomeView home = App.Navigation.NavigationStack.OfType<HomeView>().First();
+            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
+            return home;
         }
 
         public static async Task SignIn(Page login, string username, string password)

@@ -108,7 +108,6 @@ namespace NordaVo.Tests.Views
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             var homeViewModel = (HomeViewModel)home.BindingContext;
-            await WaitUntil(() => !homeViewModel.IsCardsLoading);
             await RetryUntil(() => homeViewModel.ApplyCICategoryFilter(category), () => CurrentPage is ClientIntelligenceView);
             var intelligence = (ClientIntelligenceViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => !intelligence.IsCardsLoading && intelligence.FilterCategoryList != null && !DependencyProvider.Instance.GetInstance<INavigationService>().IsBusy);
@@ -126,7 +125,6 @@ namespace NordaVo.Tests.Views
         private async Task<ClientInformationViewModel> OpenClientInformation()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
             await TapUntil(Find<InforceWidget>(home), () => CurrentPage is ClientInformationView);
             var clients = (ClientInformationViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => clients.ClientList?.Count > 0);

@@ -55,7 +55,6 @@ namespace NordaVo.Tests.Views
         private async Task<CommissionsView> OpenCommissions(string widgetTitle)
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
             await TapUntil(Find<CommissionWidgetTemplate>(home, widget => widget.CommissionTitle == widgetTitle), () => CurrentPage is CommissionsView);
             var page = (CommissionsView)CurrentPage;
             await WaitUntil(() => ((CommissionsViewModel)page.BindingContext).PayableGross?.Commissions != null);

@@ -21,7 +21,7 @@ namespace NordaVo.Tests.Views
         public async Task HomeShowsTheAgentsOverviewAndCounts()
         {
             var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
-            await WaitUntil(() => !home.IsCardsLoading && home.NewsFeeds?.Count == 3 && home.PinnedNewsFeeds != null);
+            await WaitUntil(() => home.NewsFeeds?.Count == 3 && home.PinnedNewsFeeds != null);
 
             Assert.Equal(3, home.AgentOverview.AgentNewBusinessCases.TotalNumberOfCases);
             Assert.Equal(57100, home.AgentOverview.AgentNewBusinessCases.TotalAnnualPremium);
@@ -71,7 +71,6 @@ namespace NordaVo.Tests.Views
             Assert.False(home.IsMarketingBannerVisible);
 
             var again = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
-            await WaitUntil(() => !again.IsCardsLoading);
             Assert.False(again.IsMarketingBannerVisible);
         }
     }

@@ -21,7 +21,7 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task IncentivesShowTheProgressWorkedOutFromTheCreditsAndTheirHistoryFilters()
         {
-            HomeView home = await SignIn();
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             await TapUntil(Find<CustomButton>(home, button => button.Text == "View All"), () => CurrentPage is IncentivesView);
             var incentives = (IncentivesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => incentives.IncentivesInfo?.IncentivesList?.Count == 1);
@@ -46,7 +46,7 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task TheInboxListsUnreadMessagesByPolicyAndMarksThemRead()
         {
-            HomeView home = await SignIn();
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").ForEach(message => message["IsRead"] = false);
             var inboxIcon = Find<Grid>(home, grid => grid.Children.OfType<Image>().Any(image => AutomationProperties.GetName(image)?.StartsWith("Inbox") == true));
             await TapUntil(inboxIcon, () => CurrentPage is InboxMessagesView);
@@ -75,12 +75,5 @@ namespace NordaVo.Tests.Views
         }
 
         private List<System.Text.Json.Nodes.JsonObject> Messages() => fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages");
-
-        private async Task<HomeView> SignIn()
-        {
-            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
-            return home;
-        }
     }
 }

@@ -37,7 +37,6 @@ namespace NordaVo.Tests.Views
         public async Task AManagerActsForAWritingAgentAndSeesTheirBusiness()
         {
             HomeView home = await fixture.SignInToHome("MWILLIAMS", "Manager#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
             await TapUntil(Find<Label>(home, label => label.Text == "Switch Role"), () => CurrentPage is WritingAgentsListView);
             var agents = (WritingAgentsListViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => agents.WritingAgentsList?.Count == 1);
@@ -55,7 +54,6 @@ namespace NordaVo.Tests.Views
         public async Task SignOutReturnsToTheSignInPageAndLogsTheSignOut()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
             await TapUntil(Find<Label>(home, label => label.Text == "Sign Out"), () => CurrentPage is LoginView);
 
             Assert.Null(BusinessFacade.Instance.AgentProfile);
@@ -66,7 +64,6 @@ namespace NordaVo.Tests.Views
         public async Task TrainingListsTheComingWebinarsAndThoseOfADay()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
             await TapUntil(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
             var training = (TrainingViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
@@ -82,7 +79,6 @@ namespace NordaVo.Tests.Views
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             var homeViewModel = (HomeViewModel)home.BindingContext;
-            await WaitUntil(() => !homeViewModel.IsCardsLoading);
             await RetryUntil(() => homeViewModel.NavigateToMenuItemPage(PageName.Support), () => CurrentPage is SupportView);
             Page page = CurrentPage;
             var support = (SupportViewModel)page.BindingContext;
@@ -129,7 +125,6 @@ namespace NordaVo.Tests.Views
         private async Task<PreferencesViewModel> OpenPreferences()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await WaitUntil(() => !((HomeViewModel)home.BindingContext).IsCardsLoading);
             await TapUntil(Find<Label>(home, label => label.Text == "Preferences"), () => CurrentPage is PreferencesView);
             var preferences = (PreferencesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => preferences.NotificationCategoryList?.Count > 0 && !preferences.IsCardsLoading);

@@ -20,7 +20,7 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task AQuickFilterFromHomeListsItsPoliciesAndASearchFindsOne()
         {
-            HomeViewModel home = await SignIn();
+            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
             await RetryUntil(() => home.ApplyNBQuickFilter("Pending Requirements"), () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.NBPolicySummaryList?.Count == 2 && !newBusiness.IsCardsLoading);
@@ -33,7 +33,7 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task TheTransfersTabListsTheTransfersAndTheirOriginsAndOneLeadsToItsDetails()
         {
-            HomeViewModel home = await SignIn();
+            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
             await RetryUntil(() => home.ApplyTRQuickFilter("Pending"), () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.TransferOriginList?.Count == 2 && !newBusiness.IsCardsLoading);
@@ -46,13 +46,6 @@ namespace NordaVo.Tests.Views
             var details = (TransferDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.TransferCompanyList?.Count > 0);
             Assert.All(details.TransferCompanyList, company => Assert.Equal("A8000202", company.PolicyNumber));
-        }
-
-        private async Task<HomeViewModel> SignIn()
-        {
-            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
-            await WaitUntil(() => !home.IsCardsLoading);
-            return home;
         }
     }
 }
