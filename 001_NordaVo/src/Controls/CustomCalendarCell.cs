@@ -1,5 +1,3 @@
-using Microsoft.Maui.Controls.Shapes;
-
 namespace NordaVo.Controls;
 
 /// <summary>
@@ -41,11 +39,8 @@ public class CustomCalendarCell : ContentView
         var label = new Label { FontFamily = "OSRegular", FontSize = 14, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
         label.SetBinding(Label.TextProperty, new Binding(nameof(CellText), source: this));
         label.SetBinding(Label.TextColorProperty, new Binding(nameof(CellTextColor), source: this));
-        var circle = new Border { Content = label, StrokeThickness = 0, HorizontalOptions = LayoutOptions.Center };
-        circle.SetBinding(HeightRequestProperty, new Binding(nameof(CellDiameter), source: this));
-        circle.SetBinding(WidthRequestProperty, new Binding(nameof(CellDiameter), source: this));
-        circle.SetBinding(BackgroundColorProperty, new Binding(nameof(CellFillColor), source: this));
-        circle.SetBinding(Border.StrokeShapeProperty, new Binding(nameof(CellDiameter), source: this, converter: new FuncConverter<double, IShape>(diameter => new RoundRectangle { CornerRadius = diameter / 2 })));
+        Border circle = CircleBorder.Create(this, label, nameof(CellDiameter), nameof(CellFillColor));
+        circle.HorizontalOptions = LayoutOptions.Center;
         Content = circle;
 
         var tap = new TapGestureRecognizer();

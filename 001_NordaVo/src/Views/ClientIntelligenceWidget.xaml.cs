@@ -11,6 +11,7 @@ public partial class ClientIntelligenceWidget : ContentView
     {
         InitializeComponent();
     }
+
     private HomeViewModel HomeVM => BindingContext as HomeViewModel;
 
     private async void OnQuickFilterItemSelected(object sender, TappedEventArgs e)
