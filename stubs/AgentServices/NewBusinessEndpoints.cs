@@ -145,12 +145,13 @@ namespace AgentServices
         private static List<JsonObject> Transfers(Store store, Agent agent)
         {
             List<JsonObject> newBusiness = store.BusinessOf(agent, "NewBusiness");
-            return store.BusinessOf(agent, "Transfers").Select((item, index) =>
+            List<JsonObject> transfers = store.BusinessOf(agent, "Transfers");
+            return transfers.Select((item, index) =>
             {
                 var transfer = (JsonObject)item.DeepClone();
                 transfer["SlNo"] = index + 1;
                 transfer["PolicyStatus"] = newBusiness.FirstOrDefault(policy => policy.Text("PolicyNumber") == item.Text("PolicyNumber")).Text("Status") ?? "Inforce";
-                transfer["MultiTransferCount"] = store.BusinessOf(agent, "Transfers").Count(other => other.Text("PolicyNumber") == item.Text("PolicyNumber")).ToString();
+                transfer["MultiTransferCount"] = transfers.Count(other => other.Text("PolicyNumber") == item.Text("PolicyNumber")).ToString();
                 foreach (string name in new[] { "FundExpected", "FundReceived", "AAP", "DaysOpen" })
                 {
                     transfer[name] = item.Number(name).ToString(CultureInfo.InvariantCulture);
