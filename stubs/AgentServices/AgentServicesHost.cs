@@ -30,6 +30,7 @@ namespace AgentServices
             NewBusinessEndpoints.Map(app);
             PreferenceEndpoints.Map(app);
             PolicyEndpoints.Map(app);
+            PolicyValueEndpoints.Map(app);
             return app;
         }
     }

@@ -30,9 +30,16 @@ namespace AgentServices
                 }
 
                 JsonObject inforce = store.BusinessOf(agent, "Inforce").FirstOrDefault(item => item.Text("PolicyNumber") == policy.Text("PolicyNumber"));
+                var metadata = (JsonObject)(policy["Metadata"]?.DeepClone() ?? new JsonObject());
+                foreach (string name in new[] { "ProductLine", "SystemCode", "PlanCode", "RestrictionCode" })
+                {
+                    metadata[name] = policy.Text(name);
+                }
+
+                metadata["ProductClass"] = policy.Text("ProductLine");
                 return Results.Json(new
                 {
-                    metadata = new { ProductClass = policy.Text("ProductLine"), ProductLine = policy.Text("ProductLine"), SystemCode = policy.Text("SystemCode"), PlanCode = policy.Text("PlanCode"), RestrictionCode = policy.Text("RestrictionCode") },
+                    metadata,
                     sections = new[]
                     {
                         new { title = "Header Box", fields = new[] { new { label = "Servicing Agent", value = agent.Profile["ProfileInfo"].Text("FullName"), hidden = false } }, subsections = Array.Empty<object>(), hidden = true },
@@ -155,7 +162,7 @@ namespace AgentServices
             return stream.ToArray();
         }
 
-        private static JsonObject Policy(Store store, Agent agent, string policyNumber) =>
+        public static JsonObject Policy(Store store, Agent agent, string policyNumber) =>
             store.BusinessOf(agent, "Policies").FirstOrDefault(item => item.Text("PolicyNumber") == policyNumber);
 
         private static object Section(string title, params object[] cards) => new { title, fields = Array.Empty<object>(), subsections = (object[])cards, hidden = false };

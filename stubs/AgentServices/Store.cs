@@ -186,7 +186,7 @@ namespace AgentServices
         public static string Text(this JsonNode node, string name) => node?[name]?.ToString();
 
         public static double Number(this JsonNode node, string name) =>
-            node?[name] is JsonNode value ? double.Parse(value.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture) : 0;
+            node?[name] is JsonNode value ? double.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture) : 0;
 
         public static bool Flag(this JsonNode node, string name) => node?[name]?.GetValue<bool>() ?? false;
     }

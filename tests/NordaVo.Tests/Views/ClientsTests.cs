@@ -1,4 +1,5 @@
 using AgentServices;
+using NordaVo.Controls;
 using NordaVo.Models;
 using NordaVo.Business;
 using NordaVo.Utilities;
@@ -75,15 +76,87 @@ namespace NordaVo.Tests.Views
             string path = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "pdf", System.Net.WebUtility.UrlEncode(pdf.DocumentName));
             using PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(path, PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly);
             Assert.Equal(1, document.PageCount);
+
+            pdf.NavigateBackCommand.Execute(null);
+            await WaitUntil(() => CurrentPage is ClientPolicyDetailsView);
+            Assert.False(File.Exists(path));
         }
 
-        private async Task<ClientPolicyDetailsViewModel> OpenPolicy(string policyNumber)
+        [Fact]
+        public async Task ProjectionsForAContributionAndRetirementAgeComeFromThePolicysIncomeBase()
+        {
+            ClientPolicyDetailsViewModel policy = await OpenPolicy("A6000222", "Garcia, Evan");
+            FlipTo("GLIR");
+            await WaitUntil(() => policy.Projections != null && !policy.IsProjectionsLoading);
+            Assert.Equal(("$1,000.0", "70"), (policy.MonthlyContribution, policy.RetirementAge));
+
+            policy.MonthlyContribution = "$500";
+            policy.RetirementAge = "75";
+            await RetryUntil(() => { policy.CalculateGLIRCommand.Execute("CALCULATE"); return Task.CompletedTask; }, () => policy.Projections.Age1 == "75" && !policy.IsProjectionsLoading);
+            int years = 75 - int.Parse(policy.Projections.CurrentAge);
+            Assert.Equal((((150000 * (1 + (0.05 * years))) + (6000 * years)) * 0.06).ToAmountFormat(false), policy.RetirementIncome);
+            Assert.Equal(new[] { "75", "80", "85", "90" }, new[] { policy.Projections.Age1, policy.Projections.Age2, policy.Projections.Age3, policy.Projections.Age4 });
+            Assert.Equal(120, policy.Projections.BarHeightAge4);
+        }
+
+        [Fact]
+        public async Task AllocationsShowEachFundsSharePendingChangeAndInterestCredited()
+        {
+            ClientPolicyDetailsViewModel policy = await OpenPolicy("A6000222", "Garcia, Evan");
+            Assert.Equal(new[] { ("S&P 500 Annual Point to Point", "75.00", "60%"), ("Fixed Account", "25.00", "40%") },
+                policy.FundInfoList.Select(fund => (fund.FundName, fund.FundAllocation, fund.AnnuityFundDetails["Pending Allocation"])));
+
+            FlipTo("ALLOCATIONS");
+            await WaitUntil(() => policy.InterestEarned > 0 && !policy.IsInterestCreditedLoading);
+            Assert.Equal((5400, 4.5, "15 Mar, 2027"), (policy.InterestEarned, policy.WeightedAverageCredit, policy.NextInterestCreditedDate));
+            Assert.All(policy.FundInfoList, fund => Assert.True(fund.IsInterestCreditedAvailable));
+
+            policy.FilterStartDate = DateTime.Today.AddYears(-2).ToString("dd MMM, yyyy");
+            policy.InterestCreditedCommand.Execute(null);
+            await WaitUntil(() => policy.InterestEarned == 9200 && !policy.IsInterestCreditedLoading);
+        }
+
+        [Fact]
+        public async Task APolicysCommissionsAreItsPaymentsNewestFirstWithTheirTotal()
+        {
+            ClientPolicyDetailsViewModel policy = await OpenPolicy("L6000111");
+            FlipTo("COMMISSIONS");
+            await WaitUntil(() => policy.CommissionsHistory?.Count > 0);
+            Assert.Equal(new[] { "64.00", "80.00", "80.00" }, policy.CommissionsHistory.Select(payment => payment.CommissionPaid));
+            Assert.Equal(("$224.00", "06/01/2024", "06/01/2026"), (policy.TotalCommissionAmount, policy.CommissionStartDate, policy.CommissionEndDate));
+            Assert.Equal("John Smith", policy.CommissionsHistory[0].CommissionDetails["Agent Name"]);
+        }
+
+        [Fact]
+        public async Task ALifePolicysCaseArchiveShowsItsThreadsAndAThreadsMessages()
+        {
+            ClientPolicyDetailsViewModel policy = await OpenPolicy("L6000111");
+            FlipTo("CASE ARCHIVE");
+            Assert.Equal(new[] { "M-1002", "M-1003" }, policy.CaseMessageList.Select(message => message.MessageId));
+            Assert.Equal(("You", " Replied", "1 Reply"), (policy.CaseMessageList[0].MessageSender, policy.CaseMessageList[0].MessageType, policy.CaseMessageList[0].ReplyCountText));
+
+            policy.DisplaySelectedMessageThread(policy.CaseMessageList[0]);
+            Assert.Equal(new[] { "M-1001", "M-1002" }, policy.SelectedMessageThread.Select(message => message.MessageId));
+            Assert.True(policy.IsCaseMessageThreadVisible);
+        }
+
+        /// <summary>
+        /// Shows the policy page's tab of the title, as a tap on it does.
+        /// </summary>
+        private static void FlipTo(string title)
+        {
+            var tabs = Find<TabbedCarouselView>(CurrentPage);
+            tabs.CurrentPosition = tabs.ItemSource.IndexOf(tabs.ItemSource.First(tab => tab.Title == title));
+        }
+
+        private async Task<ClientPolicyDetailsViewModel> OpenPolicy(string policyNumber, string clientName = "Foster, Dana")
         {
             var clients = await OpenClientInformation();
-            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
+            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList.First(client => client.ClientFullName == clientName)), () => CurrentPage is ClientDetailsView);
             var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => details.PolicyList?.Count == 2 && !details.IsPolicyCardsLoading);
+            await WaitUntil(() => details.PolicyList?.Any(policy => policy.PolicyNumber == policyNumber) == true && !details.IsPolicyCardsLoading);
             await RetryUntil(() => details.Navigator.NavigateTo(PageName.ClientPolicyDetails, details.PolicyList.First(policy => policy.PolicyNumber == policyNumber)), () => CurrentPage is ClientPolicyDetailsView);
+            await WaitUntil(() => Find<TabbedCarouselView>(CurrentPage).ItemSource != null);
             return (ClientPolicyDetailsViewModel)CurrentPage.BindingContext;
         }
 
