@@ -48,7 +48,7 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
-        public async Task APolicysOverviewAndTransactionsComeFromItsDetails()
+        public async Task APolicysOverviewAndItsTransactionsFilteredByDate()
         {
             ClientPolicyDetailsViewModel policy = await OpenPolicy("L6000111");
             List<Section> sections = await policy.GetClientPolicyDetails();
@@ -57,8 +57,11 @@ namespace NordaVo.Tests.Views
             Assert.Contains(sections[0].SubSections[1].Fields, field => field.FieldName == "Status" && field.FieldValue == "Active");
             Assert.Equal("3200.00", sections[1].SubSections[0].Fields[0].FieldValue);
 
-            Assert.True(await policy.FillTransactionsTab());
-            Assert.Equal(3, policy.GroupedTransactionsList.Values.Sum(list => list.Count));
+            FlipTo("TRANSACTIONS");
+            await WaitUntil(() => policy.GroupedTransactionsList?.Values.Sum(list => list.Count) == 3 && policy.FilterCategoryList != null);
+            policy.FilterStartDate = "01 Oct, 2026";
+            await RetryUntil(() => { policy.ApplyFilterCommand.Execute(null); return Task.CompletedTask; }, () => policy.GroupedTransactionsList.Values.Sum(list => list.Count) == 2);
+            Assert.Equal(new[] { "11/15/2026", "10/15/2026" }, policy.GroupedTransactionsList.Keys);
         }
 
         [Fact]
