@@ -16,7 +16,7 @@ namespace NordaVo
         #region Properties
 
         /// <summary>
-        /// Gets or sets what the platform registers: its own IPlatformUtilities and IGoogleAnalytics.
+        /// Gets or sets what the platform registers: its own IPlatformUtilities, IGoogleAnalytics and IAppPermissionService.
         /// </summary>
         public static Action<IServiceCollection> PlatformServices { get; set; }
 

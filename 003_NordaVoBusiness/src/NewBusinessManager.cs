@@ -1,5 +1,5 @@
-using PdfSharpCore.Drawing;
-using PdfSharpCore.Pdf;
+using iText.IO.Image;
+using iText.Kernel.Pdf;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using NordaVo.Models;
@@ -946,19 +946,19 @@ public class NewBusinessManager : BaseManager, INewBusinessManager
         try
         {
             var documentLocation = PlatformHelper.GetPdfFileLocation(documentName);
-            // Each image gets its own page, in list order, centred and scaled down to fit the page.
-            // An exception while adding images is logged and no file is written.
-            using var document = new PdfDocument();
+            // The document is closed before the writer is disposed, which writes out the PDF. An
+            // exception while adding images is logged and leaves a partial file.
+            using var writer = new PdfWriter(documentLocation);
+            PdfDocument pdfDocument = new PdfDocument(writer);
+            iText.Layout.Document document = new iText.Layout.Document(pdfDocument);
             foreach (var imageLocation in imageList)
             {
-                byte[] imageBytes = await GetImageStream(imageLocation);
-                using XImage pageImage = XImage.FromStream(() => new MemoryStream(imageBytes));
-                PdfPage page = document.AddPage();
-                double scale = Math.Min(1, Math.Min(page.Width.Point / pageImage.PointWidth, page.Height.Point / pageImage.PointHeight));
-                using XGraphics graphics = XGraphics.FromPdfPage(page);
-                graphics.DrawImage(pageImage, (page.Width.Point - pageImage.PointWidth * scale) / 2, 0, pageImage.PointWidth * scale, pageImage.PointHeight * scale);
+                // Each image becomes its own centred element, in list order.
+                iText.Layout.Element.Image pageImage = new iText.Layout.Element.Image(ImageDataFactory.Create(await GetImageStream(imageLocation)));
+                pageImage.SetHorizontalAlignment(iText.Layout.Properties.HorizontalAlignment.CENTER);
+                document.Add(pageImage);
             }
-            document.Save(documentLocation);
+            document.Close();
         }
         catch (Exception ex)
         {

@@ -31,6 +31,7 @@ namespace AgentServices
             PreferenceEndpoints.Map(app);
             PolicyEndpoints.Map(app);
             PolicyValueEndpoints.Map(app);
+            NewBusinessCaseEndpoints.Map(app);
             return app;
         }
     }

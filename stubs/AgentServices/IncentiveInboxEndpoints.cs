@@ -100,7 +100,7 @@ namespace AgentServices
                     return Answers.Unauthorized();
                 }
 
-                List<JsonObject> unread = store.BusinessOf(agent, "InboxMessages").Where(item => !item.Flag("IsRead")).ToList();
+                List<JsonObject> unread = Received(store, agent).Where(item => !item.Flag("IsRead")).ToList();
                 var byPolicy = unread.GroupBy(item => item.Text("PolicyNumber"))
                     .Select(policy => policy.OrderByDescending(item => item.Text("UpdatedDate")).ToList())
                     .OrderByDescending(policy => policy[0].Text("UpdatedDate"))
@@ -146,7 +146,7 @@ namespace AgentServices
 
                 foreach (JsonObject policy in store.BusinessOf(agent, "NewBusiness"))
                 {
-                    policy["UnreadMessages"] = store.BusinessOf(agent, "InboxMessages").Count(item => !item.Flag("IsRead") && item.Text("PolicyNumber") == policy.Text("PolicyNumber"));
+                    policy["UnreadMessages"] = Received(store, agent).Count(item => !item.Flag("IsRead") && item.Text("PolicyNumber") == policy.Text("PolicyNumber"));
                 }
 
                 return Results.Json(true);
@@ -165,6 +165,12 @@ namespace AgentServices
                               credits.Where(item => item.Text("ProductLine") == "Annuity").Sum(item => item.Number("Credits")),
                               credits.Sum(item => item.Number("NewPolicies")));
         }
+
+        /// <summary>
+        /// The inbox messages sent to the agent, not those the agent sent.
+        /// </summary>
+        private static IEnumerable<JsonObject> Received(Store store, Agent agent) =>
+            store.BusinessOf(agent, "InboxMessages").Where(item => item.Text("Source") != "AgentPortal");
 
         private static List<JsonObject> Credits(Store store, Agent agent, string programName) =>
             store.BusinessOf(agent, "Incentives").Where(item => item.Text("ProgramName") == programName)

@@ -85,6 +85,11 @@ namespace AgentServices
         public ConcurrentQueue<JsonObject> Callbacks { get; } = new();
 
         /// <summary>
+        /// Gets the documents uploaded to new business cases, in order: PolicyNumber, DocumentName and the PDF.
+        /// </summary>
+        public ConcurrentQueue<(string PolicyNumber, string DocumentName, byte[] Pdf)> Uploads { get; } = new();
+
+        /// <summary>
         /// Gets each agent's business (new business, in force, transfers, commissions, ...), by user name.
         /// </summary>
         public JsonObject Business { get; }
@@ -99,14 +104,23 @@ namespace AgentServices
         public JsonNode ReadData(string fileName) => JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, fileName)));
 
         /// <summary>
-        /// Reads a request body as JSON whose property names ignore case.
+        /// Reads a request body as JSON whose property names ignore case; of two names that differ only in case
+        /// (an address's Zipcode and ZipCode) the first is kept.
         /// </summary>
         public static async Task<JsonNode> ReadBody(HttpRequest request)
         {
             using var reader = new StreamReader(request.Body);
             string body = await reader.ReadToEndAsync();
-            return string.IsNullOrWhiteSpace(body) ? null : JsonNode.Parse(body, CaseInsensitive);
+            return string.IsNullOrWhiteSpace(body) ? null : IgnoringCase(JsonNode.Parse(body));
         }
+
+        private static JsonNode IgnoringCase(JsonNode node) => node switch
+        {
+            JsonObject value => new JsonObject(value.GroupBy(property => property.Key, StringComparer.OrdinalIgnoreCase)
+                                                    .Select(same => KeyValuePair.Create(same.Key, IgnoringCase(same.First().Value))), CaseInsensitive),
+            JsonArray value => new JsonArray(value.Select(IgnoringCase).ToArray()),
+            _ => node?.DeepClone()
+        };
 
         /// <summary>
         /// Decrypts a value the app encrypted; unescapes it first when it was escaped for a URL.

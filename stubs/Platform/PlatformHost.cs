@@ -86,7 +86,8 @@ namespace NordaVo.Platform
                 .Invoke(null, new object[] { (Func<bool>)(() => true), (Action<Action>)(action => action()) });
             MauiProgram.PlatformServices = services => services
                 .AddSingleton<IPlatformUtilities, StandInPlatformUtilities>()
-                .AddSingleton<IGoogleAnalytics, StandInGoogleAnalytics>();
+                .AddSingleton<IGoogleAnalytics, StandInGoogleAnalytics>()
+                .AddSingleton<IAppPermissionService, StandInAppPermissionService>();
         }
 
         private static void SetInternal(Type essential, string method, object implementation)

@@ -85,7 +85,7 @@ namespace NordaVo.Platform
 
         private async Task<List<FileResult>> PickMany() => await Pick() is FileResult file ? new List<FileResult> { file } : new List<FileResult>();
 
-        private static Task<bool> Record(string action)
+        internal static Task<bool> Record(string action)
         {
             PlatformHost.Actions.Add(action);
             return Task.FromResult(true);
@@ -121,6 +121,16 @@ namespace NordaVo.Platform
         }
 
         public void SharePdf(string title, string fileName) => PlatformHost.Actions.Add($"share {title} {GetPdfFileLocation(fileName)}");
+    }
+
+    /// <summary>
+    /// The device's permission prompts: the person allows the camera and the storage.
+    /// </summary>
+    public class StandInAppPermissionService : IAppPermissionService
+    {
+        public Task<bool> CheckCameraPermissionAsync() => StandInDevice.Record("permission camera");
+
+        public Task<bool> CheckStoragePermissionAsync() => StandInDevice.Record("permission storage");
     }
 
     /// <summary>

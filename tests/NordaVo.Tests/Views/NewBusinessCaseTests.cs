@@ -1,0 +1,159 @@
+using NordaVo.Business;
+using NordaVo.Models;
+using NordaVo.Platform;
+using NordaVo.Utilities;
+using NordaVo.ViewModels;
+using NordaVo.Views;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
+using Xunit;
+using static NordaVo.Tests.UiHelpers;
+
+namespace NordaVo.Tests.Views
+{
+    /// <summary>
+    /// A new business case from the new business list: its requirements and their history, an upload, its
+    /// messages, the case tracker with eDelivery, and the policy promise, as the services stand-in keeps them.
+    /// </summary>
+    [Collection("App")]
+    public class NewBusinessCaseTests
+    {
+        private readonly AppFixture fixture;
+
+        public NewBusinessCaseTests(AppFixture fixture) => this.fixture = fixture;
+
+        [Fact]
+        public async Task ACasesRequirementsAreSortedByWhoMustAct()
+        {
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000101", "Pending New Business");
+
+            NBPolicyRequirement amendment = Assert.Single(details.NBPolicyDetails.ActionRequiredList);
+            Assert.Equal("Signed Amendment", amendment.Requirement);
+            Assert.True(amendment.CanUploadForms);
+            Assert.Equal("Paramedical Exam", Assert.Single(details.NBPolicyDetails.ActionInProgressList).Requirement);
+            Assert.Equal("Completed", Assert.Single(details.NBPolicyDetails.ActionCompletedList).ResponsiblePartyText);
+            Assert.Equal("Alice Carter", details.ApplicationSummary["Owner Name"]);
+        }
+
+        [Fact]
+        public async Task AMedicalRequirementsStatusHistoryOpensFromItsCase()
+        {
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000101", "Pending New Business");
+            NBPolicyRequirement exam = details.NBPolicyDetails.ActionInProgressList[0];
+            await WaitUntil(() => exam.IsStatusHistoryAvailable);
+
+            await RetryUntil(() => details.ViewRequirementStatusHistory(exam), () => CurrentPage is NewBusinessRequirementHistoryView);
+            var history = (NewBusinessRequirementHistoryViewModel)CurrentPage.BindingContext;
+            Assert.Equal(new[] { "11/05/2026", "11/20/2026" }, history.NBRequirementStatusList.Select(status => status.StatusEventDate));
+            Assert.Equal(("L7000101", "Exam Partners"), (history.PolicyNumber, history.FacilityName));
+        }
+
+        [Fact]
+        public async Task TwoPhotosOfARequirementAreUploadedAsOnePdfAndTheRequirementIsReceived()
+        {
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("A8000202", "Pending New Business");
+            details.SelectedMessageCategory = "Transfer Form";
+            details.UploadDocumentList = new();
+            PlatformHost.Device.NextFile = Photo("first.png");
+            await RetryUntil(() => details.GetUploadDocumentPage("Pick"), () => CurrentPage is PreviewDocumentView);
+
+            var preview = (PreviewDocumentViewModel)CurrentPage.BindingContext;
+            PlatformHost.Device.NextFile = Photo("second.png");
+            preview.AddPagesCommand.Execute(null);
+            await WaitUntil(() => preview.DocumentPageList.Count == 2);
+            preview.DocumentScanContinueCommand.Execute(null);
+            await WaitUntil(() => CurrentPage is NewBusinessPolicyDetailsView && details.UploadDocumentList?.Count == 1);
+
+            await details.SendMessage();
+            (string policyNumber, string documentName, byte[] pdf) = Assert.Single(fixture.Store.Uploads);
+            Assert.Equal(("A8000202", "Transfer Form"), (policyNumber, documentName));
+            using PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(new MemoryStream(pdf), PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly);
+            Assert.Equal(2, document.PageCount);
+            Assert.False(details.HasActionsRequired);
+            Assert.Equal("Transfer Form", Assert.Single(details.NBPolicyDetails.ActionInProgressList).Requirement);
+        }
+
+        [Fact]
+        public async Task AReplyJoinsItsThreadAndReadingTheCaseLowersTheUnreadCount()
+        {
+            var newBusiness = DependencyProvider.Instance.GetInstance<INewBusinessManager>();
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("L7100404", "Pending New Business", "MWILLIAMS", "Manager#2024");
+            Assert.Equal(1, (await newBusiness.GetNBCountWithNewMessages()).Result);
+
+            details.DisplaySelectedMessageThread(Assert.Single(details.UnreadNBMessageList), true);
+            details.MessageEntryText = "The client signs it today.";
+            await details.SendMessage();
+
+            MessageDetails reply = details.NBMessageList.Concat(details.UnreadNBMessageList).Single(message => message.InReplyToId == "M5");
+            Assert.Equal(("You", "The client signs it today."), (reply.MessageSender, reply.MessageBody.HTMLData));
+            Assert.Equal(new[] { "M5", reply.MessageId }, details.SelectedMessageThread.Select(message => message.MessageId));
+
+            details.UpdateNewMessagesAsRead();
+            await WaitUntil(() => newBusiness.GetNBCountWithNewMessages().Result.Result == 0);
+        }
+
+        [Fact]
+        public async Task TheCaseTrackerShowsTheStagesAndAResendIsAllowedOnceInFifteenMinutes()
+        {
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000303", "Outstanding eDelivery");
+
+            Assert.Equal(4, details.CaseTrackerStatusList.Count(stage => stage.IsCompleted));
+            Assert.Equal(("Signed by Client", "6/6", "In Process"), (details.CurrentStatus, details.CurrentStatusIndex, details.CurrentStatusDescription));
+            Assert.Equal("Resend", details.DeliveryButtonText);
+
+            details.NBActionCommand.Execute("Resend");
+            await WaitUntil(() => details.IsUnlockResendPopupVisible);
+            Assert.Equal(("eDelivery Re-Sent Successfully", "Sent to: carla.evans@mail.example"), (details.UnlockResendTitle, details.SentEmail));
+
+            details.IsUnlockResendPopupVisible = false;
+            details.NBActionCommand.Execute("Resend");
+            await WaitUntil(() => details.IsUnlockResendPopupVisible);
+            Assert.Equal("Too Many Attempts", details.UnlockResendTitle);
+        }
+
+        [Fact]
+        public async Task APolicyPromiseOrderedForTheClientShowsAsRequestedOnTheCase()
+        {
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000303", "Outstanding eDelivery");
+            details.NBActionCommand.Execute("Order Policy Promise");
+            await WaitUntil(() => details.IsPolicyPromiseOrderDetailsVisible);
+            Assert.Equal("John Smith\n12 Grand Ave, Ames, IA 50010", details.AgentAddress);
+
+            details.PolicyPromiseAddressSelectedCommand.Execute("CLIENT");
+            Assert.Equal("Your Client’s Policy Promise will be mailed after the eDelivery is completed.", details.PolicyPromiseMessage);
+            await RetryUntil(details.RequestPolicyPromise, () => details.IsPolicyPromiseStatusPopupVisible);
+
+            NewBusinessPolicyDetailsViewModel again = await OpenCase("L7000303", "Outstanding eDelivery");
+            Assert.True(again.IsPolicyPromiseRequested);
+            Assert.Equal(("Carla Evans", "Policy Promise Requested!"), (again.SentToPerson, again.PolicyPromiseStatus));
+        }
+
+        /// <summary>
+        /// Opens an agent's case from the new business list of the home page's quick filter, once it has loaded.
+        /// </summary>
+        private async Task<NewBusinessPolicyDetailsViewModel> OpenCase(string policyNumber, string quickFilter, string username = "JSMITH", string password = "Agent#2024")
+        {
+            var home = (HomeViewModel)(await fixture.SignInToHome(username, password)).BindingContext;
+            await RetryUntil(() => home.ApplyNBQuickFilter(quickFilter), () => CurrentPage is NewBusinessView);
+            var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => newBusiness.NBPolicySummaryList?.Any(policy => policy.PolicyNumber == policyNumber) == true && !newBusiness.IsCardsLoading);
+
+            NBPolicySummary summary = newBusiness.NBPolicySummaryList.First(policy => policy.PolicyNumber == policyNumber);
+            await RetryUntil(() => newBusiness.NavigateToNBPolicyDetails(summary), () => CurrentPage is NewBusinessPolicyDetailsView);
+            var details = (NewBusinessPolicyDetailsViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => details.NBPolicyDetails != null && !details.IsCardsLoading && !details.IsLoading);
+            return details;
+        }
+
+        /// <summary>
+        /// A photo in the app's cache folder, as the photo library gives it.
+        /// </summary>
+        private static string Photo(string name)
+        {
+            string path = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, name);
+            using var image = new Image<Rgba32>(300, 400, new Rgba32(40, 90, 160));
+            image.SaveAsPng(path);
+            return path;
+        }
+    }
+}
