@@ -1,6 +1,6 @@
 // Stand-in for the in-force policy services: a policy's details, as titled sections of fields made from
 // the seeded policy, its transactions filtered by posting dates and payment methods, paged, its
-// correspondence, and a PDF of a document made from its data.
+// correspondence, and a PDF of a document (of an in-force or a new business policy) made from its data.
 using System.Globalization;
 using System.Text.Json.Nodes;
 using PdfSharpCore.Drawing;
@@ -113,9 +113,9 @@ namespace AgentServices
 
                 string id = store.Decrypt(body.Text("Id"));
                 var found = new[] { signedIn.UserName }.Concat(signedIn.DownlineAgents).Where(store.Agents.ContainsKey)
-                    .SelectMany(name => store.BusinessOf(store.Agents[name], "Policies"))
+                    .SelectMany(name => store.BusinessOf(store.Agents[name], "Policies").Concat(store.BusinessOf(store.Agents[name], "NewBusiness")))
                     .SelectMany(policy => (policy["Documents"]?.AsArray() ?? new JsonArray()).Select(document => (Policy: policy, Document: (JsonObject)document)))
-                    .FirstOrDefault(pair => pair.Document.Text("DocumentHandle") == id);
+                    .FirstOrDefault(pair => (pair.Document.Text("DocumentHandle") ?? pair.Document.Text("DocumentID")) == id);
                 return found.Document == null
                     ? Answers.Error(404, "The document was not found.")
                     : Results.File(RenderDocument(found.Policy, found.Document), "application/pdf");
@@ -148,7 +148,7 @@ namespace AgentServices
                 {
                     document.Text("DocumentType"),
                     $"Policy {policy.Text("PolicyNumber")}",
-                    $"Owner {policy.Text("OwnerClientName")}",
+                    $"Owner {policy.Text("OwnerClientName") ?? policy.Text("InsuredFullName")}",
                     $"Dated {DateTime.Parse(document.Text("DocumentDate"), CultureInfo.InvariantCulture):MM/dd/yyyy}"
                 };
                 for (int i = 0; i < lines.Length; i++)
