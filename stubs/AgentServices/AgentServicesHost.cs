@@ -1,5 +1,6 @@
 // Stand-in for the agents' web services: builds the web app with every endpoint. The sign-in service is
-// under /signin/, the news blog under /blog/ and the portal content service under /portal/.
+// under /signin/, the news blog under /blog/, the portal content service under /portal/ and the agents'
+// portal site, each of whose pages carries the site's menu (Data/portal.html), under /portalsite/.
 namespace AgentServices
 {
     /// <summary>
@@ -22,6 +23,7 @@ namespace AgentServices
             SignInEndpoints.Map(app.MapGroup("/signin"));
             EnterpriseEndpoints.Map(app);
             ContentEndpoints.Map(app.MapGroup("/portal"));
+            app.MapGet("/portalsite/{**page}", (Store store) => Results.Content(store.ReadText("portal.html"), "text/html"));
             UserActivityEndpoints.Map(app);
             HomeEndpoints.Map(app);
             CommissionEndpoints.Map(app);

@@ -101,7 +101,12 @@ namespace AgentServices
         /// <summary>
         /// Gets a seeded data file as JSON.
         /// </summary>
-        public JsonNode ReadData(string fileName) => JsonNode.Parse(File.ReadAllText(Path.Combine(dataFolder, fileName)));
+        public JsonNode ReadData(string fileName) => JsonNode.Parse(ReadText(fileName));
+
+        /// <summary>
+        /// Gets a seeded data file as text.
+        /// </summary>
+        public string ReadText(string fileName) => File.ReadAllText(Path.Combine(dataFolder, fileName));
 
         /// <summary>
         /// Reads a request body as JSON whose property names ignore case; of two names that differ only in case

@@ -47,6 +47,7 @@ namespace NordaVo.Platform
             AppSettings.HostAddresses["login.agents.example"] = address + "signin/";
             AppSettings.HostAddresses["svcs.agentportal.example/la/agentservices"] = address + "portal/";
             AppSettings.HostAddresses["agentblog.example"] = address + "blog/";
+            AppSettings.HostAddresses["www.portal.example"] = address + "portalsite/";
             AppSettings.EncryptionKey = encryptionKey;
         }
 
@@ -57,7 +58,10 @@ namespace NordaVo.Platform
         {
             MauiApp mauiApp = MauiProgram.CreateMauiApp();
             var application = mauiApp.Services.GetRequiredService<IApplication>();
-            return (Window)application.CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+            var context = new MauiContext(mauiApp.Services);
+            var window = (Window)application.CreateWindow(new ActivationState(context));
+            ((Application)application).PageAppearing += (sender, page) => ShowWebViews(page, context);
+            return window;
         }
 
         /// <summary>
@@ -88,6 +92,19 @@ namespace NordaVo.Platform
                 .AddSingleton<IPlatformUtilities, StandInPlatformUtilities>()
                 .AddSingleton<IGoogleAnalytics, StandInGoogleAnalytics>()
                 .AddSingleton<IAppPermissionService, StandInAppPermissionService>();
+        }
+
+        /// <summary>
+        /// Gives each web view of a page that appears its handler, as the phone does when it shows the page.
+        /// </summary>
+        private static void ShowWebViews(Page page, IMauiContext context)
+        {
+            foreach (WebView webView in page.GetVisualTreeDescendants().OfType<WebView>().Where(view => view.Handler == null))
+            {
+                var handler = new StandInWebViewHandler();
+                handler.SetMauiContext(context);
+                webView.Handler = handler;
+            }
         }
 
         private static void SetInternal(Type essential, string method, object implementation)

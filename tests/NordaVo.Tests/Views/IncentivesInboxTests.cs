@@ -62,8 +62,7 @@ namespace NordaVo.Tests.Views
                 await WaitUntil(() => Messages().Count(message => (bool)message["IsRead"]) == 2);
                 Assert.Single(inbox.InboxMessageList);
 
-                inbox.RightNavigationCommand.Execute(null);
-                await WaitUntil(() => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
+                await RetryUntil(() => { inbox.RightNavigationCommand.Execute(null); return Task.CompletedTask; }, () => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
                 Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
             }
             finally

@@ -39,9 +39,10 @@ namespace NordaVo.Tests.Views
             HomeView home = await fixture.SignInToHome("MWILLIAMS", "Manager#2024");
             await TapUntil(Find<Label>(home, label => label.Text == "Switch Role"), () => CurrentPage is WritingAgentsListView);
             var agents = (WritingAgentsListViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => agents.WritingAgentsList?.Count == 1);
+            Func<View> agentCard = () => Find<View>(CurrentPage, view => view.BindingContext is WritingAgent && view.GestureRecognizers.Count > 0);
+            await WaitUntil(() => agents.WritingAgentsList?.Count == 1 && agentCard() != null);
 
-            await TapUntil(Find<View>(CurrentPage, view => view.BindingContext is WritingAgent && view.GestureRecognizers.Count > 0), () => CurrentPage is HomeView);
+            await TapUntil(agentCard(), () => CurrentPage is HomeView);
             var actingHome = (HomeViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => !actingHome.IsCardsLoading && actingHome.AgentOverview != null);
 
@@ -108,6 +109,20 @@ namespace NordaVo.Tests.Views
             MailingPreferencesViewModel again = await OpenMailingPreferences();
             Assert.True(again.DeliveryAddressList.First(address => address.AddressOwner == "Client").IsLifeSelected);
             Assert.True(again.DeliveryAddressList.First(address => address.AddressOwner == "Agency").IsAnnuitySelected);
+        }
+
+        [Fact]
+        public async Task PortalContentsMenuIsTheSitesMenuOfItsSectionWithoutTheSuppressedItems()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await TapUntil(Find<Label>(home, label => label.Text == "Training Resources"), () => CurrentPage is PortalContentView);
+            var portal = (PortalContentViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => portal.ContentMenu != null);
+
+            Assert.Equal(new[] { "Product Training", "Compliance & Ethics" }, portal.ContentMenu.Select(menu => menu.Title));
+            Assert.Equal(new[] { "Annuities", "Life Insurance" }, portal.ContentMenu[0].SubMenu.Select(menu => menu.Title));
+            await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Compliance & Ethics"), () => portal.PageTitle == "Back");
+            Assert.Equal("https://www.portal.example/agent/training/compliance?disableua=1&disablega=1", portal.WebSourceUrl);
         }
 
         private async Task<MailingPreferencesViewModel> OpenMailingPreferences()
