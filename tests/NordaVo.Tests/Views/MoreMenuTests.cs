@@ -112,16 +112,35 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        public async Task AChangedMobileNumberIsSavedToTheProfile()
+        {
+            PreferencesViewModel preferences = await OpenPreferences();
+            await TapUntil(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Contact Information"), () => CurrentPage is ContactInformationView);
+            var contact = (ContactInformationViewModel)CurrentPage.BindingContext;
+            Assert.Equal("515-555-0177", contact.Mobile);
+
+            contact.Mobile = "515-555-0199";
+            await RetryUntil(() => { contact.SaveContactInfoCommand.Execute(null); return Task.CompletedTask; }, () => contact.SuccessMessage == "Contact Info updated successfully!");
+            var profile = fixture.Store.Agents["JSMITH"].Profile;
+            Assert.Equal("5155550199", profile["Contacts"].AsArray().First(item => item["ContactType"].ToString() == "MobilePhone")["ContactInfo"].ToString());
+
+            // The preferences reload their numbers; the next tests see the seeded number again.
+            await WaitUntil(() => !preferences.IsCardsLoading);
+            profile["Contacts"].AsArray().First(item => item["ContactType"].ToString() == "MobilePhone")["ContactInfo"] = "515-555-0177";
+        }
+
+        [Fact]
         public async Task PortalContentsMenuIsTheSitesMenuOfItsSectionWithoutTheSuppressedItems()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             await TapUntil(Find<Label>(home, label => label.Text == "Training Resources"), () => CurrentPage is PortalContentView);
             var portal = (PortalContentViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => portal.ContentMenu != null);
+            Func<Label> compliance = () => Find<Label>(CurrentPage, label => label.Text == "Compliance & Ethics");
+            await WaitUntil(() => portal.ContentMenu != null && compliance() != null);
 
             Assert.Equal(new[] { "Product Training", "Compliance & Ethics" }, portal.ContentMenu.Select(menu => menu.Title));
             Assert.Equal(new[] { "Annuities", "Life Insurance" }, portal.ContentMenu[0].SubMenu.Select(menu => menu.Title));
-            await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Compliance & Ethics"), () => portal.PageTitle == "Back");
+            await TapUntil(compliance(), () => portal.PageTitle == "Back");
             Assert.Equal("https://www.portal.example/agent/training/compliance?disableua=1&disablega=1", portal.WebSourceUrl);
         }
 

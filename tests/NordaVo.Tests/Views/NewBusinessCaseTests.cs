@@ -101,12 +101,12 @@ namespace NordaVo.Tests.Views
             Assert.Equal(("Signed by Client", "6/6", "In Process"), (details.CurrentStatus, details.CurrentStatusIndex, details.CurrentStatusDescription));
             Assert.Equal("Resend", details.DeliveryButtonText);
 
-            details.NBActionCommand.Execute("Resend");
+            await Act(details, "Resend");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal(("eDelivery Re-Sent Successfully", "Sent to: carla.evans@mail.example"), (details.UnlockResendTitle, details.SentEmail));
 
             details.IsUnlockResendPopupVisible = false;
-            details.NBActionCommand.Execute("Resend");
+            await Act(details, "Resend");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal("Too Many Attempts", details.UnlockResendTitle);
         }
@@ -115,7 +115,7 @@ namespace NordaVo.Tests.Views
         public async Task APolicyPromiseOrderedForTheClientShowsAsRequestedOnTheCase()
         {
             NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000303", "Outstanding eDelivery");
-            details.NBActionCommand.Execute("Order Policy Promise");
+            await Act(details, "Order Policy Promise");
             await WaitUntil(() => details.IsPolicyPromiseOrderDetailsVisible);
             Assert.Equal("John Smith\n12 Grand Ave, Ames, IA 50010", details.AgentAddress);
 
@@ -126,6 +126,15 @@ namespace NordaVo.Tests.Views
             NewBusinessPolicyDetailsViewModel again = await OpenCase("L7000303", "Outstanding eDelivery");
             Assert.True(again.IsPolicyPromiseRequested);
             Assert.Equal(("Carla Evans", "Policy Promise Requested!"), (again.SentToPerson, again.PolicyPromiseStatus));
+        }
+
+        /// <summary>
+        /// Taps an action of the case's banner once the app is no longer busy, as it ignores taps until then.
+        /// </summary>
+        private static async Task Act(NewBusinessPolicyDetailsViewModel details, string action)
+        {
+            await WaitUntil(() => !details.Navigator.IsBusy);
+            details.NBActionCommand.Execute(action);
         }
 
         /// <summary>
