@@ -108,7 +108,7 @@ public sealed class BusinessFacade : BaseManager
 
     public DateTime LastServiceCallTime { get; set; }
 
-    public System.Timers.Timer UserActivityLogTimer { get; set; }
+    public System.Timers.Timer UserActivityLogTimer { get; set; } = new();
 
     public bool IsSSOActive { get; set; }
 

@@ -62,6 +62,26 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        public async Task WhileSignedInTheLogTimerSendsTheActivitiesLogged()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            int ViewedTrainings() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) ? activities.ToList().Count(item => (int)item["EventId"] == 301) : 0;
+            int before = ViewedTrainings();
+            await TapUntil(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
+
+            // The timer fires each minute; here it fires sooner.
+            BusinessFacade.Instance.UserActivityLogTimer.Interval = 100;
+            try
+            {
+                await WaitUntil(() => ViewedTrainings() > before);
+            }
+            finally
+            {
+                BusinessFacade.Instance.UserActivityLogTimer.Interval = 60000;
+            }
+        }
+
+        [Fact]
         public async Task TrainingListsTheComingWebinarsAndThoseOfADay()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
