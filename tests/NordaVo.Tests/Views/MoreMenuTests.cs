@@ -150,6 +150,18 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        public async Task AServiceFormsPhoneLinkDialsAndItsContactLinkOpensSupport()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await TapUntil(Find<Label>(home, label => label.Text == "Service Forms"), () => CurrentPage is ServiceFormsView);
+            var forms = (ServiceFormsViewModel)CurrentPage.BindingContext;
+
+            await forms.HandleWebPageNavigation("tel:800-555-0123", false);
+            Assert.Contains("dial 8005550123", NordaVo.Platform.PlatformHost.Actions);
+            await RetryUntil(() => forms.HandleWebPageNavigation("https://www.insurer.example/customer/ContactUs", false), () => CurrentPage is SupportView);
+        }
+
+        [Fact]
         public async Task PortalContentsMenuIsTheSitesMenuOfItsSectionWithoutTheSuppressedItems()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
