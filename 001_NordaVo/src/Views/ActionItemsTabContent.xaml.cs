@@ -1,6 +1,5 @@
-using NordaVo.Utility;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using NordaVo.Utilities;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace NordaVo.Views
 {
