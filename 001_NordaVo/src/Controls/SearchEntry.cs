@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace NordaVo.Controls
 {
