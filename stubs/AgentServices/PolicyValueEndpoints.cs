@@ -18,20 +18,8 @@ namespace AgentServices
 
         public static void Map(WebApplication app)
         {
-            app.MapPost("/customers/{userId}/policies/projections/v1", async (HttpRequest request, Store store) =>
+            MapPolicy(app, "/customers/{userId}/policies/projections/v1", (body, agent, policy, metadata, store) =>
             {
-                JsonNode body = await Store.ReadBody(request);
-                if (store.ActingAgent(request) is not Agent agent)
-                {
-                    return Answers.Unauthorized();
-                }
-
-                JsonObject policy = PolicyEndpoints.Policy(store, agent, body.Text("PolicyNumber"));
-                if (policy?["Metadata"] is not JsonObject metadata)
-                {
-                    return Answers.Error(404, "The policy was not found.");
-                }
-
                 // "RESET" sends 0 for both: the contribution is then the policy's monthly premium, and the
                 // retirement age the policy's first income age.
                 double contribution = body.Number("MonthlyIncome");
@@ -97,20 +85,8 @@ namespace AgentServices
                 });
             });
 
-            app.MapPost("/customers/{userId}/policies/creditinterestdetails/v1", async (HttpRequest request, Store store) =>
+            MapPolicy(app, "/customers/{userId}/policies/creditinterestdetails/v1", (body, agent, policy, metadata, store) =>
             {
-                JsonNode body = await Store.ReadBody(request);
-                if (store.ActingAgent(request) is not Agent agent)
-                {
-                    return Answers.Unauthorized();
-                }
-
-                JsonObject policy = PolicyEndpoints.Policy(store, agent, body.Text("PolicyNumber"));
-                if (policy?["Metadata"] is not JsonObject metadata)
-                {
-                    return Answers.Error(404, "The policy was not found.");
-                }
-
                 // The interest of each fund credited within the dates (so many days ago), and its share of the fund's value.
                 List<JsonNode> credits = (policy["InterestCredits"]?.AsArray() ?? new JsonArray())
                     .Where(credit => CommissionEndpoints.InRange(DateTime.Today.AddDays(-credit.Number("DaysAgo")).ToString("yyyy-MM-dd"), body.Text("StartDate"), body.Text("EndDate"))).ToList();
@@ -183,6 +159,23 @@ namespace AgentServices
                 return Results.Json(new { CommunicationResponseList = policy?["CaseMessages"]?.DeepClone() ?? new JsonArray(), CommunicationAllowed = false, UploadAllowed = false });
             });
         }
+
+        /// <summary>
+        /// Maps an endpoint that answers for the policy the request names, from its metadata, to the agent the
+        /// request acts for.
+        /// </summary>
+        private static void MapPolicy(WebApplication app, string pattern, Func<JsonNode, Agent, JsonObject, JsonObject, Store, IResult> answer) =>
+            app.MapPost(pattern, async (HttpRequest request, Store store) =>
+            {
+                JsonNode body = await Store.ReadBody(request);
+                if (store.ActingAgent(request) is not Agent agent)
+                {
+                    return Answers.Unauthorized();
+                }
+
+                JsonObject policy = PolicyEndpoints.Policy(store, agent, body.Text("PolicyNumber"));
+                return policy?["Metadata"] is JsonObject metadata ? answer(body, agent, policy, metadata, store) : Answers.Error(404, "The policy was not found.");
+            });
 
         /// <summary>
         /// The yearly income from an age: the income base rolled up for the years until then, with the
