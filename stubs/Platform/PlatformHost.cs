@@ -2,12 +2,14 @@
 // does before it starts the app.
 using System.Reflection;
 using System.Collections.Concurrent;
+using System.Collections.Specialized;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Dispatching;
@@ -60,7 +62,10 @@ namespace NordaVo.Platform
             var application = mauiApp.Services.GetRequiredService<IApplication>();
             var context = new MauiContext(mauiApp.Services);
             var window = (Window)application.CreateWindow(new ActivationState(context));
-            ((Application)application).PageAppearing += (sender, page) => ShowWebViews(page, context);
+            var windowHandler = new StandInWindowHandler();
+            windowHandler.SetMauiContext(context);
+            window.Handler = windowHandler;
+            ((Application)application).PageAppearing += (sender, page) => ShowPage(page, context);
             return window;
         }
 
@@ -86,6 +91,8 @@ namespace NordaVo.Platform
             SetInternal(typeof(Clipboard), "SetDefault", Device);
             SetInternal(typeof(MediaPicker), "SetDefault", Device);
             SetInternal(typeof(FilePicker), "SetDefault", Device);
+            StandInMaui.Install();
+            DependencyService.Register<IFontNamedSizeService, StandInFontNamedSizeService>();
             typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
                 .Invoke(null, new object[] { (Func<bool>)(() => true), (Action<Action>)(action => action()) });
             MauiProgram.PlatformServices = services => services
@@ -95,15 +102,52 @@ namespace NordaVo.Platform
         }
 
         /// <summary>
-        /// Gives each web view of a page that appears its handler, as the phone does when it shows the page.
+        /// Gives each web view of a page that appears its handler, and each carousel the item it shows, as the
+        /// phone does when it shows the page.
         /// </summary>
-        private static void ShowWebViews(Page page, IMauiContext context)
+        private static void ShowPage(Page page, IMauiContext context)
         {
+            foreach (CarouselView carousel in page.GetVisualTreeDescendants().OfType<CarouselView>().Where(carousel => carousel.CurrentItem == null))
+            {
+                ShowCurrentItems(carousel);
+                carousel.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(CarouselView.ItemsSource))
+                    {
+                        ShowCurrentItems(carousel);
+                    }
+                };
+            }
+
             foreach (WebView webView in page.GetVisualTreeDescendants().OfType<WebView>().Where(view => view.Handler == null))
             {
                 var handler = new StandInWebViewHandler();
                 handler.SetMauiContext(context);
                 webView.Handler = handler;
+            }
+        }
+
+        /// <summary>
+        /// Shows the carousel's item now and whenever its items change.
+        /// </summary>
+        private static void ShowCurrentItems(CarouselView carousel)
+        {
+            ShowCurrentItem(carousel);
+            if (carousel.ItemsSource is INotifyCollectionChanged items)
+            {
+                items.CollectionChanged += (sender, e) => ShowCurrentItem(carousel);
+            }
+        }
+
+        /// <summary>
+        /// Shows the item at the carousel's position, or the last one, when the item it showed is gone.
+        /// </summary>
+        private static void ShowCurrentItem(CarouselView carousel)
+        {
+            List<object> items = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            if (items.Count > 0 && !items.Contains(carousel.CurrentItem))
+            {
+                carousel.CurrentItem = items[Math.Min(carousel.Position, items.Count - 1)];
             }
         }
 

@@ -81,6 +81,11 @@ namespace NordaVo.Platform
         /// </summary>
         public string NextFile { get; set; }
 
+        /// <summary>
+        /// The button the person taps on the next action sheet; none means they cancel.
+        /// </summary>
+        public string NextChoice { get; set; }
+
         private Task<FileResult> Pick() => Task.FromResult(NextFile == null ? null : new FileResult(NextFile));
 
         private async Task<List<FileResult>> PickMany() => await Pick() is FileResult file ? new List<FileResult> { file } : new List<FileResult>();

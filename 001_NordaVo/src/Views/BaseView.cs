@@ -3,15 +3,15 @@ using NordaVo.ViewModels;
 namespace NordaVo.Views;
 
 /// <summary>
-/// Base of the pages: PageContent is what the page shows, and the view model hears when the page
-/// appears and disappears. PageLocator finds each page by its view model's name in this namespace.
+/// Base of the pages: PageContent is what the page shows, under the view model's alert popup, and the
+/// view model hears when the page appears and disappears. PageLocator finds each page by its view model's name in this namespace.
 /// </summary>
 public class BaseView : ContentPage
 {
     #region BindableProperties
 
     public static readonly BindableProperty PageContentProperty = BindableProperty.Create(nameof(PageContent), typeof(View), typeof(BaseView),
-        propertyChanged: (bindable, oldValue, newValue) => ((BaseView)bindable).Content = (View)newValue);
+        propertyChanged: (bindable, oldValue, newValue) => ((BaseView)bindable).Content = new Grid { (View)newValue, new AlertPopup() });
 
     #endregion
 

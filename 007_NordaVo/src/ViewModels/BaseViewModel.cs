@@ -48,7 +48,7 @@ namespace NordaVo.ViewModels
 
         private bool isLoading, isCardsLoading, animate, isGifLoading, hasBackNavigation, hasRightNavigationIcon, hasRightNavigationButton;
         private bool isInboxIconVisible, isGlobalSearchIconVisible, hasNewInboxMessages, hideBottomNavigationBar, openDetailContent, navigateBack;
-        private bool displayPopup, isSuccessPopupVisible, isDocumentListingPopupVisible, isNewFeatureHighlightVisible, isDiamondClub, isMoreMenuVisible, isSwitchRoleEnabled;
+        private bool displayPopup, isAlertPopupVisible, isSuccessPopupVisible, isDocumentListingPopupVisible, isNewFeatureHighlightVisible, isDiamondClub, isMoreMenuVisible, isSwitchRoleEnabled;
         private string pageTitle, gifLoadingText, rightNavigationIconSource, rightNavigationButtonText, errorText, alertTitle, alertMessage, titleCount;
         private string webSourceUrl, documentListingPopupTitle, newFeatureTitle, newFeatureMessage, newFeatureTitleImage, agentName;
         private List<Document> documentsList;
@@ -186,9 +186,14 @@ namespace NordaVo.ViewModels
         public string AlertMessage { get => alertMessage; set => SetProperty(ref alertMessage, value); }
 
         /// <summary>
-        /// Gets or sets whether the alert popup (AlertTitle, AlertMessage) shows.
+        /// Gets or sets whether a popup of the page shows.
         /// </summary>
         public bool DisplayPopup { get => displayPopup; set => SetProperty(ref displayPopup, value); }
+
+        /// <summary>
+        /// Gets or sets whether the alert popup (AlertTitle, AlertMessage) shows.
+        /// </summary>
+        public bool IsAlertPopupVisible { get => isAlertPopupVisible; set => SetProperty(ref isAlertPopupVisible, value); }
 
         public bool IsSuccessPopupVisible { get => isSuccessPopupVisible; set => SetProperty(ref isSuccessPopupVisible, value); }
 
@@ -225,7 +230,7 @@ namespace NordaVo.ViewModels
         /// <summary>
         /// Gets the command that closes the alert, success and document popups.
         /// </summary>
-        public ICommand ClosePopupCommand => closePopupCommand ??= new Command(() => DisplayPopup = IsSuccessPopupVisible = IsDocumentListingPopupVisible = false);
+        public ICommand ClosePopupCommand => closePopupCommand ??= new Command(() => DisplayPopup = IsAlertPopupVisible = IsSuccessPopupVisible = IsDocumentListingPopupVisible = false);
 
         #endregion
 
@@ -305,7 +310,7 @@ namespace NordaVo.ViewModels
         {
             AlertTitle = string.IsNullOrWhiteSpace(title) ? "Error" : title;
             AlertMessage = string.IsNullOrWhiteSpace(message) ? AlertMessages.OnStop : message;
-            DisplayPopup = true;
+            IsAlertPopupVisible = true;
         }
 
         /// <summary>

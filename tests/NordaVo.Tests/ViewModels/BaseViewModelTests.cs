@@ -27,18 +27,18 @@ namespace NordaVo.Tests.ViewModels
             var failed = new ServiceResponse<string> { ErrorMessage = "The current password you entered is incorrect." };
 
             Assert.True(viewModel.HandleServiceCallErrors(new ServiceResponse<string> { IsSuccess = true }));
-            Assert.False(viewModel.DisplayPopup);
+            Assert.False(viewModel.IsAlertPopupVisible);
 
             Assert.False(viewModel.HandleServiceCallErrors(failed, false, false));
-            Assert.False(viewModel.DisplayPopup);
+            Assert.False(viewModel.IsAlertPopupVisible);
             Assert.Null(viewModel.ErrorText);
 
             Assert.False(viewModel.HandleServiceCallErrors(failed, true, false));
             Assert.Equal(failed.ErrorMessage, viewModel.ErrorText);
-            Assert.False(viewModel.DisplayPopup);
+            Assert.False(viewModel.IsAlertPopupVisible);
 
             Assert.False(viewModel.HandleServiceCallErrors(new ServiceResponse<string>()));
-            Assert.True(viewModel.DisplayPopup);
+            Assert.True(viewModel.IsAlertPopupVisible);
             Assert.Equal("We are sorry! Due to technical difficulties, we are unable to process your request at this time. Please try again later.", viewModel.AlertMessage);
         }
 

@@ -1,4 +1,5 @@
 using NordaVo.Business;
+using NordaVo.Controls;
 using NordaVo.Models;
 using NordaVo.Platform;
 using NordaVo.Utilities;
@@ -52,14 +53,22 @@ namespace NordaVo.Tests.Views
         public async Task TwoPhotosOfARequirementAreUploadedAsOnePdfAndTheRequirementIsReceived()
         {
             NewBusinessPolicyDetailsViewModel details = await OpenCase("A8000202", "Pending New Business");
-            details.SelectedMessageCategory = "Transfer Form";
-            details.UploadDocumentList = new();
+            var requirement = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, template => (template.BindingContext as NBPolicyRequirement)?.Requirement == "Transfer Form");
             PlatformHost.Device.NextFile = Photo("first.png");
-            await RetryUntil(() => details.GetUploadDocumentPage("Pick"), () => CurrentPage is PreviewDocumentView);
+            await RetryUntil(() =>
+            {
+                PlatformHost.Device.NextChoice = "Photo Library";
+                TapButton(requirement, "UPLOAD");
+                return Task.CompletedTask;
+            }, () => CurrentPage is PreviewDocumentView);
 
             var preview = (PreviewDocumentViewModel)CurrentPage.BindingContext;
             PlatformHost.Device.NextFile = Photo("second.png");
             preview.AddPagesCommand.Execute(null);
+            preview.AddPagesCommand.Execute(null);
+            await WaitUntil(() => preview.DocumentPageList.Count == 3);
+            preview.DeletePageCommand.Execute(null);
+            TapButton(Find<DeleteDocumentPagePopup>(CurrentPage), "Delete");
             await WaitUntil(() => preview.DocumentPageList.Count == 2);
             preview.DocumentScanContinueCommand.Execute(null);
             await WaitUntil(() => CurrentPage is NewBusinessPolicyDetailsView && details.UploadDocumentList?.Count == 1);
@@ -71,6 +80,10 @@ namespace NordaVo.Tests.Views
             Assert.Equal(2, document.PageCount);
             Assert.False(details.HasActionsRequired);
             Assert.Equal("Transfer Form", Assert.Single(details.NBPolicyDetails.ActionInProgressList).Requirement);
+
+            PlatformHost.Device.NextFile = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "form.pdf");
+            File.WriteAllBytes(PlatformHost.Device.NextFile, pdf);
+            Assert.True(await details.ChooseDocument());
         }
 
         [Fact]

@@ -58,12 +58,18 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => CurrentPage is ForgotUserNameView);
             var page = CurrentPage;
 
+            var viewModel = (BaseViewModel)page.BindingContext;
             Type(page, "Last Name", "Smith");
+            Type(page, "Email", "maria.williams@agents.example");
+            TapButton(page, "Continue");
+            await WaitUntil(() => Find<AlertPopup>(page).IsVisible);
+            Assert.False(viewModel.DisplayPopup);
+            TapButton(page, "OK");
+
             Type(page, "Email", "john.smith@agents.example");
             TapButton(page, "Continue");
-
-            var viewModel = (BaseViewModel)page.BindingContext;
             await WaitUntil(() => viewModel.DisplayPopup);
+            Assert.False(Find<AlertPopup>(page).IsVisible);
             Assert.Equal("Username Retrieved", viewModel.AlertTitle);
         }
 
