@@ -20,8 +20,13 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task HomeShowsTheAgentsOverviewAndCounts()
         {
-            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
+            HomeView page = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            var home = (HomeViewModel)page.BindingContext;
             await WaitUntil(() => home.NewsFeeds?.Count == 3 && home.PinnedNewsFeeds != null);
+
+            var transfers = Find<TransfersWidget>(page);
+            Tap((View)transfers.FindByName<Label>("labelExpandCollapse").Parent);
+            await WaitUntil(() => transfers.FindByName<View>("trQuickFilters").HeightRequest == home.TRQuickFilters.Count * 66);
 
             Assert.Equal(3, home.AgentOverview.AgentNewBusinessCases.TotalNumberOfCases);
             Assert.Equal(57100, home.AgentOverview.AgentNewBusinessCases.TotalAnnualPremium);
