@@ -73,6 +73,7 @@ namespace AgentServices
                         PolicyNumber = item.Text("PolicyNumber"),
                         Products = item.Text("Products"),
                         CreditDate = item.Text("CreditDate"),
+                        CreditInfoDate = item.Text("CreditDate"),
                         Credits = Text(item.Number("Credits")),
                         NewPolicies = Text(item.Number("NewPolicies"))
                     })

@@ -157,6 +157,12 @@ namespace AgentServices
                     transfer[name] = item.Number(name).ToString(CultureInfo.InvariantCulture);
                 }
 
+                // The app reads these under the services' own names.
+                transfer["TransferProcessStatus"] = item.Text("TransferStatus");
+                transfer["AmountofTransferExpected"] = transfer.Text("FundExpected");
+                transfer["AmountofTransferReceived"] = transfer.Text("FundReceived");
+                transfer["DateRequestReceived"] = item.Text("RequestedDate");
+
                 return transfer;
             }).ToList();
         }

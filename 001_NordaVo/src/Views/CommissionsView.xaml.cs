@@ -86,6 +86,7 @@ public partial class CommissionsView : LoggedInBaseView
 
         var scrollView = new ScrollView
         {
+            BindingContext = BindingContext,
             Content = new VerticalStackLayout { Padding = new Thickness(10, 10, 10, 100), Spacing = 10, Children = { filterButton, statementList, loading } }
         };
         scrollView.Scrolled += async (sender, e) =>

@@ -27,6 +27,21 @@ namespace NordaVo.Models
         /// </summary>
         public string FeedDate => Date.ToLocalTime().ToString("dd MMM");
 
+        /// <summary>
+        /// The time the post was updated, as the news list shows it.
+        /// </summary>
+        public DateTime Updated => Date;
+
+        /// <summary>
+        /// The post's text in the news list: its title.
+        /// </summary>
+        public string Body => Title?.Text;
+
+        /// <summary>
+        /// The tap after the post's text that opens the post.
+        /// </summary>
+        public string TapContinueText => " Continue reading";
+
         [JsonProperty("link")]
         public string Link { get; set; }
 

@@ -50,9 +50,24 @@ namespace NordaVo.ViewModels
         private bool isInboxIconVisible, isGlobalSearchIconVisible, hasNewInboxMessages, hideBottomNavigationBar, openDetailContent, navigateBack;
         private bool displayPopup, isAlertPopupVisible, isSuccessPopupVisible, isDocumentListingPopupVisible, isNewFeatureHighlightVisible, isDiamondClub, isMoreMenuVisible, isSwitchRoleEnabled;
         private string pageTitle, gifLoadingText, rightNavigationIconSource, rightNavigationButtonText, errorText, alertTitle, alertMessage, titleCount;
-        private string webSourceUrl, documentListingPopupTitle, newFeatureTitle, newFeatureMessage, newFeatureTitleImage, agentName;
+        private string webSourceUrl, documentListingPopupTitle, newFeatureTitle, newFeatureMessage, newFeatureTitleImage, agentName, agentPreferredName;
         private List<Document> documentsList;
         private ICommand navigateBackCommand, phoneDiallerCommand, emailClientCommand, viewDocumentCommand, closePopupCommand;
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Takes the signed-in agent's names and Diamond Club membership from the agent's profile.
+        /// </summary>
+        public BaseViewModel()
+        {
+            AgentProfileResponse profile = BusinessFacade.Instance.AgentProfile;
+            agentName = profile?.ProfileInfo?.FullName;
+            agentPreferredName = profile?.ProfileInfo?.PreferredName;
+            isDiamondClub = profile?.IsDiamondClubUser == true;
+        }
 
         #endregion
 
@@ -146,6 +161,8 @@ namespace NordaVo.ViewModels
         public string WebSourceUrl { get => webSourceUrl; set => SetProperty(ref webSourceUrl, value); }
 
         public string AgentName { get => agentName; set => SetProperty(ref agentName, value); }
+
+        public string AgentPreferredName { get => agentPreferredName; set => SetProperty(ref agentPreferredName, value); }
 
         public bool IsDiamondClub { get => isDiamondClub; set => SetProperty(ref isDiamondClub, value); }
 

@@ -1206,6 +1206,8 @@ namespace NordaVo.ViewModels
                 (position > 3 && CarouselScrollIndicators.IndexOf(item) == 3) ? "#3D9B35" : "#D4D8E1");
         }
 
+        public ICommand ContinueTapCommand => new Command<NewsFeed>(feed => OpenInAppWebViewer(feed.Link));
+
         public ICommand ViewVideosTapCommand => new Command<FeaturedVideo>(async video => await NavigateToVideoPlayerScreen(video));
 
         public async Task NavigateToVideoPlayerScreen(FeaturedVideo video)

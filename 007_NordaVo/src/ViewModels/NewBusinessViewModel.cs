@@ -355,13 +355,20 @@ namespace NordaVo.ViewModels
             policies.ForEach(policy => policy.HasUnreadMessages = response.Result.PolicyUnreadMessageStatus.Any(status => status.PolicyNumber == policy.PolicyNumber && status.HasUnreadMessage));
         }
 
+        private bool isTransferCardsLoading;
+
+        /// <summary>
+        /// Gets or sets whether the first page of transfers loads, while their placeholder cards show.
+        /// </summary>
+        public bool IsTransferCardsLoading { get => isTransferCardsLoading; set => SetProperty(ref isTransferCardsLoading, value); }
+
         /// <summary>
         /// Fetches a page of transfers with the current criteria; the first page replaces the list. True when
         /// the list has transfers.
         /// </summary>
         private async Task<bool> FillTransferList(int pageIndex)
         {
-            IsCardsLoading = Animate = pageIndex == 0;
+            IsCardsLoading = Animate = IsTransferCardsLoading = pageIndex == 0;
             try
             {
                 ServiceResponse<TransferReportResponse> response = await TransferHandler.GetNBTransferReport(transferFilters, pageIndex);
@@ -387,7 +394,7 @@ namespace NordaVo.ViewModels
             }
             finally
             {
-                IsCardsLoading = Animate = false;
+                IsCardsLoading = Animate = IsTransferCardsLoading = false;
             }
         }
 

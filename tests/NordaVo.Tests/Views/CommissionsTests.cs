@@ -46,6 +46,7 @@ namespace NordaVo.Tests.Views
             carousel.CurrentPosition = 2;
             await WaitUntil(() => commissions.CommissionStatement?.Count == 3 && !commissions.IsStatementLoading);
             Assert.Equal("2026-12-03", commissions.CommissionStatement[0].PaymentDate);
+            Assert.Equal(3, Find<CustomListView>(carousel.ItemSource[2].CarouselItemTemplate).Children.Count);
 
             carousel.CurrentPosition = 3;
             await WaitUntil(() => commissions.CalendarCompanyList?.Count == 2 && !commissions.IsCalendarLoading);

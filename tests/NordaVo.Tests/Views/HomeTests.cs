@@ -24,6 +24,7 @@ namespace NordaVo.Tests.Views
             var home = (HomeViewModel)page.BindingContext;
             await WaitUntil(() => home.NewsFeeds?.Count == 3 && home.PinnedNewsFeeds != null);
 
+            Assert.NotNull(Find<Label>(page, label => label.FormattedText?.Spans[0].Text == home.NewsFeeds[0].Title.Text));
             var transfers = Find<TransfersWidget>(page);
             Tap((View)transfers.FindByName<Label>("labelExpandCollapse").Parent);
             await WaitUntil(() => transfers.FindByName<View>("trQuickFilters").HeightRequest == home.TRQuickFilters.Count * 66);
