@@ -93,9 +93,15 @@ namespace NordaVo.Business
         }
 
         /// <summary>
-        /// Gets the user name stored for the biometric sign-in.
+        /// Gets the user name of the agent who last signed in with a password.
         /// </summary>
         public Task<string> GetStoredUsername() => SecureStorage.Default.GetAsync(USERNAME_KEY);
+
+        /// <summary>
+        /// Stores the user name of the agent who signed in with a password, which the next sign-in compares
+        /// with and the biometric sign-in uses.
+        /// </summary>
+        public Task SaveStoredUsername(string username) => SecureStorage.Default.SetAsync(USERNAME_KEY, username);
 
         /// <summary>
         /// Gets the password stored for the biometric sign-in.
@@ -104,14 +110,13 @@ namespace NordaVo.Business
 
         /// <summary>
         /// Turns the biometric sign-in on, storing the signed-in agent's credentials and refresh token, or off,
-        /// removing them.
+        /// removing the password and the token.
         /// </summary>
         public void SaveBiometricLoginEnabledFlag(bool isEnabled)
         {
             Preferences.Default.Set(BIOMETRIC_FLAG_KEY, isEnabled);
             if (!isEnabled)
             {
-                SecureStorage.Default.Remove(USERNAME_KEY);
                 SecureStorage.Default.Remove(PASSWORD_KEY);
                 SecureStorage.Default.Remove(REFRESH_TOKEN_KEY);
                 return;

@@ -14,6 +14,8 @@ namespace NordaVo.Business
 
         Task<string> GetStoredUsername();
 
+        Task SaveStoredUsername(string username);
+
         Task<string> GetStoredPassword();
 
         void SaveBiometricLoginEnabledFlag(bool isEnabled);

@@ -1,6 +1,7 @@
 // Stand-in for the agents' web services: builds the web app with every endpoint. The sign-in service is
 // under /signin/, the news blog under /blog/, the portal content service under /portal/ and the agents'
-// portal site, each of whose pages carries the site's menu (Data/portal.html), under /portalsite/.
+// portal site, each of whose pages carries the site's menu (Data/portal.html), under /portalsite/; the
+// featured videos' pages under /videos/.
 namespace AgentServices
 {
     /// <summary>
@@ -24,6 +25,7 @@ namespace AgentServices
             EnterpriseEndpoints.Map(app);
             ContentEndpoints.Map(app.MapGroup("/portal"));
             app.MapGet("/portalsite/{**page}", (Store store) => Results.Content(store.ReadText("portal.html"), "text/html"));
+            app.MapGet("/videos/{page}", (string page, Store store) => ContentEndpoints.VideoPage(page, store));
             UserActivityEndpoints.Map(app);
             HomeEndpoints.Map(app);
             CommissionEndpoints.Map(app);

@@ -1,5 +1,8 @@
 // Stand-in for the portal content service: the app-level content (upgrade and maintenance) and the
-// user-level configuration, from the seeded data.
+// user-level configuration, from the seeded data; and the page of each featured video it names.
+using System.Net;
+using System.Text.Json.Nodes;
+
 namespace AgentServices
 {
     /// <summary>
@@ -13,6 +16,19 @@ namespace AgentServices
 
             portal.MapGet("/enterprise/v1/getconfiguration", (HttpRequest request, Store store) =>
                 store.SignedInAgent(request) == null ? Answers.Unauthorized() : Results.Json(store.ReadData("configuration.json")));
+        }
+
+        /// <summary>
+        /// The page of the featured video whose link ends with the page's name: its title over its player.
+        /// </summary>
+        public static IResult VideoPage(string page, Store store)
+        {
+            JsonNode video = store.ReadData("configuration.json")["FeaturedVideos"].AsArray()
+                .FirstOrDefault(item => item.Text("VideoLink").EndsWith("/" + page, StringComparison.OrdinalIgnoreCase));
+            return video == null
+                ? Results.NotFound()
+                : Results.Content($"<html><head><title>{WebUtility.HtmlEncode(video.Text("VideoDescription"))}</title></head>"
+                                  + $"<body><h1>{WebUtility.HtmlEncode(video.Text("VideoDescription"))}</h1><video controls></video></body></html>", "text/html");
         }
     }
 }

@@ -99,7 +99,7 @@ namespace AgentServices
                     TotalPendingNbCount = newBusiness.Count(item => item.Text("Status") == "Pending"),
                     TotalBusinessAtRiskCount = newBusiness.Count(item => item.Flag("AtRisk")),
                     TotalPendingRequirementsCount = newBusiness.Count(item => item.Number("PendingRequirements") > 0),
-                    TotalPendingeDeliveryCount = newBusiness.Count(item => item.Text("EDeliveryStatus") == "Pending"),
+                    TotalPendingeDeliveryCount = newBusiness.Count(NewBusinessEndpoints.IsOutstandingEDelivery),
                     TotalPendingEFTCount = newBusiness.Count(item => item.Flag("PendingEFT"))
                 },
                 AgentInforceCases = new { TotalAnnualPremium = inforce.Sum(item => item.Number("AnnualPremium")), TotalCases = inforce.Count },

@@ -86,8 +86,9 @@ namespace AgentServices
                     return Answers.Unauthorized();
                 }
 
-                List<JsonObject> transfers = Transfers(store, agent)
-                    .Where(item => string.IsNullOrWhiteSpace(body.Text("ReportName")) || item.Text("TransferStatus") == body.Text("ReportName"))
+                List<JsonObject> all = Transfers(store, agent);
+                List<JsonObject> transfers = all
+                    .Where(item => string.IsNullOrWhiteSpace(body.Text("ReportName")) || TransferQuickFilter(body.Text("ReportName"), item, all))
                     .Where(item => CommissionEndpoints.Matches(body?["SearchFilterList"], item.Text("InsuredOrAnnuitantName"), item.Text("PolicyNumber")))
                     .Where(item => In(body?["PolicyStatusList"], item.Text("PolicyStatus")) && In(body?["CompanyList"], item.Text("ReplacedCompany")))
                     .ToList();
@@ -167,6 +168,26 @@ namespace AgentServices
             }).ToList();
         }
 
+        /// <summary>
+        /// Tells whether the policy's eDelivery waits for the agent or the client.
+        /// </summary>
+        public static bool IsOutstandingEDelivery(JsonObject policy) => policy.Text("EDeliveryStatus") is "eDelivery with Agent" or "eDelivery with Client";
+
+        /// <summary>
+        /// The home page's transfer quick filters, by title, as the overview counts them; another name is a
+        /// transfer status.
+        /// </summary>
+        private static bool TransferQuickFilter(string title, JsonObject transfer, List<JsonObject> transfers) => title switch
+        {
+            "All Pending Transfers" => true,
+            "Policies with Multiple Transfers" => transfers.Count(other => other.Text("PolicyNumber") == transfer.Text("PolicyNumber")) > 1,
+            "90+ Days old Transfers (Will be closed at 180)" => transfer.Number("DaysOpen") > 90,
+            "Transfers closing in Less than 30 days" => transfer.Number("DaysOpen") < 30,
+            "Internal Exchanges" => transfer.Flag("Internal"),
+            "Term Conversions" => transfer.Flag("TermConversion"),
+            _ => transfer.Text("TransferStatus") == title
+        };
+
         private static bool In(JsonNode list, string value) =>
             list is not JsonArray values || values.Count == 0 || values.Any(item => string.Equals(item?.ToString(), value, StringComparison.OrdinalIgnoreCase));
 
@@ -178,7 +199,7 @@ namespace AgentServices
             "Pending New Business" => policy.Text("Status") == "Pending",
             "Pending Requirements" => policy.Number("PendingRequirements") > 0,
             "Issued, Pending EFT" => policy.Flag("PendingEFT"),
-            "Outstanding eDelivery" => policy.Text("EDeliveryStatus") == "Pending",
+            "Outstanding eDelivery" => IsOutstandingEDelivery(policy),
             _ => true
         };
     }

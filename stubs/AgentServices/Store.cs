@@ -22,6 +22,11 @@ namespace AgentServices
         public List<string> DownlineAgents { get; set; } = new();
         public List<JsonObject> MfaContacts { get; set; } = new();
         public JsonObject Profile { get; set; }
+
+        /// <summary>
+        /// Gets or sets how many days before today the agent was onboarded, when the profile's date is not seeded.
+        /// </summary>
+        public int? OnboardedDaysAgo { get; set; }
     }
 
     /// <summary>
@@ -52,6 +57,10 @@ namespace AgentServices
             Business = ReadData("business.json").AsObject();
             Agents = JsonSerializer.Deserialize<List<Agent>>(File.ReadAllText(Path.Combine(dataFolder, "agents.json")))
                                    .ToDictionary(agent => agent.UserName, StringComparer.OrdinalIgnoreCase);
+            foreach (Agent agent in Agents.Values.Where(agent => agent.OnboardedDaysAgo != null))
+            {
+                agent.Profile["ProfileInfo"]["RecCreatedDate"] = DateTime.Today.AddDays(-agent.OnboardedDaysAgo.Value).ToString("yyyy-MM-ddTHH:mm:ss");
+            }
         }
 
         #endregion

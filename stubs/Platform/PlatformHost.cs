@@ -50,6 +50,7 @@ namespace NordaVo.Platform
             AppSettings.HostAddresses["svcs.agentportal.example/la/agentservices"] = address + "portal/";
             AppSettings.HostAddresses["agentblog.example"] = address + "blog/";
             AppSettings.HostAddresses["www.portal.example"] = address + "portalsite/";
+            AppSettings.HostAddresses["videos.agents.example"] = address + "videos/";
             AppSettings.EncryptionKey = encryptionKey;
         }
 

@@ -1,3 +1,5 @@
+using NordaVo.ViewModels;
+
 namespace NordaVo.Views;
 
 /// <summary>
@@ -9,4 +11,9 @@ public partial class VideoPlayerView : LoggedInBaseView
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// The video's page has loaded, or failed to.
+    /// </summary>
+    private void OnVideoNavigated(object sender, WebNavigatedEventArgs e) => ((BaseViewModel)BindingContext).IsLoading = false;
 }

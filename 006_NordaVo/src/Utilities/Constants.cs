@@ -250,9 +250,9 @@ namespace NordaVo.Utilities
     {
         public const int EVENT_CHECK_LIFE_INSURANCE_NEEDS = 241;
         public const int EVENT_ASK_ABOUT_MSA_GOALS = 242;
-        public const int EVENT_VERIFY_DIRECT_DEPOSIT = 243;
-        public const int EVENT_COMPLETE_ANNUITY_COURSE = 244;
-        public const int EVENT_NEW_BUSINESS_FROM_THINGS_TODO = 245;
+        public const int EVENT_VERIFY_DIRECT_DEPOSIT = 234;
+        public const int EVENT_COMPLETE_ANNUITY_COURSE = 235;
+        public const int EVENT_NEW_BUSINESS_FROM_THINGS_TODO = 232;
     }
 
     /// <summary>

@@ -198,6 +198,7 @@ namespace NordaVo.ViewModels
             if (isLoginUsingCreds)
             {
                 ConfigurationHandler.SaveConfigurationItem("LAST_CREDS_LOGIN_DATE", DateTime.Now.ToString());
+                await AuthenticationHandler.SaveStoredUsername(LoginUsername);
             }
 
             LoginPassword = string.Empty;

@@ -16,6 +16,7 @@ namespace NordaVo.ViewModels
     {
         #region member variables
 
+        private const string DEEP_LINK_ERROR_MESSAGE = "The policy in this link could not be found among your policies.";
         private const string PORTAL_ALERT_DD = "Your direct deposit details are not available on the agent app yet. To verify them, please visit the Commission Payment Portal, accessible via our Agent Portal.";
         private const string PORTAL_ALERT_DD_BUTTON_TEXT = "Verify Your Direct Deposit Details";
         private const string PORTAL_ALERT_AT = "Annuity training is coming to the agent app soon. In the meantime, please visit the Agent Portal to view training details.";
@@ -601,6 +602,9 @@ namespace NordaVo.ViewModels
 
                     if (m.Identifier == "THINGS_TO_DO_UPDATE")
                         await FillThingsToDoWidget();
+
+                    if (m.Identifier == "DEEP_LINK_ERROR")
+                        DisplayAlertPopup(string.Empty, DEEP_LINK_ERROR_MESSAGE);
                 });
         }
 

@@ -166,16 +166,16 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task ClientIntelligenceByCategoryAndABookmarkThatStays()
         {
-            var intelligence = await OpenClientIntelligence("Payment");
+            var intelligence = await OpenClientIntelligence("Payments");
             Assert.Equal(new[] { "9002", "9003" }, intelligence.ActivityFeedList.Select(feed => feed.CaseId));
-            Assert.All(intelligence.ActivityFeedList, feed => Assert.Equal("Payment", feed.Category));
+            Assert.All(intelligence.ActivityFeedList, feed => Assert.Equal("Payments", feed.Category));
 
             ActivityFeed feed = intelligence.ActivityFeedList.First(item => item.CaseId == "9002");
             Assert.False(feed.IsBookMarked);
             intelligence.UpdateBookmarkItem(feed);
             await WaitUntil(() => !intelligence.IsLoading && intelligence.BookmarksList?.Values.SelectMany(list => list).Any(item => item.CaseId == "9002") == true);
 
-            var again = await OpenClientIntelligence("Payment");
+            var again = await OpenClientIntelligence("Payments");
             await WaitUntil(() => again.BookmarksList?.Values.SelectMany(list => list).Any(item => item.CaseId == "9002") == true);
             Assert.True(again.ActivityFeedList.First(item => item.CaseId == "9002").IsBookMarked);
         }

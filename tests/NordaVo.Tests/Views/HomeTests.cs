@@ -48,10 +48,29 @@ namespace NordaVo.Tests.Views
         public async Task AnAgentNewToThisPhoneSeesTheWalkthrough()
         {
             await fixture.SignInToHome("JSMITH", "Agent#2024");
-            var home = (HomeViewModel)(await fixture.SignInToHome("MWILLIAMS", "Manager#2024")).BindingContext;
+            HomeView page = await fixture.SignInToHome("MWILLIAMS", "Manager#2024");
+            var home = (HomeViewModel)page.BindingContext;
 
             Assert.True(home.IsNewUserWalkthroughVisible);
             Assert.True(home.IsWalkthroughStep1Visible);
+            home.ContinueWalkthroughCommand.Execute("SKIP");
+            await WaitUntil(() => Find<BiometricsLoginSetupPopup>(page).IsVisible);
+
+            var again = (HomeViewModel)(await fixture.SignInToHome("MWILLIAMS", "Manager#2024")).BindingContext;
+            Assert.False(again.IsNewUserWalkthroughVisible);
+            Assert.True(again.IsDiamondClub);
+        }
+
+        [Fact]
+        public async Task ANewAgentsThingsToDoTellWhereToAct()
+        {
+            var home = (HomeViewModel)(await fixture.SignInToHome("ANGUYEN", "Agent#2024")).BindingContext;
+            await WaitUntil(() => home.HasThingsToDoItems);
+
+            await home.PerformActionForThingsToDo(home.ThingsToDoList.First(item => item.Title == "Submit New Business"));
+            Assert.Equal("Submit Your First Case", home.PortalActionButtonText);
+            await home.PerformActionForThingsToDo(home.ThingsToDoList.First(item => item.Title == "Verify Your Direct Deposit"));
+            Assert.Equal("Verify Your Direct Deposit Details", home.PortalActionButtonText);
         }
 
         [Fact]
@@ -64,6 +83,28 @@ namespace NordaVo.Tests.Views
             });
 
             await WaitUntil(() => App.Navigation.NavigationStack.OfType<InboxMessagesView>().Any() && BusinessFacade.Instance.DeepLink == null);
+        }
+
+        [Fact]
+        public async Task DeepLinksOpenOutstandingEDeliveriesAndTellOfAnUnknownPolicy()
+        {
+            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
+            await App.NavigateToDeepLink("newbusiness?SectionName=CaseCommunication&PolicyNumber=L9999999");
+            await WaitUntil(() => home.IsAlertPopupVisible);
+
+            await App.NavigateToDeepLink("newbusiness?SectionName=OutstandingEDeliveries");
+            await WaitUntil(() => CurrentPage is NewBusinessView);
+            var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => newBusiness.NBPolicySummaryList?.Count == home.AgentOverview.AgentNewBusinessCases.TotalPendingeDeliveryCount && !newBusiness.IsCardsLoading);
+        }
+
+        [Fact]
+        public async Task AFeaturedVideoPlaysFromHome()
+        {
+            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
+            await WaitUntil(() => home.FeaturedVideos?.Count > 0);
+            await RetryUntil(() => home.NavigateToVideoPlayerScreen(home.FeaturedVideos[0]), () => CurrentPage is VideoPlayerView);
+            await WaitUntil(() => !((BaseViewModel)CurrentPage.BindingContext).IsLoading);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using NordaVo.Controls;
 using NordaVo.Models;
 using NordaVo.ViewModels;
 using NordaVo.Views;
@@ -33,8 +34,10 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task TheTransfersTabListsTheTransfersAndTheirOriginsAndOneLeadsToItsDetails()
         {
-            var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
-            await RetryUntil(() => home.ApplyTRQuickFilter("Pending"), () => CurrentPage is NewBusinessView);
+            HomeView page = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            var tiles = Find<TransfersWidget>(page).FindByName<CustomListView>("trQuickFilters");
+            View tile = tiles.Children.Cast<View>().First(item => ((QuickFilterInfo)item.BindingContext).FilterTitle == "90+ Days old Transfers (Will be closed at 180)");
+            await TapUntil(tile, () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.TransferOriginList?.Count == 2 && !newBusiness.IsCardsLoading);
 
