@@ -131,7 +131,7 @@ namespace NordaVo.Business
                             // once, with no link to the policy.
                             if (!searchResults.Any(c => c.Text == item.InsuredClientName))
                             {
-                                searchResults.Add(new ItemCell { Text = item.InsuredClientName, IsSelected = true });
+                                searchResults.Add(new ItemCell { Text = item.InsuredClientName, IsSelected = true, ItemCellType = ItemCellType.Options });
                             }
                         }
 
@@ -139,7 +139,7 @@ namespace NordaVo.Business
                         {
                             if (!searchResults.Any(c => c.Text == item.OwnerClientName))
                             {
-                                searchResults.Add(new ItemCell { Text = item.OwnerClientName, IsSelected = true });
+                                searchResults.Add(new ItemCell { Text = item.OwnerClientName, IsSelected = true, ItemCellType = ItemCellType.Options });
                             }
                         }
 
@@ -147,7 +147,7 @@ namespace NordaVo.Business
                         {
                             if (!searchResults.Any(c => c.Text == item.PolicyNumber))
                             {
-                                searchResults.Add(new ItemCell { Text = item.PolicyNumber, IsSelected = true });
+                                searchResults.Add(new ItemCell { Text = item.PolicyNumber, IsSelected = true, ItemCellType = ItemCellType.Options });
                             }
                         }
                     });

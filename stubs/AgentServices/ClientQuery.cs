@@ -114,12 +114,21 @@ namespace AgentServices
             {
                 "=" => string.Equals(value, other, StringComparison.OrdinalIgnoreCase),
                 "!=" => !string.Equals(value, other, StringComparison.OrdinalIgnoreCase),
-                ">=" => string.CompareOrdinal(value, other) >= 0,
-                "<=" => string.CompareOrdinal(value, other) <= 0,
+                ">=" => Compare(value, other) >= 0,
+                "<=" => Compare(value, other) <= 0,
                 "like" => Regex.IsMatch(value, "^" + Regex.Escape(other).Replace("%", ".*") + "$", RegexOptions.IgnoreCase),
                 _ => throw new FormatException($"Unknown operator {op}")
             };
         }
+
+        /// <summary>
+        /// Compares a value with a date the app sends as 'MM-dd-yyyy' as dates, else as texts.
+        /// </summary>
+        private static int Compare(string value, string other) =>
+            DateTime.TryParseExact(other, "MM-dd-yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date)
+            && DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime valueDate)
+                ? valueDate.CompareTo(date)
+                : string.CompareOrdinal(value, other);
 
         private string Peek() => position < tokens.Count ? tokens[position] : null;
 

@@ -145,13 +145,18 @@ namespace AgentServices
         }
 
         /// <summary>
-        /// Whether the date is within the range; an empty end leaves that side open.
+        /// Whether the date is within the range, its end day included; an empty side is open. The app sends
+        /// the days as yyyyMMdd or as dates.
         /// </summary>
         public static bool InRange(string date, string start, string end)
         {
             DateTime value = DateTime.Parse(date, CultureInfo.InvariantCulture);
-            return (!DateTime.TryParse(start, CultureInfo.InvariantCulture, out DateTime from) || value >= from.Date)
-                && (!DateTime.TryParse(end, CultureInfo.InvariantCulture, out DateTime to) || value <= to.Date);
+            return (!TryDate(start, out DateTime from) || value >= from.Date)
+                && (!TryDate(end, out DateTime to) || value < to.Date.AddDays(1));
         }
+
+        private static bool TryDate(string text, out DateTime date) =>
+            DateTime.TryParseExact(text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
+            || DateTime.TryParse(text, CultureInfo.InvariantCulture, out date);
     }
 }

@@ -188,7 +188,7 @@ namespace AgentServices
             _ => transfer.Text("TransferStatus") == title
         };
 
-        private static bool In(JsonNode list, string value) =>
+        internal static bool In(JsonNode list, string value) =>
             list is not JsonArray values || values.Count == 0 || values.Any(item => string.Equals(item?.ToString(), value, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>

@@ -88,6 +88,7 @@ namespace AgentServices
                     string type = body.Text("DocumentType");
                     return Results.Json((policy?["Documents"]?.AsArray() ?? new JsonArray())
                         .Where(item => string.IsNullOrEmpty(type) || type == "ALL" || item.Text("DocumentType") == type)
+                        .Where(item => NewBusinessEndpoints.In(body?["DocumentTypes"], item.Text("DocumentType")))
                         .OrderByDescending(item => item.Text("DocumentDate"))
                         .Select(item =>
                         {

@@ -388,7 +388,8 @@ namespace NordaVo.Utilities
         public static string GetRatePercentage(this double rate) => $"{rate.ToString("0.##", CultureInfo.InvariantCulture)}%";
 
         /// <summary>
-        /// Gets the date of a text; DateTime.MinValue when it is blank or not a date.
+        /// Gets the date of a text (such as "20240305" or "05 Mar, 2024"); DateTime.MinValue when it is blank or
+        /// not a date.
         /// </summary>
         public static DateTime ToDate(this string text)
         {
@@ -397,7 +398,8 @@ namespace NordaVo.Utilities
                 return DateTime.MinValue;
             }
 
-            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date) ? date : DateTime.MinValue;
+            return DateTime.TryParseExact(text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date)
+                || DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date) ? date : DateTime.MinValue;
         }
 
         /// <summary>

@@ -68,6 +68,8 @@ public class ClientIntelligenceViewModel : BaseViewModel
         AnalyticsHelper.LogScreenToGoogleAnalytics("Client Intelligence");
     }
 
+    public override Task<List<ItemCell>> GetSearchResults(string searchText) => ClientIntelligenceHandler.GetCISearchResults(searchText);
+
     #endregion
 
     #region PAGE LOAD METHODS

@@ -67,6 +67,9 @@ namespace NordaVo.ViewModels
             AnalyticsHelper.LogScreenToGoogleAnalytics("Commission_Gross_Details " + PageTitle);
         }
 
+        public override Task<List<ItemCell>> GetSearchResults(string searchText) =>
+            CommissionsHandler.GetCommissionDetailsSearchResults(searchText, grossType.Replace(" ", "").ToLower());
+
         private async Task FillPageData()
         {
             bool hasRecords = await FillGrossDetails();

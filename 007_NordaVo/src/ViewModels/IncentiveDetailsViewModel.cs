@@ -69,6 +69,9 @@ namespace NordaVo.ViewModels
 
             AnalyticsHelper.LogScreenToGoogleAnalytics("Incentive_Details");
         }
+
+        public override Task<List<ItemCell>> GetSearchResults(string searchText) =>
+            IncentivesHandler.GetIncentiveDetailsSearchResults(searchText, IncentiveItem.IncentiveName);
         #endregion
 
         #region Methods
