@@ -96,7 +96,28 @@ namespace AgentServices
             }
 
             var query = new ClientQuery(store.Decrypt(body.Text("QueryParam")));
-            return Results.Json(new { elements = query.Run(store.BusinessOf(agent, kind)) });
+            if (kind == "Clients")
+            {
+                // The client list asks for its first page at 0 and for each next one at the number of the
+                // record it starts with, counting from 1.
+                query.StartIndex = Math.Max(query.StartIndex - 1, 0);
+            }
+
+            List<JsonObject> rows = store.BusinessOf(agent, kind);
+            if (kind == "Clients")
+            {
+                // A client's address and number of policies are worked out from the seeded client and policies.
+                List<JsonObject> policies = store.BusinessOf(agent, "Policies");
+                rows = rows.Select(row =>
+                {
+                    var client = (JsonObject)row.DeepClone();
+                    client["ClientFullAddress"] = $"{row.Text("ClientAddressLine1")}, {row.Text("ClientCity")}, {row.Text("ClientState")} {row.Text("ClientZip")}";
+                    client["PolicyCount"] = policies.Count(policy => policy.Text("InsuredClientName") == row.Text("ClientFullName") || policy.Text("OwnerClientName") == row.Text("ClientFullName"));
+                    return client;
+                }).ToList();
+            }
+
+            return Results.Json(new { elements = query.Run(rows) });
         }
 
         private static JsonObject Policy(Store store, Agent agent, string policyNumber) =>

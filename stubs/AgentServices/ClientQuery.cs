@@ -28,7 +28,7 @@ namespace AgentServices
             Tokenize(parts.GetValueOrDefault("$filter", string.Empty));
         }
 
-        public int StartIndex { get; }
+        public int StartIndex { get; set; }
 
         public int Count { get; }
 

@@ -24,6 +24,15 @@ public partial class CIActivityCardTemplate : ContentView
             return;
         viewModelInstance.UpdateBookmarkItem(activityFeed);
     }
+    /// <summary>
+    /// Shows or hides the activity's details: its description, the client's phone and email.
+    /// </summary>
+    private void OnCardTapped(object sender, TappedEventArgs e) => detailsLayout.IsVisible = !detailsLayout.IsVisible;
+
+    private void OnPhoneTapped(object sender, TappedEventArgs e) => GetViewModelInstance()?.PhoneDiallerCommand.Execute(((ActivityFeed)BindingContext).ClientPhone);
+
+    private void OnEmailTapped(object sender, TappedEventArgs e) => GetViewModelInstance()?.EmailClientCommand.Execute(((ActivityFeed)BindingContext).ClientEmail);
+
     BaseViewModel GetViewModelInstance()
     {
       // The card's own BindingContext is the ActivityFeed item, so the view model is looked up on

@@ -1,3 +1,5 @@
+using NordaVo.ViewModels;
+
 namespace NordaVo.Views;
 
 /// <summary>
@@ -13,7 +15,12 @@ public partial class ClientDetailsView : LoggedInBaseView
 
     private double prevScrollY;
 
-    private void OnPageScrolled(object sender, ScrolledEventArgs e) => prevScrollY = OnContentScrolled(e, prevScrollY);
+    private async void OnPageScrolled(object sender, ScrolledEventArgs e)
+    {
+        prevScrollY = OnContentScrolled(e, prevScrollY);
+        if (scrollView.ScrollY >= scrollView.ContentSize.Height - scrollView.Height - 10)
+            await ((ClientDetailsViewModel)BindingContext).FillNextPolicyInfoRecordSet();
+    }
 
     private async void OnPolicyTapped(object sender, TappedEventArgs e)
     {

@@ -15,7 +15,12 @@ public partial class ClientInformationView : LoggedInBaseView
 
     private double prevScrollY;
 
-    private void OnPageScrolled(object sender, ScrolledEventArgs e) => prevScrollY = OnContentScrolled(e, prevScrollY);
+    private async void OnPageScrolled(object sender, ScrolledEventArgs e)
+    {
+        prevScrollY = OnContentScrolled(e, prevScrollY);
+        if (scrollView.ScrollY >= scrollView.ContentSize.Height - scrollView.Height - 10)
+            await ((ClientInformationViewModel)BindingContext).FillNextClientInfoRecordSet();
+    }
 
     private async void OnClientTapped(object sender, TappedEventArgs e)
     {

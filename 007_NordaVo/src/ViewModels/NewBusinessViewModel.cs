@@ -320,14 +320,8 @@ namespace NordaVo.ViewModels
                 List<NBPolicySummary> policies = response.Result.NBPolicyList ?? new List<NBPolicySummary>();
                 nbPolicyPageIndex = pageIndex;
                 nbPolicyTotalCount = response.Result.TotalRecordCount;
-                if (pageIndex == 1)
-                {
-                    NBPolicySummaryList = new ObservableCollection<NBPolicySummary>(policies);
-                }
-                else
-                {
-                    policies.ForEach(NBPolicySummaryList.Add);
-                }
+                // A new collection each page: the list on screen redraws only when it gets one.
+                NBPolicySummaryList = new ObservableCollection<NBPolicySummary>(pageIndex == 1 ? policies : NBPolicySummaryList.Concat(policies));
 
                 HasPolicies = NBPolicySummaryList.Count > 0;
                 await UpdateUnreadMessages(policies);
@@ -380,14 +374,7 @@ namespace NordaVo.ViewModels
                 List<TransferInfo> transfers = response.Result.TransferList ?? new List<TransferInfo>();
                 transferPageIndex = pageIndex;
                 transferTotalCount = response.Result.TotalRecordCount;
-                if (pageIndex == 0)
-                {
-                    TransferList = new ObservableCollection<TransferInfo>(transfers);
-                }
-                else
-                {
-                    transfers.ForEach(TransferList.Add);
-                }
+                TransferList = new ObservableCollection<TransferInfo>(pageIndex == 0 ? transfers : TransferList.Concat(transfers));
 
                 HasTransfers = TransferList.Count > 0;
                 return HasTransfers;
