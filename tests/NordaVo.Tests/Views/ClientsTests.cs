@@ -29,6 +29,24 @@ namespace NordaVo.Tests.Views
             Assert.Equal(new[] { "Foster, Dana", "Garcia, Evan", "Garcia, Lena" }, clients.ClientList.Select(client => client.ClientFullName));
             List<ItemCell> found = await clients.GetSearchResults("Garcia");
             Assert.Equal(new[] { "Garcia, Evan", "Garcia, Lena" }, found.Select(cell => cell.Text).OrderBy(text => text));
+
+            var page = CurrentPage;
+            await WaitUntil(() => !clients.Navigator.IsBusy);
+            Tap(Find<FilterButtonLayout>(page));
+            page.FindByName<CustomEntry>("filterSearchEntry").EntryText = "Garcia";
+            var results = page.FindByName<VerticalStackLayout>("filterSearchResults");
+            await WaitUntil(() => results.Children.Count == 2);
+            Tap(results.Children.Cast<Label>().First(label => label.Text == "Garcia, Evan"));
+            TapButton(page, "APPLY");
+            await WaitUntil(() => clients.ClientList.Count == 1 && !clients.IsCardsLoading);
+            Assert.Equal("Garcia, Evan", clients.ClientList[0].ClientFullName);
+
+            clients.ClearAllFilters();
+            clients.FilterStartDate = "01 Jan, 1960";
+            clients.FilterEndDate = "31 Dec, 1970";
+            TapButton(page, "APPLY");
+            await WaitUntil(() => clients.ClientList.Count == 1 && clients.ClientList[0].ClientFullName == "Foster, Dana");
+            Assert.Equal(2, clients.ClientList[0].PolicyCount);
         }
 
         [Fact]
@@ -169,6 +187,7 @@ namespace NordaVo.Tests.Views
             var intelligence = await OpenClientIntelligence("Payments");
             Assert.Equal(new[] { "9002", "9003" }, intelligence.ActivityFeedList.Select(feed => feed.CaseId));
             Assert.All(intelligence.ActivityFeedList, feed => Assert.Equal("Payments", feed.Category));
+            Assert.Contains((await intelligence.GetSearchResults("Dana")).Select(cell => cell.Text), text => text.Contains("Dana"));
 
             ActivityFeed feed = intelligence.ActivityFeedList.First(item => item.CaseId == "9002");
             Assert.False(feed.IsBookMarked);
