@@ -32,12 +32,12 @@ namespace AgentServices
                             Requirement = Text(incentive.Number("Requirement")),
                             LifeCredits = Text(totals.Life),
                             AnnuityCredits = Text(totals.Annuity),
-                            PIPAnnuityCredits = "0",
+                            PIPAnnuityCredits = Text(totals.PipAnnuity),
                             TotalCredits = Text(totals.Life + totals.Annuity),
                             LifeQuota = Text(incentive.Number("LifeQuota")),
                             NewPolicyQuota = Text(incentive.Number("NewPolicyQuota")),
                             NewPolicyCount = Text(totals.NewPolicies),
-                            EarnedthisPeriod = "0",
+                            EarnedthisPeriod = Text((totals.Life + totals.Annuity) * incentive.Number("EarningsRate")),
                             ProgramStartDate = incentive.Text("ProgramStartDate"),
                             ProgramEndDate = incentive.Text("ProgramEndDate")
                         };
@@ -154,16 +154,17 @@ namespace AgentServices
             });
         }
 
-        public record Totals(double Life, double Annuity, double NewPolicies);
+        public record Totals(double Life, double Annuity, double PipAnnuity, double NewPolicies);
 
         /// <summary>
-        /// The life and annuity credits and the new policies of an incentive's credit history.
+        /// The life, annuity and PIP annuity credits and the new policies of an incentive's credit history.
         /// </summary>
         public static Totals Total(JsonObject incentive)
         {
             List<JsonNode> credits = incentive["Credits"]?.AsArray().ToList() ?? new List<JsonNode>();
             return new Totals(credits.Where(item => item.Text("ProductLine") == "Life").Sum(item => item.Number("Credits")),
                               credits.Where(item => item.Text("ProductLine") == "Annuity").Sum(item => item.Number("Credits")),
+                              credits.Where(item => item.Text("ProductLine") == "Annuity" && item.Flag("PIP")).Sum(item => item.Number("Credits")),
                               credits.Sum(item => item.Number("NewPolicies")));
         }
 

@@ -226,6 +226,7 @@ namespace AgentServices
                     {
                         requirement["Status"] = "RECEIVED";
                         requirement["ReceivedDate"] = DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+                        requirement["IsDocFormAvailable"] = "N";
                     }
                 }
 

@@ -1,3 +1,5 @@
+using NordaVo.ViewModels;
+
 namespace NordaVo.Views;
 
 /// <summary>
@@ -18,6 +20,17 @@ public partial class CaseArchiveTabContent : ContentView
     public event EventHandler<ScrolledEventArgs> ContentScrolled;
 
     private void OnContentScrolled(object sender, ScrolledEventArgs e) => ContentScrolled?.Invoke(sender, e);
+
+    /// <summary>
+    /// Opens the tapped message's thread.
+    /// </summary>
+    private void OnMessageTapped(object sender, TappedEventArgs e)
+    {
+        if (BindingContext is ClientPolicyDetailsViewModel viewModel && sender is BindableObject message && message.BindingContext is MessageDetails details)
+        {
+            viewModel.DisplaySelectedMessageThread(details);
+        }
+    }
 
     /// <summary>
     /// Scrolls to the newest message.

@@ -8,12 +8,9 @@ public partial class InforcePolicyDetailsTabTemplate : ContentView
 {
 	void OnExpandCollapseTapped(object sender, TappedEventArgs e)
 	{
-		// The cast throws if BindingContext is some other type; the null check only covers a
-		// context that has not been set yet.
-		var vm = (InforceViewModel)BindingContext;
-
-		if (vm != null)
-			vm.IsExpanded = !vm.IsExpanded;
+		// The tapped header's card is the section it toggles.
+		if (((BindableObject)sender).BindingContext is SubSection section)
+			section.IsExpanded = !section.IsExpanded;
 	}
 
 	/// <summary>

@@ -44,7 +44,7 @@ public partial class LoggedInBaseView : BaseView
 
     #region fieldvariables
 
-    private bool isEditingStartDate;
+    private bool isEditingStartDate, isCalendarFromPage;
 
     #endregion
 
@@ -204,6 +204,7 @@ public partial class LoggedInBaseView : BaseView
     private void OpenFilterCalendar(bool isStartDate)
     {
         isEditingStartDate = isStartDate;
+        isCalendarFromPage = !filterPanel.IsVisible;
         DateTime date = (isStartDate ? CurrentViewModel.FilterStartDate : CurrentViewModel.FilterEndDate).ToDate();
         filterCalendar.SelectedDate = date == DateTime.MinValue ? DateTime.Today : date;
         filterCalendar.OpenCalendar();
@@ -212,7 +213,9 @@ public partial class LoggedInBaseView : BaseView
 
     private void OnFilterCalendarClosed(object sender, TappedEventArgs e)
     {
+        // A calendar a page's own date entry opened closes with the panel that holds it.
         filterCalendar.IsVisible = false;
+        filterPanel.IsVisible = !isCalendarFromPage;
         if (e.Parameter as string != "DONE")
         {
             return;

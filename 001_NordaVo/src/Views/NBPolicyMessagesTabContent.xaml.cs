@@ -36,6 +36,28 @@ public partial class NBPolicyMessagesTabContent : ContentView
     /// </summary>
     public void CollapseMessageCategoryLayout() => messageCategoryLayout.IsVisible = false;
 
+    /// <summary>
+    /// Opens the tapped message's thread.
+    /// </summary>
+    private void OnMessageTapped(object sender, TappedEventArgs e)
+    {
+        if (BindingContext is NewBusinessPolicyDetailsViewModel viewModel && sender is BindableObject message && message.BindingContext is MessageDetails details)
+        {
+            viewModel.DisplaySelectedMessageThread(details, false);
+        }
+    }
+
+    /// <summary>
+    /// A topic with subtopics lists them; a final topic opens its thread, or a new message about it.
+    /// </summary>
+    private void OnTopicSelected(object sender, EventArgs e)
+    {
+        if (BindingContext is NewBusinessPolicyDetailsViewModel viewModel && ((Picker)sender).SelectedItem is string topic && !viewModel.FillSecondaryMessageCategoryList(topic))
+        {
+            viewModel.SetupNewMessageEntryLayout(topic);
+        }
+    }
+
     private async void OnSendTapped(object sender, EventArgs e)
     {
         if (BindingContext is NewBusinessPolicyDetailsViewModel viewModel)

@@ -125,17 +125,18 @@ namespace NordaVo.ViewModels
         private async Task<List<InboxMessage>> FetchInboxMessages(int pageIndex = 0)
         {
             ServiceResponse<InboxMessagesResponse> response = await InboxHandler.GetInboxMessages(pageIndex);
-            if (!HandleServiceCallErrors(response, showErrorPopup: false) || response.Result is null
-                || !response.Result.Messages.HasValidItem())
+            if (!HandleServiceCallErrors(response, showErrorPopup: false) || response.Result is null)
             {
                 return [];
             }
 
+            // An empty answer counts too: nothing is left unread.
+            List<InboxMessage> messages = response.Result.Messages ?? [];
             inboxRecordCount =  BusinessFacade.Instance.LoggedInAgentUserId.ToUpper() == "AGENTDEMO" ? 
-                                response.Result.Messages.Count : response.Result.TotalUnreadCount;
+                                messages.Count : response.Result.TotalUnreadCount;
             inboxMessageCount = BusinessFacade.Instance.LoggedInAgentUserId.ToUpper() == "AGENTDEMO" ?
-                                response.Result.Messages.Count : response.Result.TotalUnreadMessages;
-            return response.Result.Messages!;
+                                messages.Count : response.Result.TotalUnreadMessages;
+            return messages;
         }
         public async Task NavigateToNBMessages(NBPolicySummary? policyDetails)
         {
