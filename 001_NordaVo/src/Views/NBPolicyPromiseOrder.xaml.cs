@@ -1,3 +1,5 @@
+using NordaVo.ViewModels;
+
 namespace NordaVo.Views;
 
 /// <summary>
@@ -13,4 +15,9 @@ public partial class NBPolicyPromiseOrder : ContentView
     public event EventHandler CloseTapped;
 
     private void OnCloseTapped(object sender, EventArgs e) => CloseTapped?.Invoke(sender, e);
+
+    /// <summary>
+    /// Orders the policy promise to the chosen address.
+    /// </summary>
+    private async void OnPlaceOrderTapped(object sender, EventArgs e) => await ((NewBusinessPolicyDetailsViewModel)BindingContext).RequestPolicyPromise();
 }

@@ -1,3 +1,5 @@
+using NordaVo.ViewModels;
+
 namespace NordaVo.Views;
 
 /// <summary>
@@ -17,4 +19,10 @@ public partial class NBPolicyRequirementTemplate : ContentView
     private void OnUploadTapped(object sender, EventArgs e) => UploadClicked?.Invoke(this, e);
 
     private void OnReplyTapped(object sender, EventArgs e) => ReplyClicked?.Invoke(this, e);
+
+    /// <summary>
+    /// Opens the requirement's status history.
+    /// </summary>
+    private async void OnHistoryTapped(object sender, EventArgs e) =>
+        await ((NewBusinessPolicyDetailsViewModel)Parent.BindingContext).ViewRequirementStatusHistory((NBPolicyRequirement)BindingContext);
 }

@@ -43,7 +43,8 @@ namespace NordaVo.Tests.Views
             NBPolicyRequirement exam = details.NBPolicyDetails.ActionInProgressList[0];
             await WaitUntil(() => exam.IsStatusHistoryAvailable);
 
-            await RetryUntil(() => details.ViewRequirementStatusHistory(exam), () => CurrentPage is NewBusinessRequirementHistoryView);
+            var template = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, item => item.BindingContext == exam);
+            await TapUntil(Find<CustomButton>(template, button => button.Text == "HISTORY"), () => CurrentPage is NewBusinessRequirementHistoryView);
             var history = (NewBusinessRequirementHistoryViewModel)CurrentPage.BindingContext;
             Assert.Equal(new[] { "11/05/2026", "11/20/2026" }, history.NBRequirementStatusList.Select(status => status.StatusEventDate));
             Assert.Equal(("L7000101", "Exam Partners"), (history.PolicyNumber, history.FacilityName));
@@ -79,7 +80,7 @@ namespace NordaVo.Tests.Views
             using PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(new MemoryStream(pdf), PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly);
             Assert.Equal(2, document.PageCount);
             Assert.False(details.HasActionsRequired);
-            Assert.Equal("Transfer Form", Assert.Single(details.NBPolicyDetails.ActionInProgressList).Requirement);
+            Assert.False(Assert.Single(details.NBPolicyDetails.ActionInProgressList, item => item.Requirement == "Transfer Form").CanUploadForms);
 
             PlatformHost.Device.NextFile = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "form.pdf");
             File.WriteAllBytes(PlatformHost.Device.NextFile, pdf);
@@ -113,12 +114,16 @@ namespace NordaVo.Tests.Views
             Assert.Equal(4, details.CaseTrackerStatusList.Count(stage => stage.IsCompleted));
             Assert.Equal(("Signed by Client", "6/6", "In Process"), (details.CurrentStatus, details.CurrentStatusIndex, details.CurrentStatusDescription));
             Assert.Equal("Resend", details.DeliveryButtonText);
+            var overview = Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate;
+            Assert.NotNull(Find<Label>(overview, label => label.Text == "6/6"));
 
-            await Act(details, "Resend");
+            await WaitUntil(() => !details.Navigator.IsBusy);
+            TapButton(overview, "Resend");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal(("eDelivery Re-Sent Successfully", "Sent to: carla.evans@mail.example"), (details.UnlockResendTitle, details.SentEmail));
 
-            details.IsUnlockResendPopupVisible = false;
+            Tap(Find<UnlockResendPopup>(CurrentPage));
+            Assert.False(details.IsUnlockResendPopupVisible);
             await Act(details, "Resend");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal("Too Many Attempts", details.UnlockResendTitle);
@@ -134,7 +139,7 @@ namespace NordaVo.Tests.Views
 
             details.PolicyPromiseAddressSelectedCommand.Execute("CLIENT");
             Assert.Equal("Your Client’s Policy Promise will be mailed after the eDelivery is completed.", details.PolicyPromiseMessage);
-            await RetryUntil(details.RequestPolicyPromise, () => details.IsPolicyPromiseStatusPopupVisible);
+            await TapUntil(Find<CustomButton>(Find<NBPolicyPromiseOrder>(CurrentPage), button => button.Text == "PLACE ORDER"), () => details.IsPolicyPromiseStatusPopupVisible);
 
             NewBusinessPolicyDetailsViewModel again = await OpenCase("L7000303", "Outstanding eDelivery");
             Assert.True(again.IsPolicyPromiseRequested);
