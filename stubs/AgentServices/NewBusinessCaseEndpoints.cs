@@ -42,6 +42,18 @@ namespace AgentServices
                     details[name] = policy.Number(name).ToString(CultureInfo.InvariantCulture);
                 }
 
+                // The case's transfers are the agent's transfers of the policy.
+                details["TransferStatus"] = new JsonArray(store.BusinessOf(agent, "Transfers").Where(item => item.Text("PolicyNumber") == policy.Text("PolicyNumber"))
+                    .Select(item => (JsonNode)new JsonObject
+                    {
+                        ["TransferCompany"] = item.Text("ReplacedCompany"),
+                        ["TransferInsuredName"] = item.Text("InsuredOrAnnuitantName"),
+                        ["TransferStatus"] = item.Text("TransferStatus"),
+                        ["TransferDateReceived"] = item.Text("ReceivedDate"),
+                        ["TransferAmtExpected"] = item.Number("FundExpected").ToString(CultureInfo.InvariantCulture),
+                        ["TransferAmtReceived"] = item.Number("FundReceived").ToString(CultureInfo.InvariantCulture)
+                    }).ToArray());
+
                 return Results.Json(details);
             });
 

@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.CompilerServices;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
-using NordaVo.Model;
-using NordaVo.Utility;
-using NordaVo.ViewModel;
+using NordaVo.Models;
+using NordaVo.Utilities;
+using NordaVo.ViewModels;
 
 namespace NordaVo.Views
 {

@@ -291,6 +291,20 @@ namespace NordaVo.Utilities
     }
 
     /// <summary>
+    /// User activity log constants.
+    /// </summary>
+    public static class ULAConstant
+    {
+        /// <summary>
+        /// User activity event ids, by what was done.
+        /// </summary>
+        public static class ActivityIDType
+        {
+            public const int InFormSectionExpanded = 256;
+        }
+    }
+
+    /// <summary>
     /// User activity event ids.
     /// </summary>
     public static class UserActivityLogType

@@ -125,18 +125,23 @@ namespace NordaVo.ViewModels
         private async Task<List<InboxMessage>> FetchInboxMessages(int pageIndex = 0)
         {
             ServiceResponse<InboxMessagesResponse> response = await InboxHandler.GetInboxMessages(pageIndex);
-            if (!HandleServiceCallErrors(response, showErrorPopup: false) || response.Result is null)
+            if (!HandleServiceCallErrors(response, showErrorPopup: false) || response.Result is null
+                || !response.Result.Messages.HasValidItem())
             {
+                // The services answer an empty inbox as an error: with no first page nothing is left unread.
+                if (pageIndex == 0)
+                {
+                    inboxRecordCount = inboxMessageCount = 0;
+                }
+
                 return [];
             }
 
-            // An empty answer counts too: nothing is left unread.
-            List<InboxMessage> messages = response.Result.Messages ?? [];
             inboxRecordCount =  BusinessFacade.Instance.LoggedInAgentUserId.ToUpper() == "AGENTDEMO" ? 
-                                messages.Count : response.Result.TotalUnreadCount;
+                                response.Result.Messages.Count : response.Result.TotalUnreadCount;
             inboxMessageCount = BusinessFacade.Instance.LoggedInAgentUserId.ToUpper() == "AGENTDEMO" ?
-                                messages.Count : response.Result.TotalUnreadMessages;
-            return messages;
+                                response.Result.Messages.Count : response.Result.TotalUnreadMessages;
+            return response.Result.Messages!;
         }
         public async Task NavigateToNBMessages(NBPolicySummary? policyDetails)
         {

@@ -75,6 +75,13 @@ namespace NordaVo.Tests.Views
             Assert.Contains(sections[0].SubSections[1].Fields, field => field.FieldName == "Status" && field.FieldValue == "Active");
             Assert.Equal("3200.00", sections[1].SubSections[0].Fields[0].FieldValue);
 
+            var tabs = Find<TabbedCarouselView>(CurrentPage);
+            await WaitUntil(() => tabs.ItemSource.Any(tab => tab.Title == "POLICY"));
+            var policyTab = tabs.ItemSource.First(tab => tab.Title == "POLICY").CarouselItemTemplate;
+            var card = Find<Label>(policyTab, label => label.Text == "Policy Information");
+            Tap((View)card.Parent);
+            Assert.True(((SubSection)card.BindingContext).IsExpanded);
+
             FlipTo("TRANSACTIONS");
             await WaitUntil(() => policy.GroupedTransactionsList?.Values.Sum(list => list.Count) == 3 && policy.FilterCategoryList != null);
             policy.FilterStartDate = "01 Oct, 2026";

@@ -1,5 +1,7 @@
 using NordaVo.Controls;
+using CommunityToolkit.Mvvm.Messaging;
 using NordaVo.Models;
+using NordaVo.Utilities;
 using NordaVo.ViewModels;
 using NordaVo.Views;
 using Xunit;
@@ -58,12 +60,16 @@ namespace NordaVo.Tests.Views
 
             try
             {
+                await WaitUntil(() => Find<InboxMessageTemplate>(CurrentPage) != null);
                 Tap(Find<Label>(Find<InboxMessageTemplate>(CurrentPage), label => label.Text == "Mark as read"));
                 await WaitUntil(() => Messages().Count(message => (bool)message["IsRead"]) == 2);
                 Assert.Single(inbox.InboxMessageList);
 
                 await RetryUntil(() => { inbox.RightNavigationCommand.Execute(null); return Task.CompletedTask; }, () => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
                 Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
+                WeakReferenceMessenger.Default.Send(new StringValueChangedMessage(NotificationString.UNREAD_MESSAGE, "change"));
+                await WaitUntil(() => !inbox.IsCardsLoading);
+                Assert.Equal(string.Empty, inbox.TitleCount);
             }
             finally
             {

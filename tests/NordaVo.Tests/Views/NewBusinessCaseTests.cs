@@ -54,6 +54,8 @@ namespace NordaVo.Tests.Views
         public async Task TwoPhotosOfARequirementAreUploadedAsOnePdfAndTheRequirementIsReceived()
         {
             NewBusinessPolicyDetailsViewModel details = await OpenCase("A8000202", "Pending New Business");
+            Assert.True(Find<NBTransferDetails>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate).IsVisible);
+            Assert.Equal(new[] { "Fabrikam Life", "Northwind Annuity" }, details.NBPolicyDetails.TransferDetailsList.Select(transfer => transfer.TransferCompany));
             var requirement = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, template => (template.BindingContext as NBPolicyRequirement)?.Requirement == "Transfer Form");
             PlatformHost.Device.NextFile = Photo("first.png");
             await RetryUntil(() =>
@@ -94,7 +96,10 @@ namespace NordaVo.Tests.Views
             NewBusinessPolicyDetailsViewModel details = await OpenCase("L7100404", "Pending New Business", "MWILLIAMS", "Manager#2024");
             Assert.Equal(1, (await newBusiness.GetNBCountWithNewMessages()).Result);
 
-            details.DisplaySelectedMessageThread(Assert.Single(details.UnreadNBMessageList), true);
+            var messages = Find<TabbedCarouselView>(CurrentPage).ItemSource.First(tab => tab.Title == "MESSAGES").CarouselItemTemplate;
+            MessageDetails unread = Assert.Single(details.UnreadNBMessageList);
+            Tap(Find<Border>(messages, message => message.BindingContext == unread));
+            Assert.True(details.IsNBPolicyMessageThreadVisible);
             details.MessageEntryText = "The client signs it today.";
             await details.SendMessage();
 
