@@ -20,6 +20,36 @@ public partial class CustomCalendar : ContentView
     
     #endregion
 
+    #region Marked days
+
+    private Dictionary<DateTime, Color> markedDays = new();
+
+    /// <summary>
+    /// Gets the month the calendar shows.
+    /// </summary>
+    public DateTime DisplayedMonth => currentDate;
+
+    /// <summary>
+    /// Fills the given days with their colours, as a view-only calendar marks them.
+    /// </summary>
+    public void MarkDays(Dictionary<DateTime, Color> days)
+    {
+        markedDays = days;
+        if (currentSelection == CalendarSelection.Day)
+        {
+            SetDaySelectionLayout();
+        }
+    }
+
+    /// <summary>
+    /// The colour of a day of the shown month that is marked; none for other cells.
+    /// </summary>
+    private Color GetMark(CalendarCell item) =>
+        !item.IsDisabled && int.TryParse(item.Text, out int day) && day <= DateTime.DaysInMonth(currentDate.Year, currentDate.Month)
+        && markedDays.TryGetValue(new DateTime(currentDate.Year, currentDate.Month, day), out Color color) ? color : null;
+
+    #endregion
+
     #region Templates
 
     /// <summary>
@@ -76,7 +106,7 @@ public partial class CustomCalendar : ContentView
 
             void ApplySelection()
             {
-                cell.CellFillColor = item.IsSelected ? GetResource<Color>("Green1") : Colors.Transparent;
+                cell.CellFillColor = item.IsSelected ? GetResource<Color>("Green1") : GetMark(item) ?? Colors.Transparent;
                 cell.CellTextColor = item.IsDisabled ? GetResource<Color>("Gray5") : item.IsSelected ? Colors.White : GetResource<Color>("Gray9");
             }
 

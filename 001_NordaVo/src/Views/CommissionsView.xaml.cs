@@ -11,6 +11,8 @@ public partial class CommissionsView : LoggedInBaseView
 {
     private CommissionsViewModel CommissionsVM => BindingContext as CommissionsViewModel;
 
+    private CommissionCalendarTab calendarTab;
+
     public CommissionsView()
     {
         InitializeComponent();
@@ -28,13 +30,24 @@ public partial class CommissionsView : LoggedInBaseView
         // Position 1 is the PAYABLE tab built in SetCarouselTabs.
         if (e.PropertyName == nameof(CommissionsViewModel.FlipToPayableCommissionsTab) && CommissionsVM.FlipToPayableCommissionsTab)
             carouselView.CurrentPosition = 1;
+
+        // Another company's calendar, for the month shown.
+        if (e.PropertyName == nameof(CommissionsViewModel.SelectedCompany) && CommissionsVM.CalendarCompanyList != null && !CommissionsVM.IsCalendarLoading)
+            _ = FillCalendar();
     }
 
     private void SetCarouselTabs()
     {
         var pendingTab = new PendingGrossTab { BindingContext = BindingContext };
         var payableTab = new PayableGrossTab { BindingContext = BindingContext };
-        var calendarTab = new CommissionCalendarTab { BindingContext = BindingContext };
+        calendarTab = new CommissionCalendarTab { BindingContext = BindingContext };
+        calendarTab.CommissionCalendarMonthChanged += async (sender, e) => await FillCalendar();
+        // The commission calendar only shows: CANCEL and DONE return it to the chosen day's month.
+        calendarTab.Calendar.CloseCalendarTapped += async (sender, e) =>
+        {
+            calendarTab.Calendar.OpenCalendar();
+            await FillCalendar();
+        };
         pendingTab.ContentScrolled += (sender, e) => OnCarouselTabContentScrolled(carouselView, e);
         payableTab.ContentScrolled += (sender, e) => OnCarouselTabContentScrolled(carouselView, e);
         calendarTab.ContentScrolled += (sender, e) => OnCarouselTabContentScrolled(carouselView, e);
@@ -108,6 +121,22 @@ public partial class CommissionsView : LoggedInBaseView
         if (cii.Title == "STATEMENTS")
             await CommissionsVM.FillStatementTab();
         else if (cii.Title == "CALENDAR" && await CommissionsVM.FillCalendarTab())
-            await CommissionsVM.FillCommissionCalendarData(DateTime.Today);
+            await FillCalendar();
+    }
+
+    /// <summary>
+    /// Loads the selected company's commission calendar for the month shown, and marks its cut-off and pay days.
+    /// </summary>
+    private async Task FillCalendar()
+    {
+        await CommissionsVM.FillCommissionCalendarData(calendarTab.Calendar.DisplayedMonth);
+        var days = new Dictionary<DateTime, Color>();
+        foreach (CommissionCalender day in CommissionsVM.commissionCalenderData ?? new List<CommissionCalender>())
+        {
+            days[day.CommissionCutOffDate.ToDate().Date] = (Color)Application.Current.Resources["Orange1"];
+            days[day.CommissionPayDate.ToDate().Date] = (Color)Application.Current.Resources["Green1"];
+        }
+
+        calendarTab.Calendar.MarkDays(days);
     }
 }

@@ -51,6 +51,9 @@ namespace NordaVo.Tests.Views
             carousel.CurrentPosition = 3;
             await WaitUntil(() => commissions.CalendarCompanyList?.Count == 2 && !commissions.IsCalendarLoading);
             Assert.Equal("NordaVo Life", commissions.SelectedCompany);
+
+            commissions.SelectedCompany = "NordaVo Annuity";
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?.All(day => day.Company == "NordaVo Annuity") == true);
         }
 
         private async Task<CommissionsView> OpenCommissions(string widgetTitle)
