@@ -434,7 +434,7 @@ namespace NordaVo.Business
             };
 
             // Get Agent List Joined By comma
-            var writingAgentNumbers = BusinessFacade.Instance.AgentProfile.ActiveAgentNumbers.ToCommaSeparatedString(true, "'");
+            var writingAgentNumbers = GetWritingAgentNumbers();
 
             // Set Condition Values
             var queryParam = $"$start_index={startIndex}&$count=20&$orderby=ClientLastName+ASC&$filter=\"AgentNumber\"+in+({writingAgentNumbers})+AND+\"ClientFullName\"!=''";
@@ -617,7 +617,7 @@ namespace NordaVo.Business
             var quoteEscapedName = Helpers.GetQuoteEscapedText(searchItem);
 
             // Get Agent List Joined By comma
-            var writingAgentNumbers = BusinessFacade.Instance.AgentProfile.ActiveAgentNumbers.ToCommaSeparatedString(true, "'");
+            var writingAgentNumbers = GetWritingAgentNumbers();
 
             string condition = string.Empty;
 
@@ -731,6 +731,19 @@ namespace NordaVo.Business
             var insured =  clientName == item.InsuredClientName || BusinessFacade.Instance.CurrentAgentUserId.ToUpper() == "AGENTDEMO"  ? item.SystemCode == "LSWVTG" ? "Annuitant" :"Insured" : string.Empty;
 
             return $"{(string.IsNullOrWhiteSpace(insured) ? owner : $"{insured}, {owner}")}".Trim().Trim(',');
+        }
+
+        /// <summary>
+        /// The agent numbers whose clients the queries ask for, quoted and joined by commas: the downline agents'
+        /// while the agent acts for one of them, else the agent's own.
+        /// </summary>
+        private static string GetWritingAgentNumbers()
+        {
+            AgentProfileResponse profile = BusinessFacade.Instance.AgentProfile;
+            List<string> agentNumbers = string.IsNullOrWhiteSpace(BusinessFacade.Instance.DownlineAgentUserId)
+                ? profile.ActiveAgentNumbers
+                : (profile.DownlineAgentNumbers ?? string.Empty).Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries).ToList();
+            return agentNumbers.ToCommaSeparatedString(true, "'");
         }
         #endregion Private Methods
     }

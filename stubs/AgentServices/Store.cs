@@ -181,8 +181,10 @@ namespace AgentServices
                 return null;
             }
 
+            // The agent acted for comes in WritingAgentUserId, else in UserId.
+            string writingAgentId = Decrypt(request.Headers["WritingAgentUserId"].FirstOrDefault());
             string userId = request.Headers["UserId"].ToString();
-            string actingId = string.IsNullOrEmpty(userId) ? signedIn.UserName : Decrypt(userId);
+            string actingId = !string.IsNullOrEmpty(writingAgentId) ? writingAgentId : string.IsNullOrEmpty(userId) ? signedIn.UserName : Decrypt(userId);
             if (string.Equals(actingId, signedIn.UserName, StringComparison.OrdinalIgnoreCase))
             {
                 return signedIn;

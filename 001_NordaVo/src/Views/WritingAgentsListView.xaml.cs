@@ -1,3 +1,5 @@
+using NordaVo.ViewModels;
+
 namespace NordaVo.Views;
 
 /// <summary>
@@ -19,9 +21,35 @@ public partial class WritingAgentsListView : LoggedInBaseView
     {
         if (sender is BindableObject card && card.BindingContext is WritingAgent agent)
         {
-            // The signed-in agent itself ends the acting for a downline agent.
-            BusinessFacade.Instance.DownlineAgentUserId = agent.UserId == BusinessFacade.Instance.LoggedInAgentUserId ? null : agent.UserId;
-            await CurrentViewModel.NavigateToMenuItemPage(PageName.Home);
+            await ActFor(agent.UserId);
+        }
+    }
+
+    /// <summary>
+    /// The signed-in agent's own line ends the acting for a downline agent.
+    /// </summary>
+    private async void OnOwnBusinessTapped(object sender, TappedEventArgs e) => await ActFor(BusinessFacade.Instance.LoggedInAgentUserId);
+
+    private async Task ActFor(string userId)
+    {
+        BusinessFacade.Instance.DownlineAgentUserId = userId == BusinessFacade.Instance.LoggedInAgentUserId ? null : userId;
+        await CurrentViewModel.NavigateToMenuItemPage(PageName.Home);
+    }
+
+    /// <summary>
+    /// Searches the agents as the text changes; no text shows them all again.
+    /// </summary>
+    private async void OnAgentSearchTextChanged(object sender, TextChangedEventArgs e)
+    {
+        var viewModel = (WritingAgentsListViewModel)BindingContext;
+        viewModel.IsEmptySearchResults = false;
+        if (string.IsNullOrWhiteSpace(e.NewTextValue))
+        {
+            viewModel.ResetAgentList();
+        }
+        else
+        {
+            await viewModel.FillPageData();
         }
     }
 }

@@ -48,7 +48,26 @@ namespace NordaVo.Tests.Views
 
             Assert.Equal("JSMITH", BusinessFacade.Instance.DownlineAgentUserId);
             Assert.Equal(3, actingHome.AgentOverview.AgentNewBusinessCases.TotalNumberOfCases);
-            BusinessFacade.Instance.DownlineAgentUserId = null;
+            try
+            {
+                await TapUntil(Find<InforceWidget>(CurrentPage), () => CurrentPage is ClientInformationView);
+                var clients = (ClientInformationViewModel)CurrentPage.BindingContext;
+                await WaitUntil(() => clients.ClientList?.Count == 3);
+
+                await WaitUntil(() => !clients.Navigator.IsBusy);
+                await clients.NavigateToMenuItemPage(PageName.WritingAgents);
+                await WaitUntil(() => CurrentPage is WritingAgentsListView);
+                var list = (WritingAgentsListViewModel)CurrentPage.BindingContext;
+                await WaitUntil(() => list.WritingAgentsList?.Count == 1);
+                Type(CurrentPage, "Search agents", "Nobody");
+                await WaitUntil(() => list.IsEmptySearchResults);
+                await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Maria Williams"), () => CurrentPage is HomeView);
+                Assert.Null(BusinessFacade.Instance.DownlineAgentUserId);
+            }
+            finally
+            {
+                BusinessFacade.Instance.DownlineAgentUserId = null;
+            }
         }
 
         [Fact]
