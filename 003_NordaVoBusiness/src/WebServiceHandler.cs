@@ -63,7 +63,10 @@ namespace NordaVo.Business
         /// </summary>
         public async Task<Stream> GetDataStreamAsync(string url)
         {
-            using HttpResponseMessage response = await SendAsync(new Uri(url), new ServiceUrlInfo { RequestType = WebServiceRequestType.Get }, null);
+            // The file's host is reached at the address the settings give it.
+            var uri = new Uri(url);
+            var address = new Uri(AppSettings.GetHostAddress(uri.Host) + uri.PathAndQuery.TrimStart('/'));
+            using HttpResponseMessage response = await SendAsync(address, new ServiceUrlInfo { RequestType = WebServiceRequestType.Get }, null);
             return await ReadStream(response);
         }
 

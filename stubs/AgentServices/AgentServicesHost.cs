@@ -1,7 +1,8 @@
 // Stand-in for the agents' web services: builds the web app with every endpoint. The sign-in service is
 // under /signin/, the news blog under /blog/, the portal content service under /portal/ and the agents'
 // portal site, each of whose pages carries the site's menu (Data/portal.html), under /portalsite/; the
-// featured videos' pages under /videos/.
+// featured videos' pages under /videos/, the web forms site (quick quote, e-application) under /forms/, and
+// the insurer's site of service forms (Data/serviceforms.html) and their PDFs under /insurer/.
 namespace AgentServices
 {
     /// <summary>
@@ -26,6 +27,9 @@ namespace AgentServices
             ContentEndpoints.Map(app.MapGroup("/portal"));
             app.MapGet("/portalsite/{**page}", (Store store) => Results.Content(store.ReadText("portal.html"), "text/html"));
             app.MapGet("/videos/{page}", (string page, Store store) => ContentEndpoints.VideoPage(page, store));
+            app.MapGet("/forms/{**page}", (string page) => ContentEndpoints.WebFormPage(page));
+            app.MapGet("/insurer/customer/mobile/service-forms", (Store store) => Results.Content(store.ReadText("serviceforms.html"), "text/html"));
+            app.MapGet("/insurer/forms/{form}.pdf", (string form, Store store) => ContentEndpoints.ServiceForm(form, store));
             UserActivityEndpoints.Map(app);
             HomeEndpoints.Map(app);
             CommissionEndpoints.Map(app);

@@ -2,6 +2,7 @@
 // user-level configuration, from the seeded data; and the page of each featured video it names.
 using System.Net;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace AgentServices
 {
@@ -16,6 +17,25 @@ namespace AgentServices
 
             portal.MapGet("/enterprise/v1/getconfiguration", (HttpRequest request, Store store) =>
                 store.SignedInAgent(request) == null ? Answers.Unauthorized() : Results.Json(store.ReadData("configuration.json")));
+        }
+
+        /// <summary>
+        /// A page of the web forms site: the quick quote or the e-application, with its form.
+        /// </summary>
+        public static IResult WebFormPage(string page)
+        {
+            string title = page.StartsWith("quote/", StringComparison.OrdinalIgnoreCase) ? "Quick Quote" : "eApp";
+            return Results.Content($"<html><head><title>{title}</title></head><body><h1>{title}</h1><form method=\"post\"></form></body></html>", "text/html");
+        }
+
+        /// <summary>
+        /// A service form that the service forms page links, as a PDF with its title; a form the page does not
+        /// link is not found.
+        /// </summary>
+        public static IResult ServiceForm(string form, Store store)
+        {
+            Match link = Regex.Match(store.ReadText("serviceforms.html"), $"href=\"[^\"]*/forms/{Regex.Escape(form)}\\.pdf\">([^<]+)</a>");
+            return link.Success ? Results.File(PolicyEndpoints.RenderPdf(WebUtility.HtmlDecode(link.Groups[1].Value), "Service form"), "application/pdf") : Results.NotFound();
         }
 
         /// <summary>

@@ -138,20 +138,22 @@ namespace AgentServices
         /// <summary>
         /// A PDF of the document: its type, policy, client and date, one line each.
         /// </summary>
-        private static byte[] RenderDocument(JsonObject policy, JsonObject document)
+        private static byte[] RenderDocument(JsonObject policy, JsonObject document) => RenderPdf(
+            document.Text("DocumentType"),
+            $"Policy {policy.Text("PolicyNumber")}",
+            $"Owner {policy.Text("OwnerClientName") ?? policy.Text("InsuredFullName")}",
+            $"Dated {DateTime.Parse(document.Text("DocumentDate"), CultureInfo.InvariantCulture):MM/dd/yyyy}");
+
+        /// <summary>
+        /// A one-page PDF of the lines.
+        /// </summary>
+        public static byte[] RenderPdf(params string[] lines)
         {
             using var pdf = new PdfDocument();
             PdfPage page = pdf.AddPage();
             using (XGraphics graphics = XGraphics.FromPdfPage(page))
             {
                 var font = new XFont("DejaVu Sans", 12);
-                string[] lines =
-                {
-                    document.Text("DocumentType"),
-                    $"Policy {policy.Text("PolicyNumber")}",
-                    $"Owner {policy.Text("OwnerClientName") ?? policy.Text("InsuredFullName")}",
-                    $"Dated {DateTime.Parse(document.Text("DocumentDate"), CultureInfo.InvariantCulture):MM/dd/yyyy}"
-                };
                 for (int i = 0; i < lines.Length; i++)
                 {
                     graphics.DrawString(lines[i], font, XBrushes.Black, new XPoint(50, 60 + (i * 20)));

@@ -51,6 +51,8 @@ namespace NordaVo.Platform
             AppSettings.HostAddresses["agentblog.example"] = address + "blog/";
             AppSettings.HostAddresses["www.portal.example"] = address + "portalsite/";
             AppSettings.HostAddresses["videos.agents.example"] = address + "videos/";
+            AppSettings.HostAddresses["forms.example"] = address + "forms/";
+            AppSettings.HostAddresses["www.insurer.example"] = address + "insurer/";
             AppSettings.EncryptionKey = encryptionKey;
         }
 

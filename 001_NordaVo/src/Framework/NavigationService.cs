@@ -59,9 +59,10 @@ namespace NordaVo.Framework
 
             try
             {
-                // Asking for the page already recorded as current does nothing; CurrentPage is not
-                // changed in this class.
-                if (page == CurrentPage)
+                // Asking again for the page already recorded as current does nothing, unless it is
+                // asked for with arguments (another portal section, another web form); CurrentPage is
+                // not changed in this class.
+                if (page == CurrentPage && !args.HasValidItem(false))
                 {
                     return;
                 }

@@ -41,6 +41,7 @@ public partial class PortalContentView : LoggedInBaseView
         if (sender is BindableObject label && label.BindingContext is PortalContentMenu menu && menu.IsLink)
         {
             PortalContentVM.DisplayWebContent(menu.Title, menu.Link);
+            webView.IsVisible = true;
         }
     }
 }

@@ -17,7 +17,7 @@ public class WebFormsViewModel : BaseViewModel
         {
             base.Init(args);
 
-            IsLoading = true;
+            HasBackNavigation = IsLoading = true;
             PageTitle = contentTitle;
 
             AnalyticsHelper.LogScreenToGoogleAnalytics(contentTitle);

@@ -175,8 +175,15 @@ namespace NordaVo.Tests.Views
             await TapUntil(Find<Label>(home, label => label.Text == "Service Forms"), () => CurrentPage is ServiceFormsView);
             var forms = (ServiceFormsViewModel)CurrentPage.BindingContext;
 
-            await forms.HandleWebPageNavigation("tel:800-555-0123", false);
-            Assert.Contains("dial 8005550123", NordaVo.Platform.PlatformHost.Actions);
+            var page = (IWebViewController)Find<WebView>(CurrentPage);
+            await WaitUntil(() => !forms.IsLoading);
+            page.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "tel:800-555-0123"));
+            await WaitUntil(() => NordaVo.Platform.PlatformHost.Actions.Contains("dial 8005550123"));
+            await RetryUntil(() => { page.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.insurer.example/forms/beneficiary-change.pdf")); return Task.CompletedTask; }, () => CurrentPage is ShowPdfView);
+            var pdf = (ShowPdfViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => !pdf.IsLoading && !string.IsNullOrEmpty(pdf.DocumentName));
+            Assert.True(pdf.IsDocumentAvailable);
+            await RetryUntil(pdf.Navigator.NavigateBack, () => CurrentPage is ServiceFormsView);
             await RetryUntil(() => forms.HandleWebPageNavigation("https://www.insurer.example/customer/ContactUs", false), () => CurrentPage is SupportView);
         }
 
@@ -193,6 +200,11 @@ namespace NordaVo.Tests.Views
             Assert.Equal(new[] { "Annuities", "Life Insurance" }, portal.ContentMenu[0].SubMenu.Select(menu => menu.Title));
             await TapUntil(compliance(), () => portal.PageTitle == "Back");
             Assert.Equal("https://www.portal.example/agent/training/compliance?disableua=1&disablega=1", portal.WebSourceUrl);
+            Assert.True(Find<WebView>(CurrentPage).IsVisible);
+
+            await WaitUntil(() => !portal.Navigator.IsBusy);
+            await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Sales & Marketing"), () => CurrentPage.BindingContext != portal);
+            Assert.Equal("Sales & Marketing", ((PortalContentViewModel)CurrentPage.BindingContext).PageTitle);
         }
 
         private async Task<MailingPreferencesViewModel> OpenMailingPreferences()
