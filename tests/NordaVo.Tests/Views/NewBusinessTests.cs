@@ -39,7 +39,7 @@ namespace NordaVo.Tests.Views
             View tile = tiles.Children.Cast<View>().First(item => ((QuickFilterInfo)item.BindingContext).FilterTitle == "90+ Days old Transfers (Will be closed at 180)");
             await TapUntil(tile, () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => newBusiness.TransferOriginList?.Count == 2 && !newBusiness.IsCardsLoading);
+            await WaitUntil(() => newBusiness.TransferOriginList?.Count == 2 && newBusiness.TransferList?.Count > 0 && !newBusiness.IsCardsLoading);
 
             Assert.Equal(2, newBusiness.TotalTransfers);
             TransferInfo transfer = Assert.Single(newBusiness.TransferList);
