@@ -35,7 +35,7 @@ namespace AgentServices
                 }
 
                 var saved = (JsonObject)store.Business[agent.UserName]["Preferences"];
-                saved["NotificationPreferences"] = body["NotificationPreferences"]?.DeepClone();
+                Merge(saved["NotificationPreferences"]["Category"].AsArray(), body?["NotificationPreferences"]?["Category"] as JsonArray);
                 saved["MobileNo"] = body.Text("MobileNo");
                 saved["UserConfirmed"] = body.Flag("UserConfirmed");
                 return Results.Json(true);
@@ -130,6 +130,31 @@ namespace AgentServices
                         .Select(profile => new { FullName = profile["ProfileInfo"].Text("FullName"), UserId = profile.Text("UserName") })
                 });
             });
+        }
+
+        /// <summary>
+        /// Saves the agent's choices the app sends, each item's channels and frequency, into the saved
+        /// notifications: the titles, texts and which channels show stay the services', and an item not sent
+        /// keeps its choices. A frequency of 0 is none sent.
+        /// </summary>
+        private static void Merge(JsonArray saved, JsonArray sent)
+        {
+            foreach (JsonNode item in sent?.SelectMany(category => category["NotificationSubCategory"]?.AsArray() ?? new JsonArray()) ?? Enumerable.Empty<JsonNode>())
+            {
+                JsonNode savedOptin = saved.SelectMany(category => category["NotificationSubCategory"].AsArray())
+                    .FirstOrDefault(existing => existing.Number("NotificationSubTypeId") == item.Number("NotificationSubTypeId"))?["Optin"];
+                if (savedOptin == null || item["Optin"] is not JsonNode optin)
+                {
+                    continue;
+                }
+
+                savedOptin["IsEmailSelected"] = optin.Flag("IsEmailSelected");
+                savedOptin["IsSMSSelected"] = optin.Flag("IsSMSSelected");
+                if (optin.Number("Frequency") > 0)
+                {
+                    savedOptin["Frequency"] = optin.Number("Frequency");
+                }
+            }
         }
     }
 }

@@ -35,6 +35,12 @@ public partial class TrainingView : LoggedInBaseView
 
     private void OnCalendarDateSelected(object sender, DateTime date) => TrainingVM.FillTrainingListForTheDate(date);
 
+    /// <summary>
+    /// The trainings of the month the arrows move to, with their days marked.
+    /// </summary>
+    private async void OnCalendarMonthChanged(object sender, DateTime month) =>
+        eventsCalendar.SetCalendarMonth(await TrainingVM.FillTrainingListForTheMonth(month, true));
+
     private void OnRegisterTapped(object sender, EventArgs e)
     {
         if (sender is BindableObject button && button.BindingContext is TrainingEvent training)

@@ -26,11 +26,17 @@ namespace NordaVo.Tests.Views
             Assert.False(alert.Optin.IsSMSSelected);
 
             alert.Optin.IsSMSSelected = true;
+            NotificationItem digest = preferences.SummaryDigestNotificationList.First(item => item.NotificationSubTypeId != 3);
+            Assert.True(digest.Optin.IsWeekly);
+            digest.Optin.IsWeekly = false;
+            digest.Optin.IsDaily = true;
             preferences.OnDisappearing();
             await WaitUntil(Saved21);
 
             PreferencesViewModel again = await OpenPreferences();
             Assert.True(again.NotificationCategoryList.SelectMany(category => category.NotificationList).First(item => item.NotificationSubTypeId == 21).Optin.IsSMSSelected);
+            Assert.Equal(new[] { "Client Intelligence", "Underwriting decisions" }, again.SummaryDigestNotificationList.Select(item => item.NotificationText));
+            Assert.True(again.SummaryDigestNotificationList[0].Optin.IsDaily);
         }
 
         [Fact]
@@ -112,6 +118,14 @@ namespace NordaVo.Tests.Views
             await training.FillTrainingListForTheMonth(DateTime.Today.AddDays(2));
             training.FillTrainingListForTheDate(DateTime.Today.AddDays(2));
             Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
+
+            var calendar = Find<EventsCalendar>(CurrentPage);
+            Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
+            await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
+            Tap(Find<CircularImageButton>(calendar, arrow => Grid.GetColumn(arrow) == 2));
+            DateTime nextMonth = DateTime.Today.AddMonths(1);
+            await WaitUntil(() => !training.IsLoading && training.GroupedTrainingList.Values.SelectMany(list => list)
+                .All(item => (item.StartDate.Year, item.StartDate.Month) == (nextMonth.Year, nextMonth.Month)));
         }
 
         [Fact]
@@ -132,7 +146,7 @@ namespace NordaVo.Tests.Views
 
             Find<CustomEditor>(page).EditorText = "Alice Carter, L7000101: the draft date.";
             await TapUntil(Find<CustomButton>(page, button => button.Text == "Call Back"), () => support.IsSuccessPopupVisible);
-            Assert.Contains(fixture.Store.Callbacks, request => request["Description"].ToString() == "Alice Carter, L7000101: the draft date." && request["UserName"].ToString().EndsWith("#A20001"));
+            Assert.Contains(fixture.Store.Callbacks, request => request["Description"].ToString() == "Alice Carter, L7000101: the draft date." && request["UserName"].ToString() == "John Smith #A20001");
         }
 
         [Fact]
