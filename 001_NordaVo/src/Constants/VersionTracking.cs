@@ -20,9 +20,17 @@ public class VersionTracking : IVersionTracking
 
     public string PreviousVersion => Microsoft.Maui.ApplicationModel.VersionTracking.PreviousVersion;
 
-    public IEnumerable<string> BuildHistory => Microsoft.Maui.ApplicationModel.VersionTracking.BuildHistory;
+    public IReadOnlyList<string> BuildHistory => Microsoft.Maui.ApplicationModel.VersionTracking.BuildHistory.ToList();
 
-    public IEnumerable<string> VersionHistory => Microsoft.Maui.ApplicationModel.VersionTracking.VersionHistory;
+    public IReadOnlyList<string> VersionHistory => Microsoft.Maui.ApplicationModel.VersionTracking.VersionHistory.ToList();
+
+    public string FirstInstalledVersion => Microsoft.Maui.ApplicationModel.VersionTracking.FirstInstalledVersion;
+
+    public string FirstInstalledBuild => Microsoft.Maui.ApplicationModel.VersionTracking.FirstInstalledBuild;
+
+    public bool IsFirstLaunchForVersion(string version) => Microsoft.Maui.ApplicationModel.VersionTracking.IsFirstLaunchForVersion(version);
+
+    public bool IsFirstLaunchForBuild(string build) => Microsoft.Maui.ApplicationModel.VersionTracking.IsFirstLaunchForBuild(build);
 
     /// <summary>
     /// Records the current version and build in the history that the other members read.

@@ -1,8 +1,7 @@
 using NordaVo.Model;
-using NordaVo.ViewModel;
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace NordaVo.Views
 {
@@ -21,16 +20,16 @@ namespace NordaVo.Views
             // Indices follow the child order in the XAML template: 0 title label, 1 toggle image,
             // 2 divider, 3 and 4 subtitle labels, 5 message list. Reordering or adding children
             // there breaks this.
-            titleGrid.Children[2].IsVisible = ! titleGrid.Children[2].IsVisible;
-            titleGrid.Children[3].IsVisible = ! titleGrid.Children[3].IsVisible;
-            titleGrid.Children[4].IsVisible = ! titleGrid.Children[4].IsVisible;
-            titleGrid.Children[5].IsVisible = ! titleGrid.Children[5].IsVisible;
+            ((View)titleGrid.Children[2]).IsVisible = !((View)titleGrid.Children[2]).IsVisible;
+            ((View)titleGrid.Children[3]).IsVisible = !((View)titleGrid.Children[3]).IsVisible;
+            ((View)titleGrid.Children[4]).IsVisible = !((View)titleGrid.Children[4]).IsVisible;
+            ((View)titleGrid.Children[5]).IsVisible = !((View)titleGrid.Children[5]).IsVisible;
 
             //change image
             var grid = titleGrid;
             var toggleImage = grid.Children[1] as Image;
             // Child 2 was just toggled, so its visibility tells whether the card is now expanded.
-            toggleImage.Source = grid.Children[2].IsVisible ? "collapse.png" : "expand.png";
+            toggleImage.Source = ((View)grid.Children[2]).IsVisible ? "collapse.png" : "expand.png";
         }
 
         void OnCheckboxTapped(object sender, System.EventArgs e)

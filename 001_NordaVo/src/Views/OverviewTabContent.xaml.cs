@@ -1,7 +1,7 @@
 #nullable disable
-using NordaVo.ViewModel;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using NordaVo.ViewModels;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace NordaVo.Views
 {
@@ -57,7 +57,7 @@ namespace NordaVo.Views
             // Does nothing when the binding context is not a HomeViewModel or is null.
             var homeBindingContext = BindingContext as HomeViewModel;
 
-            homeBindingContext?.CloseMarketingBanner();
+            homeBindingContext?.ExecuteMarketingBannerCloseCommand();
         }
     }
 }

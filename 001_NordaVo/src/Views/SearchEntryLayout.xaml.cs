@@ -1,7 +1,7 @@
 using System;
-using NordaVo.ViewModel;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using NordaVo.ViewModels;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace NordaVo.Views
 {
@@ -40,7 +40,7 @@ namespace NordaVo.Views
             // context skips the search silently.
             var viewModel = this.BindingContext as BaseViewModel;
             if (viewModel != null)
-                await viewModel.GetSearchResults();
+                await viewModel.GetSearchResults(e.NewTextValue);
         }
     }
 }
