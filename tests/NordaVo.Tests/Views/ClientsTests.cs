@@ -84,6 +84,8 @@ namespace NordaVo.Tests.Views
 
             FlipTo("TRANSACTIONS");
             await WaitUntil(() => policy.GroupedTransactionsList?.Values.Sum(list => list.Count) == 3 && policy.FilterCategoryList != null);
+            var transactions = Find<TabbedCarouselView>(CurrentPage).ItemSource.First(tab => tab.Title == "TRANSACTIONS").CarouselItemTemplate;
+            await WaitUntil(() => transactions.GetVisualTreeDescendants().OfType<TransactionItemTemplate>().Sum(group => Find<CustomListView>(group).Children.Count) == 3);
             policy.FilterStartDate = "01 Oct, 2026";
             await RetryUntil(() => { policy.ApplyFilterCommand.Execute(null); return Task.CompletedTask; }, () => policy.GroupedTransactionsList.Values.Sum(list => list.Count) == 2);
             Assert.Equal(new[] { "11/15/2026", "10/15/2026" }, policy.GroupedTransactionsList.Keys);
