@@ -109,6 +109,16 @@ namespace NordaVo.Tests.Views
 
             details.UpdateNewMessagesAsRead();
             await WaitUntil(() => newBusiness.GetNBCountWithNewMessages().Result.Result == 0);
+
+            var topic = Find<Picker>(messages);
+            topic.SelectedItem = "Payment Details";
+            Assert.Equal(new[] { "Initial Premium" }, details.NBMessageCategoryList);
+            await WaitUntil(() => topic.SelectedIndex == -1);
+            topic.SelectedItem = "Initial Premium";
+            Assert.True(details.IsNBNewMessageLayoutVisible);
+            details.MessageEntryText = "The premium is on its way.";
+            await details.SendMessage();
+            Assert.Contains(details.NBMessageList.Concat(details.UnreadNBMessageList), message => message.MessageBody.HTMLData == "The premium is on its way.");
         }
 
         [Fact]
