@@ -60,9 +60,7 @@ namespace NordaVo.Tests.Views
                 var clients = (ClientInformationViewModel)CurrentPage.BindingContext;
                 await WaitUntil(() => clients.ClientList?.Count == 3);
 
-                await WaitUntil(() => !clients.Navigator.IsBusy);
-                await clients.NavigateToMenuItemPage(PageName.WritingAgents);
-                await WaitUntil(() => CurrentPage is WritingAgentsListView);
+                await RetryUntil(() => clients.NavigateToMenuItemPage(PageName.WritingAgents), () => CurrentPage is WritingAgentsListView);
                 var list = (WritingAgentsListViewModel)CurrentPage.BindingContext;
                 await WaitUntil(() => list.WritingAgentsList?.Count == 1);
                 Type(CurrentPage, "Search agents", "Nobody");
