@@ -50,33 +50,11 @@ public partial class NBPolicyMessagesTabContent : ContentView
     /// <summary>
     /// A topic with subtopics lists them; a final topic opens its thread, or a new message about it.
     /// </summary>
-    private bool isChangingTopics;
-
     private void OnTopicSelected(object sender, EventArgs e)
     {
-        var picker = (Picker)sender;
-        if (isChangingTopics || BindingContext is not NewBusinessPolicyDetailsViewModel viewModel || picker.SelectedItem is not string topic)
+        if (BindingContext is NewBusinessPolicyDetailsViewModel viewModel && ((Picker)sender).SelectedItem is string topic && !viewModel.FillSecondaryMessageCategoryList(topic))
         {
-            return;
-        }
-
-        // The picker selects again as its topics change; that is no choice of the person's.
-        isChangingTopics = true;
-        try
-        {
-            if (viewModel.FillSecondaryMessageCategoryList(topic))
-            {
-                // No subtopic is chosen yet: the picker is cleared once this selection is done.
-                picker.Dispatcher.DispatchDelayed(TimeSpan.Zero, () => picker.SelectedItem = null);
-            }
-            else
-            {
-                viewModel.SetupNewMessageEntryLayout(topic);
-            }
-        }
-        finally
-        {
-            isChangingTopics = false;
+            viewModel.SetupNewMessageEntryLayout(topic);
         }
     }
 

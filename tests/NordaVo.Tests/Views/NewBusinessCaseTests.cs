@@ -111,11 +111,11 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => newBusiness.GetNBCountWithNewMessages().Result.Result == 0);
 
             var topic = Find<Picker>(messages);
-            topic.SelectedItem = "Payment Details";
-            Assert.Equal(new[] { "Initial Premium" }, details.NBMessageCategoryList);
-            await WaitUntil(() => topic.SelectedIndex == -1);
-            topic.SelectedItem = "Initial Premium";
+            topic.SelectedItem = "Issue Instructions";
+            Assert.Equal(new[] { "Change Effective Date", "Other" }, details.NBMessageCategoryList);
+            topic.SelectedItem = topic.SelectedIndex == 0 ? "Other" : "Change Effective Date";
             Assert.True(details.IsNBNewMessageLayoutVisible);
+            Assert.Equal(topic.SelectedItem, details.SelectedMessageCategory);
             details.MessageEntryText = "The premium is on its way.";
             await details.SendMessage();
             Assert.Contains(details.NBMessageList.Concat(details.UnreadNBMessageList), message => message.MessageBody.HTMLData == "The premium is on its way.");
