@@ -61,8 +61,7 @@ namespace NordaVo.Tests.Views
             var viewModel = (BaseViewModel)page.BindingContext;
             Type(page, "Last Name", "Smith");
             Type(page, "Email", "maria.williams@agents.example");
-            TapButton(page, "Continue");
-            await WaitUntil(() => Find<AlertPopup>(page).IsVisible);
+            await TapUntil(Find<CustomButton>(page, button => button.Text == "Continue"), () => Find<AlertPopup>(page).IsVisible);
             Assert.False(viewModel.DisplayPopup);
             TapButton(page, "OK");
 
@@ -85,8 +84,7 @@ namespace NordaVo.Tests.Views
 
             Type(page, "Username", "MWILLIAMS");
             Type(page, "Email", "maria.williams@agents.example");
-            TapButton(page, "Continue");
-            await WaitUntil(() => viewModel.IsMFAPopupVisible);
+            await TapUntil(Find<CustomButton>(page, button => button.Text == "Continue"), () => viewModel.IsMFAPopupVisible);
             await fixture.EnterPasscode(Find<MFAPopup>(page), viewModel, "MWILLIAMS");
 
             await WaitUntil(() => CurrentPage is ResetPasswordView);
