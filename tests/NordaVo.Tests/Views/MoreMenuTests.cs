@@ -204,6 +204,7 @@ namespace NordaVo.Tests.Views
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             await TapUntil(Find<Label>(home, label => label.Text == "Training Resources"), () => CurrentPage is PortalContentView);
+            await WaitUntil(() => !((BaseViewModel)CurrentPage.BindingContext).Navigator.IsBusy);
             var portal = (PortalContentViewModel)CurrentPage.BindingContext;
             Func<Label> compliance = () => Find<Label>(CurrentPage, label => label.Text == "Compliance & Ethics");
             await WaitUntil(() => portal.ContentMenu != null && compliance() != null);
