@@ -9,5 +9,5 @@ PlatformHost.Install(Path.Combine(Path.GetTempPath(), "nordavo-example"));
 PlatformHost.UseServices(address, key);
 Window window = PlatformHost.Start();
 
-Page page = window.Page is NavigationPage navigationPage ? navigationPage.CurrentPage : window.Page;
+Page page = PlatformHost.UiThread.Invoke(() => window.Page is NavigationPage navigationPage ? navigationPage.CurrentPage : window.Page);
 Console.WriteLine($"NordaVo started on {page.GetType().Name}, with the services at {address}");

@@ -40,6 +40,11 @@ namespace NordaVo.Platform
         public static ConcurrentBag<string> Actions { get; } = new();
 
         /// <summary>
+        /// Gets the phone's UI thread, on which the app runs and a person acts.
+        /// </summary>
+        public static StandInUiThread UiThread { get; } = new StandInUiThread();
+
+        /// <summary>
         /// Points the app at the services stand-in at the address, with the key it decrypts with.
         /// </summary>
         public static void UseServices(string address, string encryptionKey)
@@ -57,9 +62,9 @@ namespace NordaVo.Platform
         }
 
         /// <summary>
-        /// Starts the app as the phone does: builds it, then opens its window.
+        /// Starts the app as the phone does, on its UI thread: builds it, then opens its window.
         /// </summary>
-        public static Window Start()
+        public static Window Start() => UiThread.Invoke(() =>
         {
             MauiApp mauiApp = MauiProgram.CreateMauiApp();
             var application = mauiApp.Services.GetRequiredService<IApplication>();
@@ -70,14 +75,14 @@ namespace NordaVo.Platform
             window.Handler = windowHandler;
             ((Application)application).PageAppearing += (sender, page) => ShowPage(page, context);
             return window;
-        }
+        });
 
         /// <summary>
         /// Installs the platform, with the app's files in the folder.
         /// </summary>
         public static void Install(string folder)
         {
-            DispatcherProvider.SetCurrent(new StandInDispatcherProvider());
+            DispatcherProvider.SetCurrent(new StandInDispatcherProvider(UiThread));
             var fileSystem = new StandInFileSystem(folder);
             var info = Info;
             SetInternal(typeof(FileSystem), "SetCurrent", fileSystem);
@@ -97,7 +102,7 @@ namespace NordaVo.Platform
             StandInMaui.Install();
             DependencyService.Register<IFontNamedSizeService, StandInFontNamedSizeService>();
             typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { (Func<bool>)(() => true), (Action<Action>)(action => action()) });
+                .Invoke(null, new object[] { (Func<bool>)(() => UiThread.IsCurrent), (Action<Action>)(action => UiThread.Post(_ => action(), null)) });
             MauiProgram.PlatformServices = services => services
                 .AddSingleton<IPlatformUtilities, StandInPlatformUtilities>()
                 .AddSingleton<IGoogleAnalytics, StandInGoogleAnalytics>()
@@ -119,6 +124,10 @@ namespace NordaVo.Platform
                     {
                         ShowCurrentItems(carousel);
                     }
+                    else if (e.PropertyName == nameof(CarouselView.Position))
+                    {
+                        ShowCurrentItem(carousel, carousel.Position);
+                    }
                 };
             }
 
@@ -131,26 +140,34 @@ namespace NordaVo.Platform
         }
 
         /// <summary>
-        /// Shows the carousel's item now and whenever its items change.
+        /// Shows the carousel's item now and whenever its items change: the last one when items are added to a
+        /// carousel that keeps its last item in view.
         /// </summary>
         private static void ShowCurrentItems(CarouselView carousel)
         {
-            ShowCurrentItem(carousel);
+            ShowCurrentItem(carousel, carousel.Position);
             if (carousel.ItemsSource is INotifyCollectionChanged items)
             {
-                items.CollectionChanged += (sender, e) => ShowCurrentItem(carousel);
+                items.CollectionChanged += (sender, e) => ShowCurrentItem(carousel,
+                    e.Action == NotifyCollectionChangedAction.Add && carousel.ItemsUpdatingScrollMode == ItemsUpdatingScrollMode.KeepLastItemInView ? int.MaxValue : carousel.Position);
             }
         }
 
         /// <summary>
-        /// Shows the item at the carousel's position, or the last one, when the item it showed is gone.
+        /// Shows the item at the position, or the last one, as the carousel's current item and position.
         /// </summary>
-        private static void ShowCurrentItem(CarouselView carousel)
+        private static void ShowCurrentItem(CarouselView carousel, int position)
         {
             List<object> items = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (items.Count > 0 && !items.Contains(carousel.CurrentItem))
+            if (items.Count > 0)
             {
-                carousel.CurrentItem = items[Math.Min(carousel.Position, items.Count - 1)];
+                position = Math.Clamp(position, 0, items.Count - 1);
+                if (carousel.CurrentItem != items[position])
+                {
+                    carousel.CurrentItem = items[position];
+                }
+
+                carousel.Position = position;
             }
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for what a phone's MAUI has and the platform-free MAUI lacks: the named font sizes, the file
-// types of the file picker and the action sheet. The platform-free FilePickerFileType throws from its type
-// initializer, and an action sheet waits for a platform that never shows it, so these are patched (Harmony):
-// the file types are a phone's, by MIME type, and the person taps PlatformHost.Device.NextChoice.
+// types of the file picker, the reading of a picked file and the action sheet. The platform-free
+// FilePickerFileType throws from its type initializer, a picked file cannot be opened, and an action sheet
+// waits for a platform that never shows it, so these are patched (Harmony): the file types are a phone's,
+// by MIME type, a picked file opens from its path, and the person taps PlatformHost.Device.NextChoice.
 using HarmonyLib;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
@@ -35,6 +36,7 @@ namespace NordaVo.Platform
                 harmony.Patch(AccessTools.Method(typeof(FilePickerFileType), method), prefix: new HarmonyMethod(typeof(StandInMaui), nameof(CreateFileType)));
             }
 
+            harmony.Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), prefix: new HarmonyMethod(typeof(StandInMaui), nameof(OpenFile)));
             foreach (string method in new[] { nameof(Page.DisplayActionSheet), nameof(Page.DisplayActionSheetAsync) })
             {
                 harmony.Patch(AccessTools.Method(typeof(Page), method, new[] { typeof(string), typeof(string), typeof(string), typeof(Microsoft.Maui.FlowDirection), typeof(string[]) }),
@@ -47,6 +49,12 @@ namespace NordaVo.Platform
             StandInDevice.Record($"action sheet {title}: {string.Join(", ", buttons)}");
             __result = Task.FromResult(PlatformHost.Device.NextChoice ?? cancel);
             PlatformHost.Device.NextChoice = null;
+            return false;
+        }
+
+        private static bool OpenFile(FileBase __instance, ref Task<Stream> __result)
+        {
+            __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
             return false;
         }
 

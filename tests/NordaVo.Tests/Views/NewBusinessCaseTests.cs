@@ -56,37 +56,48 @@ namespace NordaVo.Tests.Views
             NewBusinessPolicyDetailsViewModel details = await OpenCase("A8000202", "Pending New Business");
             Assert.True(Find<NBTransferDetails>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate).IsVisible);
             Assert.Equal(new[] { "Fabrikam Life", "Northwind Annuity" }, details.NBPolicyDetails.TransferDetailsList.Select(transfer => transfer.TransferCompany));
-            var requirement = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, template => (template.BindingContext as NBPolicyRequirement)?.Requirement == "Transfer Form");
-            PlatformHost.Device.NextFile = Photo("first.png");
-            await RetryUntil(() =>
-            {
-                PlatformHost.Device.NextChoice = "Photo Library";
-                TapButton(requirement, "UPLOAD");
-                return Task.CompletedTask;
-            }, () => CurrentPage is PreviewDocumentView);
+            PlatformHost.Device.NextFile = Photo("first.png", 40);
+            await Upload("Transfer Form", "Photo Library", () => CurrentPage is PreviewDocumentView);
 
             var preview = (PreviewDocumentViewModel)CurrentPage.BindingContext;
-            PlatformHost.Device.NextFile = Photo("second.png");
-            preview.AddPagesCommand.Execute(null);
-            preview.AddPagesCommand.Execute(null);
-            await WaitUntil(() => preview.DocumentPageList.Count == 3);
-            preview.DeletePageCommand.Execute(null);
+            var carousel = Find<CarouselView>(CurrentPage);
+            foreach (string photo in new[] { "second.png", "third.png" })
+            {
+                int pages = preview.DocumentPageList.Count;
+                PlatformHost.Device.NextFile = Photo(photo, (byte)(pages * 100));
+                TapButton(CurrentPage, "Add Pages");
+                await WaitUntil(() => preview.DocumentPageList.Count == pages + 1);
+            }
+
+            Assert.Same(preview.DocumentPageList[2], carousel.CurrentItem);
+            DocumentPageInfo second = preview.DocumentPageList[1];
+            carousel.Position = 1;
+            Tap(Find<CircularImageButton>(CurrentPage));
             TapButton(Find<DeleteDocumentPagePopup>(CurrentPage), "Delete");
             await WaitUntil(() => preview.DocumentPageList.Count == 2);
-            preview.DocumentScanContinueCommand.Execute(null);
+            Assert.DoesNotContain(second, preview.DocumentPageList);
+            TapButton(CurrentPage, "Continue");
             await WaitUntil(() => CurrentPage is NewBusinessPolicyDetailsView && details.UploadDocumentList?.Count == 1);
 
-            await details.SendMessage();
+            TapButton(Find<NBPolicyUploadDetails>(CurrentPage), "SEND");
+            await WaitUntil(() => fixture.Store.Uploads.Count == 1);
             (string policyNumber, string documentName, byte[] pdf) = Assert.Single(fixture.Store.Uploads);
             Assert.Equal(("A8000202", "Transfer Form"), (policyNumber, documentName));
             using PdfSharpCore.Pdf.PdfDocument document = PdfSharpCore.Pdf.IO.PdfReader.Open(new MemoryStream(pdf), PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly);
             Assert.Equal(2, document.PageCount);
-            Assert.False(details.HasActionsRequired);
+            await WaitUntil(() => !details.HasActionsRequired);
             Assert.False(Assert.Single(details.NBPolicyDetails.ActionInProgressList, item => item.Requirement == "Transfer Form").CanUploadForms);
 
-            PlatformHost.Device.NextFile = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "form.pdf");
+            details = await OpenCase("L7000101", "Pending New Business");
+            PlatformHost.Device.NextFile = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "amendment.pdf");
             File.WriteAllBytes(PlatformHost.Device.NextFile, pdf);
-            Assert.True(await details.ChooseDocument());
+            await Upload("Signed Amendment", "Files", () => details.UploadDocumentList?.Count == 1);
+            Assert.Equal("amendment.pdf", details.UploadDocumentList[0].FileName);
+            TapButton(Find<NBPolicyUploadDetails>(CurrentPage), "SEND");
+            await WaitUntil(() => fixture.Store.Uploads.Count == 2);
+            (policyNumber, documentName, byte[] sent) = fixture.Store.Uploads.Last();
+            Assert.Equal(("L7000101", "Signed Amendment"), (policyNumber, documentName));
+            Assert.Equal(pdf, sent);
         }
 
         [Fact]
@@ -108,7 +119,8 @@ namespace NordaVo.Tests.Views
             Assert.Equal(new[] { "M5", reply.MessageId }, details.SelectedMessageThread.Select(message => message.MessageId));
 
             details.UpdateNewMessagesAsRead();
-            await WaitUntil(() => newBusiness.GetNBCountWithNewMessages().Result.Result == 0);
+            int unreadCount = 1;
+            await RetryUntil(async () => unreadCount = (await newBusiness.GetNBCountWithNewMessages()).Result, () => unreadCount == 0);
 
             var topic = Find<Picker>(messages);
             topic.SelectedItem = "Issue Instructions";
@@ -188,12 +200,26 @@ namespace NordaVo.Tests.Views
         }
 
         /// <summary>
+        /// Taps UPLOAD on the case's requirement and the action sheet's button.
+        /// </summary>
+        private static Task Upload(string requirement, string choice, Func<bool> done)
+        {
+            var template = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, template => (template.BindingContext as NBPolicyRequirement)?.Requirement == requirement);
+            return RetryUntil(() =>
+            {
+                PlatformHost.Device.NextChoice = choice;
+                TapButton(template, "UPLOAD");
+                return Task.CompletedTask;
+            }, done);
+        }
+
+        /// <summary>
         /// A photo in the app's cache folder, as the photo library gives it.
         /// </summary>
-        private static string Photo(string name)
+        private static string Photo(string name, byte red = 40)
         {
             string path = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, name);
-            using var image = new Image<Rgba32>(300, 400, new Rgba32(40, 90, 160));
+            using var image = new Image<Rgba32>(300, 400, new Rgba32(red, 90, 160));
             image.SaveAsPng(path);
             return path;
         }
