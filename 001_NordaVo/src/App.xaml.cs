@@ -45,12 +45,12 @@ namespace NordaVo
 
         /// <summary>
         /// Opens a deep link ("newbusiness?...", "clientintelligence", "pushnotification"): at once when an agent
-        /// is signed in, else after the sign-in, when the home page opens.
+        /// is signed in (the sign-in has opened the home page), else after the sign-in, when the home page opens.
         /// </summary>
         public static async Task NavigateToDeepLink(string deepLink)
         {
             BusinessFacade.Instance.DeepLink = deepLink;
-            if (BusinessFacade.Instance.AgentProfile == null)
+            if (BusinessFacade.Instance.AgentProfile == null || Navigation?.NavigationStack.OfType<Views.HomeView>().Any() != true)
             {
                 return;
             }

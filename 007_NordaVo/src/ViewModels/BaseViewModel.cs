@@ -409,10 +409,11 @@ namespace NordaVo.ViewModels
         {
             IsMoreMenuVisible = false;
             await UserActivityLogHandler.SendLogoutInfo();
-            ConfigurationHandler.ClearLoginData();
             BusinessFacade.Instance.IsNavigationFromLogout = true;
             WeakReferenceMessenger.Default.Send(new StringValueChangedMessage("LOGOUT", "change"));
+            // The pages left save what they hold for the agent as they disappear, so the session is cleared after.
             await Navigator.NavigateBackToRootView();
+            ConfigurationHandler.ClearLoginData();
         }
 
         #endregion

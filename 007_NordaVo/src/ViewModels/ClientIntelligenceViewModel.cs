@@ -96,8 +96,9 @@ public class ClientIntelligenceViewModel : BaseViewModel
                 this.FilterCategoryList[0].CategoryItemsList.FirstOrDefault(item => item.Text == category).IsSelected = true;
             }
 
-            // Passing null makes the filter cast give null, so no option reaches ApplyCIFilters.
-            await this.ExecuteApplyFilterCommand(null);
+            // Passing null makes the filter cast give null, so no option reaches ApplyCIFilters. The navigation
+            // that opens the page may still hold the busy flag, so the filter is applied past its guard.
+            await this.ApplyFilter(null);
         }
 
         if (this.IsFilterNotApplicable) return;
@@ -174,7 +175,18 @@ public class ClientIntelligenceViewModel : BaseViewModel
         }
 
         Navigator.IsBusy = true;
+        try
+        {
+            await ApplyFilter(obj);
+        }
+        finally
+        {
+            Navigator.IsBusy = false;
+        }
+    }
 
+    private async Task ApplyFilter(object obj)
+    {
         AnalyticsHelper.LogEventsToGoogleAnalytics("Filter Item,",
                                                     "Apply Filter command",
                                                     "Appy filter selected");
@@ -195,7 +207,7 @@ public class ClientIntelligenceViewModel : BaseViewModel
         }
         finally
         {
-            Navigator.IsBusy = this.Animate = this.IsCardsLoading = false;
+            this.Animate = this.IsCardsLoading = false;
         }
     }
 

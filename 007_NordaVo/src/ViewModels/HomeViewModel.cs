@@ -604,7 +604,7 @@ namespace NordaVo.ViewModels
                         await FillThingsToDoWidget();
 
                     if (m.Identifier == "DEEP_LINK_ERROR")
-                        DisplayAlertPopup(string.Empty, DEEP_LINK_ERROR_MESSAGE);
+                        (Navigator.Navigation.NavigationStack[^1].BindingContext as BaseViewModel ?? this).DisplayAlertPopup(string.Empty, DEEP_LINK_ERROR_MESSAGE);
                 });
         }
 

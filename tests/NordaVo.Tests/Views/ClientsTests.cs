@@ -214,14 +214,6 @@ namespace NordaVo.Tests.Views
             var homeViewModel = (HomeViewModel)home.BindingContext;
             await RetryUntil(() => homeViewModel.ApplyCICategoryFilter(category), () => CurrentPage is ClientIntelligenceView);
             var intelligence = (ClientIntelligenceViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => !intelligence.IsCardsLoading && intelligence.FilterCategoryList != null && !DependencyProvider.Instance.GetInstance<INavigationService>().IsBusy);
-            if (intelligence.CurrentFilters == null)
-            {
-                // The page applies its category while the navigation that opened it may still be busy, and
-                // then skips it; a person applies the filter again.
-                intelligence.ApplyFilterCommand.Execute(null);
-            }
-
             await WaitUntil(() => intelligence.ActivityFeedList?.Count > 0 && intelligence.BookmarksList != null);
             return intelligence;
         }

@@ -74,13 +74,17 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
-        public async Task ADeepLinkBeforeSignInOpensItsScreenAfterHome()
+        public async Task ADeepLinkBeforeThePasscodeOpensItsScreenAfterHome()
         {
-            await fixture.SignInToHome("JSMITH", "Agent#2024", beforeSignIn: () =>
-            {
-                DependencyProvider.Instance.GetInstance<IConfigurationManager>().ClearLoginData();
-                App.NavigateToDeepLink("newbusiness?SectionName=Inbox").Wait();
-            });
+            var login = (LoginView)fixture.StartApp();
+            var viewModel = (LoginViewModel)login.BindingContext;
+            await AppFixture.SignIn(login, "JSMITH", "Agent#2024");
+            await WaitUntil(() => viewModel.IsMFAPopupVisible);
+
+            await App.NavigateToDeepLink("newbusiness?SectionName=Inbox");
+            await Task.Delay(500);
+            Assert.Same(login, CurrentPage);
+            await fixture.EnterPasscode(Find<MFAPopup>(login), viewModel, "JSMITH");
 
             await WaitUntil(() => App.Navigation.NavigationStack.OfType<InboxMessagesView>().Any() && BusinessFacade.Instance.DeepLink == null);
         }
@@ -89,13 +93,14 @@ namespace NordaVo.Tests.Views
         public async Task DeepLinksOpenOutstandingEDeliveriesAndTellOfAnUnknownPolicy()
         {
             var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
-            await App.NavigateToDeepLink("newbusiness?SectionName=CaseCommunication&PolicyNumber=L9999999");
-            await WaitUntil(() => home.IsAlertPopupVisible);
-
             await App.NavigateToDeepLink("newbusiness?SectionName=OutstandingEDeliveries");
             await WaitUntil(() => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.NBPolicySummaryList?.Count == home.AgentOverview.AgentNewBusinessCases.TotalPendingeDeliveryCount && !newBusiness.IsCardsLoading);
+
+            await App.NavigateToDeepLink("newbusiness?SectionName=CaseCommunication&PolicyNumber=L9999999");
+            await WaitUntil(() => newBusiness.IsAlertPopupVisible);
+            Assert.NotNull(Find<Label>(Find<AlertPopup>(CurrentPage), label => label.Text == "The policy in this link could not be found among your policies."));
         }
 
         [Fact]

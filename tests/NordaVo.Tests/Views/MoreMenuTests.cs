@@ -75,10 +75,10 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
-        public async Task SignOutReturnsToTheSignInPageAndLogsTheSignOut()
+        public async Task SignOutFromPreferencesReturnsToTheSignInPageAndLogsTheSignOut()
         {
-            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<Label>(home, label => label.Text == "Sign Out"), () => CurrentPage is LoginView);
+            await OpenPreferences();
+            await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Sign Out"), () => CurrentPage is LoginView);
 
             Assert.Null(BusinessFacade.Instance.AgentProfile);
             await WaitUntil(() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) && activities.Any(item => item.ToJsonString().Contains("102")));

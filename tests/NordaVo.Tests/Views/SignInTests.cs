@@ -27,6 +27,11 @@ namespace NordaVo.Tests.Views
 
             await AppFixture.SignIn(login, "JSMITH", "Agent#2024");
             await WaitUntil(() => viewModel.IsMFAPopupVisible);
+            Tap(Find<MFAPopup>(login));
+            Assert.False(viewModel.IsMFAPopupVisible);
+
+            await AppFixture.SignIn(login, "JSMITH", "Agent#2024");
+            await WaitUntil(() => viewModel.IsMFAPopupVisible && Find<MFAPopup>(login).IsVisible);
             await fixture.EnterPasscode(Find<MFAPopup>(login), viewModel, "JSMITH");
 
             await WaitUntil(() => CurrentPage is HomeView);
