@@ -180,6 +180,13 @@ namespace AgentServices
                 }
 
                 delivery["LastSent"] = DateTime.UtcNow.ToString("o");
+                if (delivery.Text("DerivedStatusDescription") == "Locked")
+                {
+                    // An unlocked envelope is with the client again.
+                    delivery["DerivedStatusDescription"] = "eDelivery with Client";
+                    policy["EDeliveryStatus"] = "eDelivery with Client";
+                }
+
                 return Results.Json(new { ResponseCode = 200, ResponseMessage = "Sent", Email = delivery.Text("ClientEmail") });
             });
 

@@ -163,6 +163,7 @@ namespace AgentServices
                 transfer["AmountofTransferExpected"] = transfer.Text("FundExpected");
                 transfer["AmountofTransferReceived"] = transfer.Text("FundReceived");
                 transfer["DateRequestReceived"] = item.Text("RequestedDate");
+                transfer["AnticipatedAnnualPremium"] = transfer.Text("AAP");
 
                 return transfer;
             }).ToList();
@@ -179,7 +180,7 @@ namespace AgentServices
         /// </summary>
         private static bool TransferQuickFilter(string title, JsonObject transfer, List<JsonObject> transfers) => title switch
         {
-            "All Pending Transfers" => true,
+            "All Pending Transfers" => transfer.Text("TransferStatus") == "Pending",
             "Policies with Multiple Transfers" => transfers.Count(other => other.Text("PolicyNumber") == transfer.Text("PolicyNumber")) > 1,
             "90+ Days old Transfers (Will be closed at 180)" => transfer.Number("DaysOpen") > 90,
             "Transfers closing in Less than 30 days" => transfer.Number("DaysOpen") < 30,

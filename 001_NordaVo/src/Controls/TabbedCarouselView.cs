@@ -97,7 +97,10 @@ public class TabbedCarouselView : ContentView
         var tap = new TapGestureRecognizer();
         tap.Tapped += (sender, e) => CurrentPosition = itemSource.IndexOf((CarouselItemInfo)title.BindingContext);
         title.GestureRecognizers.Add(tap);
-        return title;
+        var count = new Label { FontFamily = "OSSemibold", FontSize = 12, VerticalTextAlignment = TextAlignment.Center };
+        count.SetBinding(Label.TextProperty, nameof(CarouselItemInfo.TabContentCount));
+        count.SetBinding(IsVisibleProperty, nameof(CarouselItemInfo.TabContentCount), converter: new StringBooleanConverter());
+        return new HorizontalStackLayout { Children = { title, count } };
     }
 
     #endregion

@@ -48,11 +48,22 @@ public partial class NBPolicyMessagesTabContent : ContentView
     }
 
     /// <summary>
-    /// A topic with subtopics lists them; a final topic opens its thread, or a new message about it.
+    /// A topic with subtopics lists them, none chosen yet; a final topic opens its thread, or a new message about it.
     /// </summary>
     private void OnTopicSelected(object sender, EventArgs e)
     {
-        if (BindingContext is NewBusinessPolicyDetailsViewModel viewModel && ((Picker)sender).SelectedItem is string topic && !viewModel.FillSecondaryMessageCategoryList(topic))
+        var picker = (Picker)sender;
+        if (BindingContext is not NewBusinessPolicyDetailsViewModel viewModel || picker.SelectedItem is not string topic)
+        {
+            return;
+        }
+
+        if (viewModel.FillSecondaryMessageCategoryList(topic))
+        {
+            // Once this selection is done, so that each subtopic can be chosen.
+            picker.Dispatcher.Dispatch(() => picker.SelectedIndex = -1);
+        }
+        else
         {
             viewModel.SetupNewMessageEntryLayout(topic);
         }

@@ -20,6 +20,10 @@ public partial class NBPolicyRequirementTemplate : ContentView
 
     private void OnReplyTapped(object sender, EventArgs e) => ReplyClicked?.Invoke(this, e);
 
+    public event EventHandler MenuClicked;
+
+    private void OnMenuTapped(object sender, EventArgs e) => MenuClicked?.Invoke(this, e);
+
     /// <summary>
     /// Opens the requirement's status history.
     /// </summary>

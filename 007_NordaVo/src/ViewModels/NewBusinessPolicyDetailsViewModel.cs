@@ -704,7 +704,7 @@ namespace NordaVo.ViewModels
         private void SetBannerContextMenuList()
         {
             // Blocks until the background document fetch has finished, so that
-            // policyPromiseDocument and DocumentsList are set before the menu is built. Without
+            // policyPromiseDocument and policyDocumentList are set before the menu is built. Without
             // the wait, View Policy Promise could be removed only because the fetch had not
             // finished yet.
             if (nbPolicyDocumentsTask is not null && !nbPolicyDocumentsTask.IsCompleted)
@@ -741,7 +741,7 @@ namespace NordaVo.ViewModels
                 bannerActionMenuList[ACTIONS].Remove(RESEND);
             }
 
-            if (!DocumentsList.HasValidItem())
+            if (!policyDocumentList.HasValidItem())
             {
                 bannerActionMenuList[DOCUMENTS].Remove(VIEW_POLICY_DOCUMENTS);
             }

@@ -1,4 +1,6 @@
 using NordaVo.Business;
+using NordaVo.Controls;
+using NordaVo.Models;
 using NordaVo.Utilities;
 using NordaVo.ViewModels;
 using NordaVo.Views;
@@ -101,6 +103,13 @@ namespace NordaVo.Tests.Views
             await App.NavigateToDeepLink("newbusiness?SectionName=CaseCommunication&PolicyNumber=L9999999");
             await WaitUntil(() => newBusiness.IsAlertPopupVisible);
             Assert.NotNull(Find<Label>(Find<AlertPopup>(CurrentPage), label => label.Text == "The policy in this link could not be found among your policies."));
+
+            await App.NavigateToDeepLink("newbusiness?SectionName=CaseCommunication&PolicyNumber=L7000101");
+            await WaitUntil(() => CurrentPage is NewBusinessPolicyDetailsView && Find<TabbedCarouselView>(CurrentPage).ItemSource.Count == 2);
+            var details = (NewBusinessPolicyDetailsViewModel)CurrentPage.BindingContext;
+            CarouselItemInfo communication = Find<TabbedCarouselView>(CurrentPage).ItemSource[1];
+            Assert.Equal("CASE COMMUNICATION", communication.Title);
+            await WaitUntil(() => Find<Label>(communication.CarouselItemTemplate, label => label.Text == "Nina Park" && label.IsVisible) != null);
         }
 
         [Fact]

@@ -34,6 +34,13 @@ namespace NordaVo.Tests.Views
             Assert.Equal("Paramedical Exam", Assert.Single(details.NBPolicyDetails.ActionInProgressList).Requirement);
             Assert.Equal("Completed", Assert.Single(details.NBPolicyDetails.ActionCompletedList).ResponsiblePartyText);
             Assert.Equal("Alice Carter", details.ApplicationSummary["Owner Name"]);
+
+            var overview = Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate;
+            await WaitUntil(() => !details.Navigator.IsBusy);
+            TapButton(Find<NBPolicyRequirementTemplate>(overview, template => template.BindingContext == amendment), "•••");
+            TapButton(overview, "Download Form(s)");
+            await WaitUntil(() => PlatformHost.Actions.Contains("browser https://www.insurer.example/forms/policy-amendment.pdf"));
+            Assert.False(overview.FindByName<Grid>("overlay").IsVisible);
         }
 
         [Fact]
@@ -109,6 +116,10 @@ namespace NordaVo.Tests.Views
 
             var messages = Find<TabbedCarouselView>(CurrentPage).ItemSource.First(tab => tab.Title == "MESSAGES").CarouselItemTemplate;
             MessageDetails unread = Assert.Single(details.UnreadNBMessageList);
+            var tabs = Find<TabbedCarouselView>(CurrentPage);
+            var messagesTab = (View)Find<CollectionView>(tabs).ItemTemplate.CreateContent();
+            messagesTab.BindingContext = tabs.ItemSource[1];
+            Assert.NotNull(Find<Label>(messagesTab, label => label.Text == "1" && label.IsVisible));
             Tap(Find<Border>(messages, message => message.BindingContext == unread));
             Assert.True(details.IsNBPolicyMessageThreadVisible);
             details.MessageEntryText = "The client signs it today.";
@@ -125,7 +136,8 @@ namespace NordaVo.Tests.Views
             var topic = Find<Picker>(messages);
             topic.SelectedItem = "Issue Instructions";
             Assert.Equal(new[] { "Change Effective Date", "Other" }, details.NBMessageCategoryList);
-            topic.SelectedItem = topic.SelectedIndex == 0 ? "Other" : "Change Effective Date";
+            await WaitUntil(() => topic.SelectedIndex == -1);
+            topic.SelectedItem = "Other";
             Assert.True(details.IsNBNewMessageLayoutVisible);
             Assert.Equal(topic.SelectedItem, details.SelectedMessageCategory);
             details.MessageEntryText = "The premium is on its way.";
@@ -151,16 +163,38 @@ namespace NordaVo.Tests.Views
 
             Tap(Find<UnlockResendPopup>(CurrentPage));
             Assert.False(details.IsUnlockResendPopupVisible);
-            await Act(details, "Resend");
+            await WaitUntil(() => !details.Navigator.IsBusy);
+            TapButton(overview, "Resend");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal("Too Many Attempts", details.UnlockResendTitle);
+        }
+
+        [Fact]
+        public async Task AnUnlockedEDeliveryIsWithTheClientAgain()
+        {
+            NewBusinessPolicyDetailsViewModel details = await OpenCase("L7100505", "All", "MWILLIAMS", "Manager#2024");
+            Assert.Equal("Unlock", details.DeliveryButtonText);
+            await WaitUntil(() => !details.Navigator.IsBusy);
+            TapButton(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, "Unlock");
+            await WaitUntil(() => details.IsUnlockResendPopupVisible);
+            Assert.Equal("eDelivery Unlocked Successfully", details.UnlockResendTitle);
+
+            NewBusinessPolicyDetailsViewModel again = await OpenCase("L7100505", "All", "MWILLIAMS", "Manager#2024");
+            Assert.Equal("Resend", again.DeliveryButtonText);
         }
 
         [Fact]
         public async Task APolicyPromiseOrderedForTheClientShowsAsRequestedOnTheCase()
         {
             NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000303", "Outstanding eDelivery");
-            await Act(details, "Order Policy Promise");
+            var overview = Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate;
+            await OpenCaseMenu(details, overview);
+            TapButton(overview, "View Policy Documents");
+            await WaitUntil(() => details.IsDocumentListingPopupVisible);
+            Assert.Equal("Policy Contract", Assert.Single(details.DocumentsList).DocumentName);
+
+            await OpenCaseMenu(details, overview);
+            TapButton(overview, "Order Policy Promise");
             await WaitUntil(() => details.IsPolicyPromiseOrderDetailsVisible);
             Assert.Equal("John Smith\n12 Grand Ave, Ames, IA 50010", details.AgentAddress);
 
@@ -171,15 +205,18 @@ namespace NordaVo.Tests.Views
             NewBusinessPolicyDetailsViewModel again = await OpenCase("L7000303", "Outstanding eDelivery");
             Assert.True(again.IsPolicyPromiseRequested);
             Assert.Equal(("Carla Evans", "Policy Promise Requested!"), (again.SentToPerson, again.PolicyPromiseStatus));
+            TapButton(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, "Policy Promise Requested!");
+            Assert.True(again.IsPolicyPromiseStatusPopupVisible);
         }
 
         /// <summary>
-        /// Taps an action of the case's banner once the app is no longer busy, as it ignores taps until then.
+        /// Opens the case's menu from its banner once the app is no longer busy, as it ignores taps until then.
         /// </summary>
-        private static async Task Act(NewBusinessPolicyDetailsViewModel details, string action)
+        private static async Task OpenCaseMenu(NewBusinessPolicyDetailsViewModel details, View overview)
         {
             await WaitUntil(() => !details.Navigator.IsBusy);
-            details.NBActionCommand.Execute(action);
+            TapButton(overview, "•••");
+            Assert.Contains("Order Policy Promise", details.NBContextMenuList["Actions"]);
         }
 
         /// <summary>

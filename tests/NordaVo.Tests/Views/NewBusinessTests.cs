@@ -36,7 +36,7 @@ namespace NordaVo.Tests.Views
         {
             HomeView page = await fixture.SignInToHome("JSMITH", "Agent#2024");
             var tiles = Find<TransfersWidget>(page).FindByName<CustomListView>("trQuickFilters");
-            View tile = tiles.Children.Cast<View>().First(item => ((QuickFilterInfo)item.BindingContext).FilterTitle == "90+ Days old Transfers (Will be closed at 180)");
+            View tile = tiles.Children.Cast<View>().First(item => ((QuickFilterInfo)item.BindingContext).FilterTitle == "All Pending Transfers");
             await TapUntil(tile, () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.TransferOriginList?.Count == 2 && newBusiness.TransferList?.Count > 0 && !newBusiness.IsCardsLoading);
@@ -49,6 +49,8 @@ namespace NordaVo.Tests.Views
             var details = (TransferDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.TransferCompanyList?.Count > 0);
             Assert.All(details.TransferCompanyList, company => Assert.Equal("A8000202", company.PolicyNumber));
+            Assert.Equal(("Williams Agency G500", "John Smith"), (details.TransferDetailsDict["Agent information"]["Agency"], details.TransferDetailsDict["Agent information"]["Agent"]));
+            Assert.Equal(new[] { "Fixed Indexed Annuity", "50000", "Annuity" }, new[] { "Product", "AAP", "LOB" }.Select(name => details.TransferDetailsDict["Product Details"][name]));
         }
     }
 }
