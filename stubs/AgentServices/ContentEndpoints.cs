@@ -1,5 +1,5 @@
 // Stand-in for the portal content service: the app-level content (upgrade and maintenance) and the
-// user-level configuration, from the seeded data; and the page of each featured video it names.
+// user-level configuration, from the seeded data; and the page and thumbnail of each featured video it names.
 using System.Net;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -43,8 +43,18 @@ namespace AgentServices
         /// </summary>
         public static IResult VideoPage(string page, Store store)
         {
-            JsonNode video = store.ReadData("configuration.json")["FeaturedVideos"].AsArray()
-                .FirstOrDefault(item => item.Text("VideoLink").EndsWith("/" + page, StringComparison.OrdinalIgnoreCase));
+            JsonArray videos = store.ReadData("configuration.json")["FeaturedVideos"].AsArray();
+            if (videos.FirstOrDefault(item => item.Text("VideoImageURL")?.EndsWith("/" + page, StringComparison.OrdinalIgnoreCase) == true) is JsonNode thumbnail)
+            {
+                // A video's thumbnail: a 16:9 picture in a colour of its own.
+                byte hue = (byte)thumbnail.Text("VideoDescription").Sum(letter => letter);
+                using var image = new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32>(320, 180, SixLabors.ImageSharp.Color.FromRgb(hue, 90, 160));
+                var png = new MemoryStream();
+                SixLabors.ImageSharp.ImageExtensions.SaveAsPng(image, png);
+                return Results.File(png.ToArray(), "image/png");
+            }
+
+            JsonNode video = videos.FirstOrDefault(item => item.Text("VideoLink").EndsWith("/" + page, StringComparison.OrdinalIgnoreCase));
             return video == null
                 ? Results.NotFound()
                 : Results.Content($"<html><head><title>{WebUtility.HtmlEncode(video.Text("VideoDescription"))}</title></head>"

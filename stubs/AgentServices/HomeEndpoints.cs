@@ -2,7 +2,9 @@
 // count, the unread new-business messages, the client-intelligence counts, the news blog's posts and its
 // training events, all worked out from the seeded data.
 using System.Globalization;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 namespace AgentServices
 {
@@ -13,10 +15,15 @@ namespace AgentServices
     {
         public const int NEWS_PAGE_SIZE = 10;
 
+        /// <summary>
+        /// What has no value is not sent: an agent with no commission calendar gets no payment or cut-off date.
+        /// </summary>
+        private static readonly JsonSerializerOptions WithoutNulls = new() { DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull };
+
         public static void Map(WebApplication app)
         {
             app.MapGet("/app-agent-enterprise/v1/landingpagedata", (HttpRequest request, Store store) =>
-                store.ActingAgent(request) is Agent agent ? Results.Json(Overview(store, agent)) : Answers.Unauthorized());
+                store.ActingAgent(request) is Agent agent ? Results.Json(Overview(store, agent), WithoutNulls) : Answers.Unauthorized());
 
             app.MapGet("/app-agent-enterprise/v1/downlineagentinfo", (HttpRequest request, Store store) =>
                 store.SignedInAgent(request) is Agent agent ? Results.Json(new { DownlineAgentsCount = agent.DownlineAgents.Count }) : Answers.Unauthorized());
@@ -118,8 +125,8 @@ namespace AgentServices
                 {
                     TotalPendingCommission = commissions.Where(item => item.Text("Type") == "pendinggross").Sum(item => item.Number("GrossPaid")),
                     TotalPayableCommission = commissions.Where(item => item.Text("Type") == "payablegross").Sum(item => item.Number("GrossPaid")),
-                    PaymentDate = calendar.Select(item => item.Text("CommissionPayDate")).Where(date => string.CompareOrdinal(date, today) >= 0).DefaultIfEmpty("0001-01-01").Min(),
-                    CutOffDate = calendar.Select(item => item.Text("CommissionCutOffDate")).Where(date => string.CompareOrdinal(date, today) >= 0).DefaultIfEmpty("0001-01-01").Min()
+                    PaymentDate = calendar.Select(item => item.Text("CommissionPayDate")).Where(date => string.CompareOrdinal(date, today) >= 0).Min(),
+                    CutOffDate = calendar.Select(item => item.Text("CommissionCutOffDate")).Where(date => string.CompareOrdinal(date, today) >= 0).Min()
                 },
                 IncentiveSummaryList = store.BusinessOf(agent, "Incentives").Select(item =>
                 {

@@ -59,7 +59,8 @@ namespace AgentServices
                 JsonNode filter = body?["Filter"];
                 List<string> creditTypes = filter?["CategoryFilter"]?.AsArray().Select(type => type.ToString()).ToList() ?? new List<string>();
                 List<JsonObject> credits = Credits(store, agent, body.Text("IncentiveProgramName"))
-                    .Where(item => creditTypes.Count == 0 || creditTypes.Contains(item.Text("ProductLine"), StringComparer.OrdinalIgnoreCase))
+                    .Where(item => creditTypes.Count == 0 || creditTypes.Contains(item.Text("ProductLine"), StringComparer.OrdinalIgnoreCase)
+                                   || (item.Flag("PIP") && creditTypes.Contains("PIP", StringComparer.OrdinalIgnoreCase)))
                     .Where(item => CommissionEndpoints.Matches(filter?["SearchFilter"], item.Text("InsuredOrAnnuitantName"), item.Text("PolicyNumber")))
                     .Where(item => CommissionEndpoints.InRange(item.Text("CreditDate"), filter.Text("StartDate"), filter.Text("EndDate")))
                     .OrderByDescending(item => item.Text("CreditDate"))

@@ -134,14 +134,16 @@ namespace AgentServices
 
         /// <summary>
         /// Saves the agent's choices the app sends, each item's channels and frequency, into the saved
-        /// notifications: the titles, texts and which channels show stay the services', and an item not sent
+        /// notifications of its category: the titles, texts and which channels show stay the services', and an item not sent
         /// keeps its choices. A frequency of 0 is none sent.
         /// </summary>
         private static void Merge(JsonArray saved, JsonArray sent)
         {
-            foreach (JsonNode item in sent?.SelectMany(category => category["NotificationSubCategory"]?.AsArray() ?? new JsonArray()) ?? Enumerable.Empty<JsonNode>())
+            // An item is its category's: the same subtype id may stand in two categories.
+            foreach ((JsonNode category, JsonNode item) in sent?.SelectMany(category => (category["NotificationSubCategory"]?.AsArray() ?? new JsonArray()).Select(item => (category, item))) ?? Enumerable.Empty<(JsonNode, JsonNode)>())
             {
-                JsonNode savedOptin = saved.SelectMany(category => category["NotificationSubCategory"].AsArray())
+                JsonNode savedOptin = saved.Where(savedCategory => savedCategory.Number("NotificationTypeId") == category.Number("NotificationTypeId"))
+                    .SelectMany(savedCategory => savedCategory["NotificationSubCategory"].AsArray())
                     .FirstOrDefault(existing => existing.Number("NotificationSubTypeId") == item.Number("NotificationSubTypeId"))?["Optin"];
                 if (savedOptin == null || item["Optin"] is not JsonNode optin)
                 {

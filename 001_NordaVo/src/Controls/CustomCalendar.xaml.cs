@@ -170,6 +170,8 @@ public partial class CustomCalendar : ContentView
                 weeksHeader.IsVisible = daySelection.IsVisible = true;
                 yearMonthSelection.IsVisible = false;
                 SetDaySelectionLayout();
+                // Another month shows, as after the arrows.
+                LeftRightClicked?.Invoke(this, EventArgs.Empty);
                 break;
             case CalendarSelection.Day:
                 short changeDay = Convert.ToInt16(selectedItem.Text);

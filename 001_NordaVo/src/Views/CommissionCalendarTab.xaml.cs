@@ -26,7 +26,7 @@ public partial class CommissionCalendarTab : ContentView
     public event EventHandler? CommissionCalendarMonthChanged;
     private void OnCalendarMonthChanged(object? sender, EventArgs e)
     {
-        // Left and right arrow clicks count as month changes; the host reloads marks.
+        // The arrows and a month picked from the header change the month; the host reloads marks.
         CommissionCalendarMonthChanged?.Invoke(sender, e);
     }
 

@@ -31,9 +31,17 @@ public partial class CommissionsView : LoggedInBaseView
         if (e.PropertyName == nameof(CommissionsViewModel.FlipToPayableCommissionsTab) && CommissionsVM.FlipToPayableCommissionsTab)
             carouselView.CurrentPosition = 1;
 
-        // Another company's calendar, for the month shown.
+        // Another company's calendar: its next dates, from the current month, and the month shown.
         if (e.PropertyName == nameof(CommissionsViewModel.SelectedCompany) && CommissionsVM.CalendarCompanyList != null && !CommissionsVM.IsCalendarLoading)
-            _ = FillCalendar();
+            _ = FillCompanyCalendar();
+    }
+
+    private async Task FillCompanyCalendar()
+    {
+        if (calendarTab.Calendar.DisplayedMonth.Month != DateTime.Today.Month || calendarTab.Calendar.DisplayedMonth.Year != DateTime.Today.Year)
+            await CommissionsVM.FillCommissionCalendarData(DateTime.Today);
+
+        await FillCalendar();
     }
 
     private void SetCarouselTabs()

@@ -200,9 +200,8 @@ public class ClientInformationViewModel : BaseViewModel
 
         // A page smaller than 20 is treated as the last one.
         this.hasMoreRecords = response.Result.RecordCount == 20;
-        // Never reset, so after filters are applied the next page request continues from the old
-        // total.
-        this.recordCountSoFar += response.Result.RecordCount;
+        // A load from the first page (a filter applied or cleared) starts the count again.
+        this.recordCountSoFar = (startIndex == 0 ? 0 : this.recordCountSoFar) + response.Result.RecordCount;
 
         return response.Result.ClientInfoList;
     }

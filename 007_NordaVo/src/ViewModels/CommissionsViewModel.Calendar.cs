@@ -65,6 +65,12 @@ namespace NordaVo.ViewModels
 
                 if (!response.Result.CommissionCalenders.HasValidItem(false))
                 {
+                    // A month with no calendar has no days of the company to mark.
+                    if (!isIgnoreUpdate)
+                    {
+                        commissionCalenderData = null;
+                    }
+
                     return;
                 }
 

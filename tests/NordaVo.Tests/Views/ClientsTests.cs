@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using AgentServices;
 using NordaVo.Controls;
 using NordaVo.Models;
@@ -47,6 +48,28 @@ namespace NordaVo.Tests.Views
             TapButton(page, "APPLY");
             await WaitUntil(() => clients.ClientList.Count == 1 && clients.ClientList[0].ClientFullName == "Foster, Dana");
             Assert.Equal(2, clients.ClientList[0].PolicyCount);
+
+            // With 26 more owners, 28 of the 29 clients are individual owners: a page of 20, then the rest on scrolling.
+            JsonArray seeded = fixture.Store.Business["JSMITH"]["Clients"].AsArray();
+            List<JsonObject> owners = Enumerable.Range(1, 26).Select(i => new JsonObject
+            {
+                ["ClientID"] = 600 + i, ["ClientFullName"] = $"Owner, Client{i:00}", ["ClientFirstName"] = $"Client{i:00}", ["ClientLastName"] = "Owner",
+                ["ClientRole"] = "OWN", ["ClientType"] = "P", ["ClientDOB"] = "1980-01-01T00:00:00", ["AgentNumber"] = "A20001"
+            }).ToList();
+            owners.ForEach(seeded.Add);
+            try
+            {
+                clients.ClearAllFilters();
+                clients.FilterCategoryList.First(category => category.CategoryTitle == "CLIENT TYPE").CategoryItemsList.First(item => item.Text == "Individual Owner").IsSelected = true;
+                TapButton(page, "APPLY");
+                await WaitUntil(() => clients.ClientList.Count == 20 && !clients.IsCardsLoading);
+                ((IScrollViewController)page.FindByName<ScrollView>("scrollView")).SetScrolledPosition(0, 1000);
+                await WaitUntil(() => clients.ClientList.Count == 28);
+            }
+            finally
+            {
+                owners.ForEach(owner => seeded.Remove(owner));
+            }
         }
 
         [Fact]

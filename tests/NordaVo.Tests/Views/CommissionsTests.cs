@@ -1,4 +1,5 @@
 using NordaVo.Controls;
+using NordaVo.Models;
 using NordaVo.ViewModels;
 using NordaVo.Views;
 using Xunit;
@@ -34,6 +35,7 @@ namespace NordaVo.Tests.Views
             var details = (CommissionGrossDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.GrossDetailsList?.Count == 2);
             Assert.Equal(new[] { "L7000303", "L6000111" }, details.GrossDetailsList.Select(item => item.PolicyNumber));
+            Assert.NotNull(Find<Label>(CurrentPage, label => label.Text == "90%"));
         }
 
         [Fact]
@@ -52,8 +54,36 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => commissions.CalendarCompanyList?.Count == 2 && !commissions.IsCalendarLoading);
             Assert.Equal("NordaVo Life", commissions.SelectedCompany);
 
+            Assert.Equal(("Dec 17, 2026", "Dec 17, 2026"), (commissions.NextCutOffDateString, commissions.NextPayDateString));
+
+            // January 2027, picked through the header: the year's months, the next year, its January.
+            CustomCalendar calendar = ((CommissionCalendarTab)carousel.ItemSource[3].CarouselItemTemplate).Calendar;
+            Tap(Find<Label>(calendar, label => label.StyleId == "headerLabel"));
+            Tap(calendar.GetVisualTreeDescendants().OfType<CircularImageButton>().First(button => Grid.GetColumn(button) == 2));
+            TapCell(calendar, "JAN");
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?.Count == 1);
+            Assert.Equal(new DateTime(2027, 1, 1), calendar.DisplayedMonth.AddDays(1 - calendar.DisplayedMonth.Day).Date);
+            Assert.Equal("2027-01-07", commissions.commissionCalenderData[0].CommissionCutOffDate);
+
             commissions.SelectedCompany = "NordaVo Annuity";
-            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?.All(day => day.Company == "NordaVo Annuity") == true);
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData == null && commissions.NextCutOffDateString == "Dec 15, 2026");
+            Assert.Equal("Dec 24, 2026", commissions.NextPayDateString);
+
+            commissions.SelectedCompany = "NordaVo Life";
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?.Count == 1 && commissions.NextCutOffDateString == "Dec 17, 2026");
+            Assert.Equal(("NordaVo Life", "Dec 17, 2026"), (commissions.commissionCalenderData[0].Company, commissions.NextPayDateString));
+        }
+
+        /// <summary>
+        /// Taps the cell with the text in the calendar's grid shown, as the phone shows its cells.
+        /// </summary>
+        private static void TapCell(CustomCalendar calendar, string text)
+        {
+            CollectionView grid = calendar.GetVisualTreeDescendants().OfType<CollectionView>().First(view => view.IsVisible && view.ItemsSource?.Cast<CalendarCell>().Any(item => item.Text == text) == true);
+            CalendarCell item = grid.ItemsSource.Cast<CalendarCell>().First(cell => cell.Text == text);
+            var cell = (View)(grid.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, grid) : grid.ItemTemplate).CreateContent();
+            cell.BindingContext = item;
+            Tap(cell);
         }
 
         private async Task<CommissionsView> OpenCommissions(string widgetTitle)

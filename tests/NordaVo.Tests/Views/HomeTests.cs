@@ -117,6 +117,9 @@ namespace NordaVo.Tests.Views
         {
             var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
             await WaitUntil(() => home.FeaturedVideos?.Count > 0);
+            var thumbnail = new Uri(home.FeaturedVideos[0].VideoImageURL);
+            using HttpResponseMessage image = await new HttpClient().GetAsync(AppSettings.GetHostAddress(thumbnail.Host) + thumbnail.AbsolutePath.TrimStart('/'));
+            Assert.Equal("image/png", image.EnsureSuccessStatusCode().Content.Headers.ContentType.MediaType);
             await RetryUntil(() => home.NavigateToVideoPlayerScreen(home.FeaturedVideos[0]), () => CurrentPage is VideoPlayerView);
             await WaitUntil(() => !((BaseViewModel)CurrentPage.BindingContext).IsLoading);
         }

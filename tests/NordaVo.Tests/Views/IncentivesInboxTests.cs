@@ -43,6 +43,12 @@ namespace NordaVo.Tests.Views
             details.ApplyFilterCommand.Execute(null);
             await WaitUntil(() => details.CreditHistory?.Count == 2);
             Assert.Equal(new[] { "L7000101", "L7000303" }, details.CreditHistory.Select(item => item.PolicyNumber));
+
+            details.ClearAllFilters();
+            details.FilterCategoryList[0].CategoryItemsList.First(item => item.Text == "PIP").IsSelected = true;
+            details.ApplyFilterCommand.Execute(null);
+            await WaitUntil(() => details.CreditHistory?.Count == 1);
+            Assert.Equal("A8000202", details.CreditHistory[0].PolicyNumber);
         }
 
         [Fact]
@@ -61,6 +67,9 @@ namespace NordaVo.Tests.Views
             try
             {
                 await WaitUntil(() => Find<InboxMessageTemplate>(CurrentPage) != null);
+                var entry = Find<InboxMessageTemplate>(CurrentPage, template => template.BindingContext == inbox.InboxMessageList[0]);
+                Assert.NotNull(Find<Label>(entry, label => label.Text == "+1 Message" && label.IsVisible));
+                Assert.Equal(inbox.InboxMessageList[0].IdentifierColor, Find<BoxView>(entry).Color);
                 Tap(Find<Label>(Find<InboxMessageTemplate>(CurrentPage), label => label.Text == "Mark as read"));
                 await WaitUntil(() => Messages().Count(message => (bool)message["IsRead"]) == 2);
                 Assert.Single(inbox.InboxMessageList);

@@ -26,6 +26,8 @@ namespace NordaVo.Tests.Views
             Assert.False(alert.Optin.IsSMSSelected);
 
             alert.Optin.IsSMSSelected = true;
+            NotificationItem lapse = preferences.NotificationCategoryList.SelectMany(category => category.NotificationList).First(item => item.NotificationSubTypeId == 31);
+            lapse.Optin.IsEmailSelected = false;
             NotificationItem digest = preferences.SummaryDigestNotificationList.First(item => item.NotificationSubTypeId != 3);
             Assert.True(digest.Optin.IsWeekly);
             digest.Optin.IsWeekly = false;
@@ -35,6 +37,8 @@ namespace NordaVo.Tests.Views
 
             PreferencesViewModel again = await OpenPreferences();
             Assert.True(again.NotificationCategoryList.SelectMany(category => category.NotificationList).First(item => item.NotificationSubTypeId == 21).Optin.IsSMSSelected);
+            NotificationItem lapseAgain = again.NotificationCategoryList.SelectMany(category => category.NotificationList).First(item => item.NotificationSubTypeId == 31);
+            Assert.Equal((false, true), (lapseAgain.Optin.IsEmailSelected, lapseAgain.Optin.IsSMSSelected));
             Assert.Equal(new[] { "Client Intelligence", "Underwriting decisions" }, again.SummaryDigestNotificationList.Select(item => item.NotificationText));
             Assert.True(again.SummaryDigestNotificationList[0].Optin.IsDaily);
         }
@@ -124,6 +128,11 @@ namespace NordaVo.Tests.Views
             DateTime nextMonth = DateTime.Today.AddMonths(1);
             await WaitUntil(() => !training.IsLoading && training.GroupedTrainingList.Values.SelectMany(list => list)
                 .All(item => (item.StartDate.Year, item.StartDate.Month) == (nextMonth.Year, nextMonth.Month)));
+
+            // The month after has no training: its message shows, and no card of the month before.
+            Tap(Find<CircularImageButton>(calendar, arrow => Grid.GetColumn(arrow) == 2));
+            await WaitUntil(() => !training.IsLoading && !training.HasTrainings);
+            Assert.False(Find<VerticalStackLayout>(CurrentPage, layout => BindableLayout.GetItemsSource(layout) == training.GroupedTrainingList).IsVisible);
         }
 
         [Fact]
