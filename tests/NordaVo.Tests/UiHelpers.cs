@@ -72,25 +72,19 @@ namespace NordaVo.Tests
         }
 
         /// <summary>
-        /// Taps the view until what the tap starts has happened, as a person taps again when the app was busy.
+        /// Taps the view once the app is free, as a person waits for it, and waits until what the tap starts has happened.
         /// </summary>
-        public static Task TapUntil(View view, Func<bool> done) => RetryUntil(() => { Tap(view); return Task.CompletedTask; }, done);
+        public static Task TapWhenFree(View view, Func<bool> done) => ActWhenFree(() => { Tap(view); return Task.CompletedTask; }, done);
 
         /// <summary>
-        /// Does the action until what it starts has happened: the app ignores a tap while it is busy.
+        /// Does the action once the app is free (it ignores a tap while it is busy) and waits until what it starts has happened.
         /// </summary>
-        public static async Task RetryUntil(Func<Task> action, Func<bool> done)
+        public static async Task ActWhenFree(Func<Task> action, Func<bool> done)
         {
-            for (int i = 0; i < 20 && !done(); i++)
-            {
-                await action();
-                for (int j = 0; j < 10 && !done(); j++)
-                {
-                    await Task.Delay(50);
-                }
-            }
-
-            Assert.True(done(), "What the action started did not happen.");
+            var navigator = NordaVo.Utilities.DependencyProvider.Instance.GetInstance<NordaVo.Utilities.INavigationService>();
+            await WaitUntil(() => !navigator.IsBusy);
+            await action();
+            await WaitUntil(done);
         }
 
         /// <summary>

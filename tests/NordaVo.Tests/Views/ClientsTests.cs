@@ -76,13 +76,13 @@ namespace NordaVo.Tests.Views
         public async Task AClientsDetailsShowTheirPoliciesAndLeadToTheirActivities()
         {
             var clients = await OpenClientInformation();
-            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
+            await ActWhenFree(() => clients.NavigateToClientInfoDetails(clients.ClientList[0]), () => CurrentPage is ClientDetailsView);
             var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
 
             await WaitUntil(() => details.PolicyList?.Count == 2 && !details.IsPolicyCardsLoading);
             Assert.Equal(new[] { "L6000111", "L6000333" }, details.PolicyList.Select(policy => policy.PolicyNumber));
 
-            await RetryUntil(() => { details.ClientActivitiesCommand.Execute(null); return Task.CompletedTask; }, () => CurrentPage is ClientActivitiesView);
+            await ActWhenFree(() => { details.ClientActivitiesCommand.Execute(null); return Task.CompletedTask; }, () => CurrentPage is ClientActivitiesView);
             var activities = (ClientActivitiesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => activities.ActivityFeedList?.Count > 0);
             Assert.All(activities.ActivityFeedList, feed => Assert.Equal("Dana Foster", feed.ClientName));
@@ -110,7 +110,7 @@ namespace NordaVo.Tests.Views
             var transactions = Find<TabbedCarouselView>(CurrentPage).ItemSource.First(tab => tab.Title == "TRANSACTIONS").CarouselItemTemplate;
             await WaitUntil(() => transactions.GetVisualTreeDescendants().OfType<TransactionItemTemplate>().Sum(group => Find<CustomListView>(group).Children.Count) == 3);
             policy.FilterStartDate = "01 Oct, 2026";
-            await RetryUntil(() => { policy.ApplyFilterCommand.Execute(null); return Task.CompletedTask; }, () => policy.GroupedTransactionsList.Values.Sum(list => list.Count) == 2);
+            await ActWhenFree(() => { TapButton(CurrentPage, "APPLY"); return Task.CompletedTask; }, () => policy.GroupedTransactionsList.Values.Sum(list => list.Count) == 2);
             Assert.Equal(new[] { "11/15/2026", "10/15/2026" }, policy.GroupedTransactionsList.Keys);
         }
 
@@ -121,7 +121,7 @@ namespace NordaVo.Tests.Views
             Assert.True(await policy.FillDocumentsTab());
             Assert.Equal(new[] { "Premium Notice", "Annual Statement" }, policy.DocumentCollection.Select(document => document.DocumentType));
 
-            await RetryUntil(() => { policy.DocumentClickCommand.Execute(policy.DocumentCollection[1]); return Task.CompletedTask; }, () => CurrentPage is ShowPdfView);
+            await ActWhenFree(() => { policy.DocumentClickCommand.Execute(policy.DocumentCollection[1]); return Task.CompletedTask; }, () => CurrentPage is ShowPdfView);
             var pdf = (ShowPdfViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => !pdf.IsLoading && !string.IsNullOrEmpty(pdf.DocumentName));
 
@@ -145,7 +145,7 @@ namespace NordaVo.Tests.Views
 
             policy.MonthlyContribution = "$500";
             policy.RetirementAge = "75";
-            await RetryUntil(() => { policy.CalculateGLIRCommand.Execute("CALCULATE"); return Task.CompletedTask; }, () => policy.Projections.Age1 == "75" && !policy.IsProjectionsLoading);
+            await ActWhenFree(() => { policy.CalculateGLIRCommand.Execute("CALCULATE"); return Task.CompletedTask; }, () => policy.Projections.Age1 == "75" && !policy.IsProjectionsLoading);
             int years = 75 - int.Parse(policy.Projections.CurrentAge);
             Assert.Equal((((150000 * (1 + (0.05 * years))) + (6000 * years)) * 0.06).ToAmountFormat(false), policy.RetirementIncome);
             Assert.Equal(new[] { "75", "80", "85", "90" }, new[] { policy.Projections.Age1, policy.Projections.Age2, policy.Projections.Age3, policy.Projections.Age4 });
@@ -205,10 +205,10 @@ namespace NordaVo.Tests.Views
         private async Task<ClientPolicyDetailsViewModel> OpenPolicy(string policyNumber, string clientName = "Foster, Dana")
         {
             var clients = await OpenClientInformation();
-            await RetryUntil(() => clients.NavigateToClientInfoDetails(clients.ClientList.First(client => client.ClientFullName == clientName)), () => CurrentPage is ClientDetailsView);
+            await ActWhenFree(() => clients.NavigateToClientInfoDetails(clients.ClientList.First(client => client.ClientFullName == clientName)), () => CurrentPage is ClientDetailsView);
             var details = (ClientDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.PolicyList?.Any(policy => policy.PolicyNumber == policyNumber) == true && !details.IsPolicyCardsLoading);
-            await RetryUntil(() => details.Navigator.NavigateTo(PageName.ClientPolicyDetails, details.PolicyList.First(policy => policy.PolicyNumber == policyNumber)), () => CurrentPage is ClientPolicyDetailsView);
+            await ActWhenFree(() => details.Navigator.NavigateTo(PageName.ClientPolicyDetails, details.PolicyList.First(policy => policy.PolicyNumber == policyNumber)), () => CurrentPage is ClientPolicyDetailsView);
             await WaitUntil(() => Find<TabbedCarouselView>(CurrentPage).ItemSource != null);
             return (ClientPolicyDetailsViewModel)CurrentPage.BindingContext;
         }
@@ -235,7 +235,7 @@ namespace NordaVo.Tests.Views
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             var homeViewModel = (HomeViewModel)home.BindingContext;
-            await RetryUntil(() => homeViewModel.ApplyCICategoryFilter(category), () => CurrentPage is ClientIntelligenceView);
+            await ActWhenFree(() => homeViewModel.ApplyCICategoryFilter(category), () => CurrentPage is ClientIntelligenceView);
             var intelligence = (ClientIntelligenceViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => intelligence.ActivityFeedList?.Count > 0 && intelligence.BookmarksList != null);
             return intelligence;
@@ -244,7 +244,7 @@ namespace NordaVo.Tests.Views
         private async Task<ClientInformationViewModel> OpenClientInformation()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<InforceWidget>(home), () => CurrentPage is ClientInformationView);
+            await TapWhenFree(Find<InforceWidget>(home), () => CurrentPage is ClientInformationView);
             var clients = (ClientInformationViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => clients.ClientList?.Count > 0);
             return clients;

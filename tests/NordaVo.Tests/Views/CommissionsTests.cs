@@ -31,7 +31,7 @@ namespace NordaVo.Tests.Views
             Assert.Equal("$890.00", commissions.PayableGross.TotalGrossCommissions);
 
             var carousel = page.FindByName<TabbedCarouselView>("carouselView");
-            await TapUntil(Find<GrossSummaryCardTemplate>(carousel.ItemSource[1].CarouselItemTemplate), () => CurrentPage is CommissionGrossDetailsView);
+            await TapWhenFree(Find<GrossSummaryCardTemplate>(carousel.ItemSource[1].CarouselItemTemplate), () => CurrentPage is CommissionGrossDetailsView);
             var details = (CommissionGrossDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.GrossDetailsList?.Count == 2);
             Assert.Equal(new[] { "L7000303", "L6000111" }, details.GrossDetailsList.Select(item => item.PolicyNumber));
@@ -89,7 +89,7 @@ namespace NordaVo.Tests.Views
         private async Task<CommissionsView> OpenCommissions(string widgetTitle)
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<CommissionWidgetTemplate>(home, widget => widget.CommissionTitle == widgetTitle), () => CurrentPage is CommissionsView);
+            await TapWhenFree(Find<CommissionWidgetTemplate>(home, widget => widget.CommissionTitle == widgetTitle), () => CurrentPage is CommissionsView);
             var page = (CommissionsView)CurrentPage;
             await WaitUntil(() => ((CommissionsViewModel)page.BindingContext).PayableGross?.Commissions != null);
             return page;

@@ -120,7 +120,7 @@ namespace NordaVo.Tests.Views
             var thumbnail = new Uri(home.FeaturedVideos[0].VideoImageURL);
             using HttpResponseMessage image = await new HttpClient().GetAsync(AppSettings.GetHostAddress(thumbnail.Host) + thumbnail.AbsolutePath.TrimStart('/'));
             Assert.Equal("image/png", image.EnsureSuccessStatusCode().Content.Headers.ContentType.MediaType);
-            await RetryUntil(() => home.NavigateToVideoPlayerScreen(home.FeaturedVideos[0]), () => CurrentPage is VideoPlayerView);
+            await ActWhenFree(() => home.NavigateToVideoPlayerScreen(home.FeaturedVideos[0]), () => CurrentPage is VideoPlayerView);
             await WaitUntil(() => !((BaseViewModel)CurrentPage.BindingContext).IsLoading);
         }
 

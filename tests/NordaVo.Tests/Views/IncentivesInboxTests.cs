@@ -24,7 +24,7 @@ namespace NordaVo.Tests.Views
         public async Task IncentivesShowTheProgressWorkedOutFromTheCreditsAndTheirHistoryFilters()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<CustomButton>(home, button => button.Text == "View All"), () => CurrentPage is IncentivesView);
+            await TapWhenFree(Find<CustomButton>(home, button => button.Text == "View All"), () => CurrentPage is IncentivesView);
             var incentives = (IncentivesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => incentives.IncentivesInfo?.IncentivesList?.Count == 1);
 
@@ -34,19 +34,19 @@ namespace NordaVo.Tests.Views
             Assert.Equal("9,600", incentive.Achieved);
             Assert.Equal("2,500", incentive.CreditsInfo["Annuity"]);
 
-            await RetryUntil(() => incentives.ViewIncentiveDetails(incentive), () => CurrentPage is IncentiveDetailsView);
+            await ActWhenFree(() => incentives.ViewIncentiveDetails(incentive), () => CurrentPage is IncentiveDetailsView);
             var details = (IncentiveDetailsViewModel)CurrentPage.BindingContext;
             details.FillCreditHistoryTab();
             await WaitUntil(() => details.CreditHistory?.Count == 3 && !details.IsCardsLoading);
 
             details.FilterCategoryList[0].CategoryItemsList.First(item => item.Text == "Life").IsSelected = true;
-            details.ApplyFilterCommand.Execute(null);
+            await ActWhenFree(() => { TapButton(CurrentPage, "APPLY"); return Task.CompletedTask; }, () => true);
             await WaitUntil(() => details.CreditHistory?.Count == 2);
             Assert.Equal(new[] { "L7000101", "L7000303" }, details.CreditHistory.Select(item => item.PolicyNumber));
 
             details.ClearAllFilters();
             details.FilterCategoryList[0].CategoryItemsList.First(item => item.Text == "PIP").IsSelected = true;
-            details.ApplyFilterCommand.Execute(null);
+            await ActWhenFree(() => { TapButton(CurrentPage, "APPLY"); return Task.CompletedTask; }, () => true);
             await WaitUntil(() => details.CreditHistory?.Count == 1);
             Assert.Equal("A8000202", details.CreditHistory[0].PolicyNumber);
         }
@@ -57,7 +57,7 @@ namespace NordaVo.Tests.Views
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "InboxMessages").ForEach(message => message["IsRead"] = false);
             var inboxIcon = Find<Grid>(home, grid => grid.Children.OfType<Image>().Any(image => AutomationProperties.GetName(image)?.StartsWith("Inbox") == true));
-            await TapUntil(inboxIcon, () => CurrentPage is InboxMessagesView);
+            await TapWhenFree(inboxIcon, () => CurrentPage is InboxMessagesView);
             var inbox = (InboxMessagesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => inbox.InboxMessageList?.Count == 2);
 
@@ -74,7 +74,7 @@ namespace NordaVo.Tests.Views
                 await WaitUntil(() => Messages().Count(message => (bool)message["IsRead"]) == 2);
                 Assert.Single(inbox.InboxMessageList);
 
-                await RetryUntil(() => { inbox.RightNavigationCommand.Execute(null); return Task.CompletedTask; }, () => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
+                await ActWhenFree(() => { inbox.RightNavigationCommand.Execute(null); return Task.CompletedTask; }, () => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
                 Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
                 WeakReferenceMessenger.Default.Send(new StringValueChangedMessage(NotificationString.UNREAD_MESSAGE, "change"));
                 await WaitUntil(() => !inbox.IsCardsLoading);

@@ -47,12 +47,12 @@ namespace NordaVo.Tests.Views
         public async Task AManagerActsForAWritingAgentAndSeesTheirBusiness()
         {
             HomeView home = await fixture.SignInToHome("MWILLIAMS", "Manager#2024");
-            await TapUntil(Find<Label>(home, label => label.Text == "Switch Role"), () => CurrentPage is WritingAgentsListView);
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Switch Role"), () => CurrentPage is WritingAgentsListView);
             var agents = (WritingAgentsListViewModel)CurrentPage.BindingContext;
             Func<View> agentCard = () => Find<View>(CurrentPage, view => view.BindingContext is WritingAgent && view.GestureRecognizers.Count > 0);
             await WaitUntil(() => agents.WritingAgentsList?.Count == 1 && agentCard() != null);
 
-            await TapUntil(agentCard(), () => CurrentPage is HomeView);
+            await TapWhenFree(agentCard(), () => CurrentPage is HomeView);
             var actingHome = (HomeViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => !actingHome.IsCardsLoading && actingHome.AgentOverview != null);
 
@@ -60,16 +60,16 @@ namespace NordaVo.Tests.Views
             Assert.Equal(3, actingHome.AgentOverview.AgentNewBusinessCases.TotalNumberOfCases);
             try
             {
-                await TapUntil(Find<InforceWidget>(CurrentPage), () => CurrentPage is ClientInformationView);
+                await TapWhenFree(Find<InforceWidget>(CurrentPage), () => CurrentPage is ClientInformationView);
                 var clients = (ClientInformationViewModel)CurrentPage.BindingContext;
                 await WaitUntil(() => clients.ClientList?.Count == 3);
 
-                await RetryUntil(() => clients.NavigateToMenuItemPage(PageName.WritingAgents), () => CurrentPage is WritingAgentsListView);
+                await ActWhenFree(() => clients.NavigateToMenuItemPage(PageName.WritingAgents), () => CurrentPage is WritingAgentsListView);
                 var list = (WritingAgentsListViewModel)CurrentPage.BindingContext;
                 await WaitUntil(() => list.WritingAgentsList?.Count == 1);
                 Type(CurrentPage, "Search agents", "Nobody");
                 await WaitUntil(() => list.IsEmptySearchResults);
-                await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Maria Williams"), () => CurrentPage is HomeView);
+                await TapWhenFree(Find<Label>(CurrentPage, label => label.Text == "Maria Williams"), () => CurrentPage is HomeView);
                 Assert.Null(BusinessFacade.Instance.DownlineAgentUserId);
             }
             finally
@@ -82,7 +82,7 @@ namespace NordaVo.Tests.Views
         public async Task SignOutFromPreferencesReturnsToTheSignInPageAndLogsTheSignOut()
         {
             await OpenPreferences();
-            await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Sign Out"), () => CurrentPage is LoginView);
+            await TapWhenFree(Find<Label>(CurrentPage, label => label.Text == "Sign Out"), () => CurrentPage is LoginView);
 
             Assert.Null(BusinessFacade.Instance.AgentProfile);
             await WaitUntil(() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) && activities.Any(item => item.ToJsonString().Contains("102")));
@@ -94,7 +94,7 @@ namespace NordaVo.Tests.Views
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             int ViewedTrainings() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) ? activities.ToList().Count(item => (int)item["EventId"] == 301) : 0;
             int before = ViewedTrainings();
-            await TapUntil(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
 
             // The timer fires each minute; here it fires sooner.
             BusinessFacade.Instance.UserActivityLogTimer.Interval = 100;
@@ -112,7 +112,7 @@ namespace NordaVo.Tests.Views
         public async Task TrainingListsTheComingWebinarsAndThoseOfADay()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
             var training = (TrainingViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
 
@@ -140,19 +140,19 @@ namespace NordaVo.Tests.Views
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             var homeViewModel = (HomeViewModel)home.BindingContext;
-            await RetryUntil(() => homeViewModel.NavigateToMenuItemPage(PageName.Support), () => CurrentPage is SupportView);
+            await ActWhenFree(() => homeViewModel.NavigateToMenuItemPage(PageName.Support), () => CurrentPage is SupportView);
             Page page = CurrentPage;
             var support = (SupportViewModel)page.BindingContext;
 
             Type(page, "Phone Number *", "5155550100");
             var bestTime = Find<CustomEntry>(page, entry => entry.HeaderText == "Best Time to Call *");
             bestTime.EntryText = bestTime.PickerSource[0];
-            await TapUntil(Find<CustomButton>(page, button => button.Text == "Call Back"), () => !string.IsNullOrEmpty(support.ErrorText));
+            await TapWhenFree(Find<CustomButton>(page, button => button.Text == "Call Back"), () => !string.IsNullOrEmpty(support.ErrorText));
             Assert.Equal("Please enter a brief description.", support.ErrorText);
             Assert.Empty(fixture.Store.Callbacks);
 
             Find<CustomEditor>(page).EditorText = "Alice Carter, L7000101: the draft date.";
-            await TapUntil(Find<CustomButton>(page, button => button.Text == "Call Back"), () => support.IsSuccessPopupVisible);
+            await TapWhenFree(Find<CustomButton>(page, button => button.Text == "Call Back"), () => support.IsSuccessPopupVisible);
             Assert.Contains(fixture.Store.Callbacks, request => request["Description"].ToString() == "Alice Carter, L7000101: the draft date." && request["UserName"].ToString() == "John Smith #A20001");
         }
 
@@ -175,12 +175,12 @@ namespace NordaVo.Tests.Views
         public async Task AChangedMobileNumberIsSavedToTheProfile()
         {
             PreferencesViewModel preferences = await OpenPreferences();
-            await TapUntil(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Contact Information"), () => CurrentPage is ContactInformationView);
+            await TapWhenFree(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Contact Information"), () => CurrentPage is ContactInformationView);
             var contact = (ContactInformationViewModel)CurrentPage.BindingContext;
             Assert.Equal("515-555-0177", contact.Mobile);
 
             contact.Mobile = "515-555-0199";
-            await RetryUntil(() => { contact.SaveContactInfoCommand.Execute(null); return Task.CompletedTask; }, () => contact.SuccessMessage == "Contact Info updated successfully!");
+            await ActWhenFree(() => { contact.SaveContactInfoCommand.Execute(null); return Task.CompletedTask; }, () => contact.SuccessMessage == "Contact Info updated successfully!");
             var profile = fixture.Store.Agents["JSMITH"].Profile;
             Assert.Equal("5155550199", profile["Contacts"].AsArray().First(item => item["ContactType"].ToString() == "MobilePhone")["ContactInfo"].ToString());
 
@@ -193,26 +193,26 @@ namespace NordaVo.Tests.Views
         public async Task AServiceFormsPhoneLinkDialsAndItsContactLinkOpensSupport()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<Label>(home, label => label.Text == "Service Forms"), () => CurrentPage is ServiceFormsView);
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Service Forms"), () => CurrentPage is ServiceFormsView);
             var forms = (ServiceFormsViewModel)CurrentPage.BindingContext;
 
             var page = (IWebViewController)Find<WebView>(CurrentPage);
             await WaitUntil(() => !forms.IsLoading);
             page.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "tel:800-555-0123"));
             await WaitUntil(() => NordaVo.Platform.PlatformHost.Actions.Contains("dial 8005550123"));
-            await RetryUntil(() => { page.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.insurer.example/forms/beneficiary-change.pdf")); return Task.CompletedTask; }, () => CurrentPage is ShowPdfView);
+            await ActWhenFree(() => { page.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.insurer.example/forms/beneficiary-change.pdf")); return Task.CompletedTask; }, () => CurrentPage is ShowPdfView);
             var pdf = (ShowPdfViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => !pdf.IsLoading && !string.IsNullOrEmpty(pdf.DocumentName));
             Assert.True(pdf.IsDocumentAvailable);
-            await RetryUntil(pdf.Navigator.NavigateBack, () => CurrentPage is ServiceFormsView);
-            await RetryUntil(() => forms.HandleWebPageNavigation("https://www.insurer.example/customer/ContactUs", false), () => CurrentPage is SupportView);
+            await ActWhenFree(pdf.Navigator.NavigateBack, () => CurrentPage is ServiceFormsView);
+            await ActWhenFree(() => forms.HandleWebPageNavigation("https://www.insurer.example/customer/ContactUs", false), () => CurrentPage is SupportView);
         }
 
         [Fact]
         public async Task PortalContentsMenuIsTheSitesMenuOfItsSectionWithoutTheSuppressedItems()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<Label>(home, label => label.Text == "Training Resources"), () => CurrentPage is PortalContentView);
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Training Resources"), () => CurrentPage is PortalContentView);
             await WaitUntil(() => !((BaseViewModel)CurrentPage.BindingContext).Navigator.IsBusy);
             var portal = (PortalContentViewModel)CurrentPage.BindingContext;
             Func<Label> compliance = () => Find<Label>(CurrentPage, label => label.Text == "Compliance & Ethics");
@@ -220,19 +220,19 @@ namespace NordaVo.Tests.Views
 
             Assert.Equal(new[] { "Product Training", "Compliance & Ethics" }, portal.ContentMenu.Select(menu => menu.Title));
             Assert.Equal(new[] { "Annuities", "Life Insurance" }, portal.ContentMenu[0].SubMenu.Select(menu => menu.Title));
-            await TapUntil(compliance(), () => portal.PageTitle == "Back");
+            await TapWhenFree(compliance(), () => portal.PageTitle == "Back");
             Assert.Equal("https://www.portal.example/agent/training/compliance?disableua=1&disablega=1", portal.WebSourceUrl);
             Assert.True(Find<WebView>(CurrentPage).IsVisible);
 
             await WaitUntil(() => !portal.Navigator.IsBusy);
-            await TapUntil(Find<Label>(CurrentPage, label => label.Text == "Sales & Marketing"), () => CurrentPage.BindingContext != portal);
+            await TapWhenFree(Find<Label>(CurrentPage, label => label.Text == "Sales & Marketing"), () => CurrentPage.BindingContext != portal);
             Assert.Equal("Sales & Marketing", ((PortalContentViewModel)CurrentPage.BindingContext).PageTitle);
         }
 
         private async Task<MailingPreferencesViewModel> OpenMailingPreferences()
         {
             await OpenPreferences();
-            await TapUntil(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Policy Delivery"), () => CurrentPage is MailingPreferencesView);
+            await TapWhenFree(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Policy Delivery"), () => CurrentPage is MailingPreferencesView);
             var mailing = (MailingPreferencesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => mailing.DeliveryAddressList?.Count == 3);
             return mailing;
@@ -244,7 +244,7 @@ namespace NordaVo.Tests.Views
         private async Task<PreferencesViewModel> OpenPreferences()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapUntil(Find<Label>(home, label => label.Text == "Preferences"), () => CurrentPage is PreferencesView);
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Preferences"), () => CurrentPage is PreferencesView);
             var preferences = (PreferencesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => preferences.NotificationCategoryList?.Count > 0 && !preferences.IsCardsLoading);
             return preferences;

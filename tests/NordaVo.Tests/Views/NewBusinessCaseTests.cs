@@ -51,7 +51,7 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => exam.IsStatusHistoryAvailable);
 
             var template = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, item => item.BindingContext == exam);
-            await TapUntil(Find<CustomButton>(template, button => button.Text == "HISTORY"), () => CurrentPage is NewBusinessRequirementHistoryView);
+            await TapWhenFree(Find<CustomButton>(template, button => button.Text == "HISTORY"), () => CurrentPage is NewBusinessRequirementHistoryView);
             var history = (NewBusinessRequirementHistoryViewModel)CurrentPage.BindingContext;
             Assert.Equal(new[] { "11/05/2026", "11/20/2026" }, history.NBRequirementStatusList.Select(status => status.StatusEventDate));
             Assert.Equal(("L7000101", "Exam Partners"), (history.PolicyNumber, history.FacilityName));
@@ -131,7 +131,13 @@ namespace NordaVo.Tests.Views
 
             details.UpdateNewMessagesAsRead();
             int unreadCount = 1;
-            await RetryUntil(async () => unreadCount = (await newBusiness.GetNBCountWithNewMessages()).Result, () => unreadCount == 0);
+            for (int i = 0; i < 100 && unreadCount > 0; i++)
+            {
+                await Task.Delay(100);
+                unreadCount = (await newBusiness.GetNBCountWithNewMessages()).Result;
+            }
+
+            Assert.Equal(0, unreadCount);
 
             var topic = Find<Picker>(messages);
             topic.SelectedItem = "Issue Instructions";
@@ -200,7 +206,7 @@ namespace NordaVo.Tests.Views
 
             details.PolicyPromiseAddressSelectedCommand.Execute("CLIENT");
             Assert.Equal("Your Client’s Policy Promise will be mailed after the eDelivery is completed.", details.PolicyPromiseMessage);
-            await TapUntil(Find<CustomButton>(Find<NBPolicyPromiseOrder>(CurrentPage), button => button.Text == "PLACE ORDER"), () => details.IsPolicyPromiseStatusPopupVisible);
+            await TapWhenFree(Find<CustomButton>(Find<NBPolicyPromiseOrder>(CurrentPage), button => button.Text == "PLACE ORDER"), () => details.IsPolicyPromiseStatusPopupVisible);
 
             NewBusinessPolicyDetailsViewModel again = await OpenCase("L7000303", "Outstanding eDelivery");
             Assert.True(again.IsPolicyPromiseRequested);
@@ -225,12 +231,12 @@ namespace NordaVo.Tests.Views
         private async Task<NewBusinessPolicyDetailsViewModel> OpenCase(string policyNumber, string quickFilter, string username = "JSMITH", string password = "Agent#2024")
         {
             var home = (HomeViewModel)(await fixture.SignInToHome(username, password)).BindingContext;
-            await RetryUntil(() => home.ApplyNBQuickFilter(quickFilter), () => CurrentPage is NewBusinessView);
+            await ActWhenFree(() => home.ApplyNBQuickFilter(quickFilter), () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.NBPolicySummaryList?.Any(policy => policy.PolicyNumber == policyNumber) == true && !newBusiness.IsCardsLoading);
 
             NBPolicySummary summary = newBusiness.NBPolicySummaryList.First(policy => policy.PolicyNumber == policyNumber);
-            await RetryUntil(() => newBusiness.NavigateToNBPolicyDetails(summary), () => CurrentPage is NewBusinessPolicyDetailsView);
+            await ActWhenFree(() => newBusiness.NavigateToNBPolicyDetails(summary), () => CurrentPage is NewBusinessPolicyDetailsView);
             var details = (NewBusinessPolicyDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.NBPolicyDetails != null && !details.IsCardsLoading && !details.IsLoading);
             return details;
@@ -242,7 +248,7 @@ namespace NordaVo.Tests.Views
         private static Task Upload(string requirement, string choice, Func<bool> done)
         {
             var template = Find<NBPolicyRequirementTemplate>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, template => (template.BindingContext as NBPolicyRequirement)?.Requirement == requirement);
-            return RetryUntil(() =>
+            return ActWhenFree(() =>
             {
                 PlatformHost.Device.NextChoice = choice;
                 TapButton(template, "UPLOAD");

@@ -22,7 +22,7 @@ namespace NordaVo.Tests.Views
         public async Task AQuickFilterFromHomeListsItsPoliciesAndASearchFindsOne()
         {
             var home = (HomeViewModel)(await fixture.SignInToHome("JSMITH", "Agent#2024")).BindingContext;
-            await RetryUntil(() => home.ApplyNBQuickFilter("Pending Requirements"), () => CurrentPage is NewBusinessView);
+            await ActWhenFree(() => home.ApplyNBQuickFilter("Pending Requirements"), () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.NBPolicySummaryList?.Count == 2 && !newBusiness.IsCardsLoading);
 
@@ -37,7 +37,7 @@ namespace NordaVo.Tests.Views
             HomeView page = await fixture.SignInToHome("JSMITH", "Agent#2024");
             var tiles = Find<TransfersWidget>(page).FindByName<CustomListView>("trQuickFilters");
             View tile = tiles.Children.Cast<View>().First(item => ((QuickFilterInfo)item.BindingContext).FilterTitle == "All Pending Transfers");
-            await TapUntil(tile, () => CurrentPage is NewBusinessView);
+            await TapWhenFree(tile, () => CurrentPage is NewBusinessView);
             var newBusiness = (NewBusinessViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => newBusiness.TransferOriginList?.Count == 2 && newBusiness.TransferList?.Count > 0 && !newBusiness.IsCardsLoading);
 
@@ -45,7 +45,7 @@ namespace NordaVo.Tests.Views
             TransferInfo transfer = Assert.Single(newBusiness.TransferList);
             Assert.Equal("Fabrikam Life", transfer.ReplacedCompany);
 
-            await RetryUntil(() => newBusiness.NavigateToTransferDetails(transfer), () => CurrentPage is TransferDetailsView);
+            await ActWhenFree(() => newBusiness.NavigateToTransferDetails(transfer), () => CurrentPage is TransferDetailsView);
             var details = (TransferDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.TransferCompanyList?.Count > 0);
             Assert.All(details.TransferCompanyList, company => Assert.Equal("A8000202", company.PolicyNumber));

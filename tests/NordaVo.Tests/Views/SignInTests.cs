@@ -66,7 +66,7 @@ namespace NordaVo.Tests.Views
             var viewModel = (BaseViewModel)page.BindingContext;
             Type(page, "Last Name", "Smith");
             Type(page, "Email", "maria.williams@agents.example");
-            await TapUntil(Find<CustomButton>(page, button => button.Text == "Continue"), () => Find<AlertPopup>(page).IsVisible);
+            await TapWhenFree(Find<CustomButton>(page, button => button.Text == "Continue"), () => Find<AlertPopup>(page).IsVisible);
             Assert.False(viewModel.DisplayPopup);
             TapButton(page, "OK");
 
@@ -89,7 +89,7 @@ namespace NordaVo.Tests.Views
 
             Type(page, "Username", "MWILLIAMS");
             Type(page, "Email", "maria.williams@agents.example");
-            await TapUntil(Find<CustomButton>(page, button => button.Text == "Continue"), () => viewModel.IsMFAPopupVisible);
+            await TapWhenFree(Find<CustomButton>(page, button => button.Text == "Continue"), () => viewModel.IsMFAPopupVisible);
             await fixture.EnterPasscode(Find<MFAPopup>(page), viewModel, "MWILLIAMS");
 
             await WaitUntil(() => CurrentPage is ResetPasswordView);
@@ -114,14 +114,14 @@ namespace NordaVo.Tests.Views
             var navigator = DependencyProvider.Instance.GetInstance<INavigationService>();
             await navigator.NavigateTo(PageName.Preferences);
             await WaitUntil(() => !navigator.IsBusy);
-            await TapUntil(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Change Password"), () => CurrentPage is ChangePasswordView);
+            await TapWhenFree(Find<NavigationCard>(CurrentPage, card => card.HeaderText == "Change Password"), () => CurrentPage is ChangePasswordView);
             var page = CurrentPage;
             var viewModel = (BaseViewModel)page.BindingContext;
 
             Type(page, "Current Password", "Agent#2024");
             Type(page, "New Password", "Changed#2025");
             Type(page, "Confirm New Password", "Changed#2025");
-            await TapUntil(Find<CustomButton>(page, button => button.Text == "Continue"), () => viewModel.IsSuccessPopupVisible);
+            await TapWhenFree(Find<CustomButton>(page, button => button.Text == "Continue"), () => viewModel.IsSuccessPopupVisible);
             Assert.Equal("Changed#2025", fixture.Store.Agents["JSMITH"].Password);
             fixture.Store.Agents["JSMITH"].Password = "Agent#2024";
         }
