@@ -60,14 +60,18 @@ namespace NordaVo.Tests
 
         /// <summary>
         /// Starts the app and signs in on its sign-in page, with the passcode, to the home page, once its cards have
-        /// loaded.
+        /// loaded. What happens while the passcode is asked for, if anything, happens before it is entered.
         /// </summary>
-        public async Task<HomeView> SignInToHome(string username, string password, Action beforeSignIn = null)
+        public async Task<HomeView> SignInToHome(string username, string password, Func<Task> beforePasscode = null)
         {
             Page login = StartApp();
-            beforeSignIn?.Invoke();
             await SignIn(login, username, password);
             await WaitUntil(() => ((BaseViewModel)login.BindingContext).IsMFAPopupVisible);
+            if (beforePasscode != null)
+            {
+                await beforePasscode();
+            }
+
             var viewModel = (BaseViewModel)login.BindingContext;
             await EnterPasscode(Find<MFAPopup>(login), viewModel, username);
             await WaitUntil(() => App.Navigation.NavigationStack.OfType<HomeView>().Any() || !string.IsNullOrEmpty(viewModel.MfaErrorText));

@@ -78,15 +78,12 @@ namespace NordaVo.Tests.Views
         [Fact]
         public async Task ADeepLinkBeforeThePasscodeOpensItsScreenAfterHome()
         {
-            var login = (LoginView)fixture.StartApp();
-            var viewModel = (LoginViewModel)login.BindingContext;
-            await AppFixture.SignIn(login, "JSMITH", "Agent#2024");
-            await WaitUntil(() => viewModel.IsMFAPopupVisible);
-
-            await App.NavigateToDeepLink("newbusiness?SectionName=Inbox");
-            await Task.Delay(500);
-            Assert.Same(login, CurrentPage);
-            await fixture.EnterPasscode(Find<MFAPopup>(login), viewModel, "JSMITH");
+            await fixture.SignInToHome("JSMITH", "Agent#2024", beforePasscode: async () =>
+            {
+                await App.NavigateToDeepLink("newbusiness?SectionName=Inbox");
+                await Task.Delay(500);
+                Assert.IsType<LoginView>(CurrentPage);
+            });
 
             await WaitUntil(() => App.Navigation.NavigationStack.OfType<InboxMessagesView>().Any() && BusinessFacade.Instance.DeepLink == null);
         }
