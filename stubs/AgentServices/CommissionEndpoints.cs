@@ -72,7 +72,7 @@ namespace AgentServices
 
             commissions.MapGet("/calendar/companies", (HttpRequest request, Store store) =>
                 store.ActingAgent(request) is Agent agent
-                    ? Results.Json(new { CompanyList = store.BusinessOf(agent, "CommissionCalendar").Select(item => item.Text("Company")).Distinct() })
+                    ? Results.Json(new { CompanyList = Calendar(store, agent).Select(item => item.Text("Company")).Distinct() })
                     : Answers.Unauthorized());
 
             commissions.MapGet("/calendar", (string company, int month, int year, HttpRequest request, Store store) =>
@@ -86,7 +86,7 @@ namespace AgentServices
                 string monthPrefix = $"{year:0000}-{month:00}";
                 return Results.Json(new
                 {
-                    CommissionCalenders = store.BusinessOf(agent, "CommissionCalendar")
+                    CommissionCalenders = Calendar(store, agent)
                         .Where(item => item.Text("Company") == companyName && item.Text("CommissionPayDate").StartsWith(monthPrefix))
                         .OrderBy(item => item.Text("CommissionCutOffDate"))
                 });
@@ -113,6 +113,23 @@ namespace AgentServices
                     .ToList();
                 return Results.Json(new { CountOfRecords = items.Count, CommissionStatements = Page(items, body) });
             });
+        }
+
+        /// <summary>
+        /// The agent's commission calendar: each seeded company's cut-off and pay day, the days before the
+        /// month's last day that it seeds, in each month from a year before today's to a year after.
+        /// </summary>
+        public static List<JsonObject> Calendar(Store store, Agent agent)
+        {
+            var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            return Enumerable.Range(-11, 25).Select(offset => month.AddMonths(offset).AddDays(-1))
+                .SelectMany(lastDay => store.BusinessOf(agent, "CommissionCalendar").Select(company => new JsonObject
+                {
+                    ["Company"] = company.Text("Company"),
+                    ["CommissionCutOffDate"] = lastDay.AddDays(-company.Number("CutOffDaysBeforeMonthEnd")).ToString("yyyy-MM-dd"),
+                    ["CommissionPayDate"] = lastDay.AddDays(-company.Number("PayDaysBeforeMonthEnd")).ToString("yyyy-MM-dd")
+                }))
+                .ToList();
         }
 
         private static List<JsonObject> Gross(Store store, Agent agent, string grossType) =>

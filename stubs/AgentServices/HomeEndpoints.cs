@@ -92,7 +92,7 @@ namespace AgentServices
             List<JsonObject> inforce = store.BusinessOf(agent, "Inforce");
             List<JsonObject> transfers = store.BusinessOf(agent, "Transfers");
             List<JsonObject> commissions = store.BusinessOf(agent, "Commissions");
-            List<JsonObject> calendar = store.BusinessOf(agent, "CommissionCalendar");
+            List<JsonObject> calendar = CommissionEndpoints.Calendar(store, agent);
             var transferPolicies = transfers.GroupBy(item => item.Text("PolicyNumber")).ToList();
             string today = DateTime.Today.ToString("yyyy-MM-dd");
 

@@ -68,6 +68,7 @@ namespace NordaVo.Tests.Controls
         }
 
         [Fact]
+        [OnDay("2026-12-14")]
         public void EventsCalendarSelectsTheFirstEventDayOfTheMonth()
         {
             var calendar = new EventsCalendar();

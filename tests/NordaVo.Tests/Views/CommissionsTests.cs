@@ -39,6 +39,7 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        [OnDay("2026-12-14")]
         public async Task TheStatementsAndTheCalendarTabsFillFromTheServices()
         {
             CommissionsView page = await OpenCommissions("Pending Commission");
@@ -54,24 +55,32 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => commissions.CalendarCompanyList?.Count == 2 && !commissions.IsCalendarLoading);
             Assert.Equal("NordaVo Life", commissions.SelectedCompany);
 
-            Assert.Equal(("Dec 17, 2026", "Dec 17, 2026"), (commissions.NextCutOffDateString, commissions.NextPayDateString));
+            Assert.Equal(("Dec 25, 2026", "Dec 30, 2026"), (commissions.NextCutOffDateString, commissions.NextPayDateString));
 
             // January 2027, picked through the header: the year's months, the next year, its January.
             CustomCalendar calendar = ((CommissionCalendarTab)carousel.ItemSource[3].CarouselItemTemplate).Calendar;
+            PickJanuaryOfTheNextYear(calendar);
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?[0].CommissionCutOffDate == "2027-01-25");
+            Assert.Equal(new DateTime(2027, 1, 1), calendar.DisplayedMonth.AddDays(1 - calendar.DisplayedMonth.Day).Date);
+            Assert.Equal(("NordaVo Life", "2027-01-30"), (commissions.commissionCalenderData[0].Company, commissions.commissionCalenderData[0].CommissionPayDate));
+
+            commissions.SelectedCompany = "NordaVo Annuity";
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?[0].Company == "NordaVo Annuity" && commissions.NextCutOffDateString == "Dec 27, 2026");
+            Assert.Equal(("2027-01-27", "Dec 31, 2026"), (commissions.commissionCalenderData[0].CommissionCutOffDate, commissions.NextPayDateString));
+
+            // The calendar runs a year ahead: January 2028 has no days to mark.
+            PickJanuaryOfTheNextYear(calendar);
+            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData == null);
+        }
+
+        /// <summary>
+        /// Picks January of the year after the month shown, through the calendar's header.
+        /// </summary>
+        private static void PickJanuaryOfTheNextYear(CustomCalendar calendar)
+        {
             Tap(Find<Label>(calendar, label => label.StyleId == "headerLabel"));
             Tap(calendar.GetVisualTreeDescendants().OfType<CircularImageButton>().First(button => Grid.GetColumn(button) == 2));
             TapCell(calendar, "JAN");
-            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?.Count == 1);
-            Assert.Equal(new DateTime(2027, 1, 1), calendar.DisplayedMonth.AddDays(1 - calendar.DisplayedMonth.Day).Date);
-            Assert.Equal("2027-01-07", commissions.commissionCalenderData[0].CommissionCutOffDate);
-
-            commissions.SelectedCompany = "NordaVo Annuity";
-            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData == null && commissions.NextCutOffDateString == "Dec 15, 2026");
-            Assert.Equal("Dec 24, 2026", commissions.NextPayDateString);
-
-            commissions.SelectedCompany = "NordaVo Life";
-            await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?.Count == 1 && commissions.NextCutOffDateString == "Dec 17, 2026");
-            Assert.Equal(("NordaVo Life", "Dec 17, 2026"), (commissions.commissionCalenderData[0].Company, commissions.NextPayDateString));
         }
 
         /// <summary>

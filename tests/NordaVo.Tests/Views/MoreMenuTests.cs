@@ -109,6 +109,7 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        [OnDay("2026-12-14")]
         public async Task TrainingListsTheComingWebinarsAndThoseOfADay()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
