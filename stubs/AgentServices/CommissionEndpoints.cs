@@ -51,7 +51,7 @@ namespace AgentServices
                 List<JsonObject> items = Gross(store, agent, grossType)
                     .Where(item => item.Text("CompanyName") == body.Text("CompanyName"))
                     .Where(item => Matches(filter?["SearchFilter"], item.Text("InsuredOrAnnuitantName"), item.Text("PolicyNumber")))
-                    .Where(item => InRange(item.Text("PaymentDate"), filter.Text("StartDate"), filter.Text("EndDate")))
+                    .Where(item => InRange(item.Text("ProcessDate"), filter.Text("StartDate"), filter.Text("EndDate")))
                     .Where(item => filter == null || (filter.Number("MinPremium") <= item.Number("GrossPaid") && (filter.Number("MaxPremium") == 0 || item.Number("GrossPaid") <= filter.Number("MaxPremium"))))
                     .ToList();
                 return Results.Json(new { CountOfRecords = items.Count, PoliciesCommissionDetails = Page(items, body) });

@@ -35,6 +35,7 @@ namespace AgentServices
                 details["Status"] = policy.Text("Status");
                 details["SubmitDate"] = policy.Text("SubmitDate");
                 details["InsuredFullName"] = policy.Text("InsuredFullName");
+                details["IsUnderwriterAvailable"] = !string.IsNullOrWhiteSpace(details.Text("Underwriter"));
                 details["OutstandingRequirement"] ??= new JsonArray();
                 details["SatisfiedRequirement"] ??= new JsonArray();
                 foreach (string name in new[] { "FaceAmount", "ModalPremium" })
@@ -182,9 +183,13 @@ namespace AgentServices
                 delivery["LastSent"] = DateTime.UtcNow.ToString("o");
                 if (delivery.Text("DerivedStatusDescription") == "Locked")
                 {
-                    // An unlocked envelope is with the client again.
+                    // An unlocked envelope is with the client again, to sign it: the tracker's current stage and the banner say so.
                     delivery["DerivedStatusDescription"] = "eDelivery with Client";
                     policy["EDeliveryStatus"] = "eDelivery with Client";
+                    delivery["Stages"].AsArray().First(stage => stage.Flag("IsCurrentStatus"))["PolicyStatus"] = "Signed by Client";
+                    delivery["Banner"]["Description"] = "The policy was sent to {Client} for eDelivery.";
+                    delivery["Banner"]["ShortDescription"] = "eDelivery sent";
+                    delivery["Banner"]["NotificationType"] = "Info";
                 }
 
                 return Results.Json(new { ResponseCode = 200, ResponseMessage = "Sent", Email = delivery.Text("ClientEmail") });

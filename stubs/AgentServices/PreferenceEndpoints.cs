@@ -17,14 +17,15 @@ namespace AgentServices
 
             app.MapGet("/app-agent-appservice/v1/notifications/{userId}/getuserpreferences", (string userId, HttpRequest request, Store store) =>
             {
-                Agent agent = store.ActingAgent(request);
+                // The notification preferences are the signed-in agent's own, also while acting for another.
+                Agent agent = store.SignedInAgent(request);
                 return agent == null ? Answers.Unauthorized() : Results.Json(store.Business[agent.UserName]?["Preferences"]);
             });
 
             app.MapPost("/app-agent-appservice/v1/notifications/addupdateuserpreferences", async (HttpRequest request, Store store) =>
             {
                 JsonNode body = await Store.ReadBody(request);
-                if (store.ActingAgent(request) is not Agent agent)
+                if (store.SignedInAgent(request) is not Agent agent)
                 {
                     return Answers.Unauthorized();
                 }

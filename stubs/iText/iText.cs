@@ -120,7 +120,9 @@ namespace iText.Layout
                 graphics.DrawImage(pageImage, left, 0, width, pageImage.PointHeight * scale);
             }
 
-            document.Save(pdfDocument.Writer.FileName);
+            // Written as a FileStream writes by default, letting others read the file meanwhile.
+            using var file = new FileStream(pdfDocument.Writer.FileName, FileMode.Create, FileAccess.Write, FileShare.Read);
+            document.Save(file);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Timers;
 using Timer = System.Timers.Timer;
 
@@ -16,13 +17,27 @@ namespace NordaVo.Utilities
     /// </summary>
     public class AppTimerHandler : IAppTimerHandler
     {
+        #region fieldvariables
+
+        /// <summary>
+        /// The handler each timer was started with, whoever started it: a timer outlives the app's starts.
+        /// </summary>
+        private static readonly ConditionalWeakTable<Timer, ElapsedEventHandler> startedHandlers = new();
+
+        #endregion
+
         /// <summary>
         /// Runs the handler every interval milliseconds; a timer started again keeps one handler.
         /// </summary>
         public void StartTimer(Timer timer, int interval, ElapsedEventHandler handler)
         {
             timer.Stop();
-            timer.Elapsed -= handler;
+            if (startedHandlers.TryGetValue(timer, out ElapsedEventHandler started))
+            {
+                timer.Elapsed -= started;
+            }
+
+            startedHandlers.AddOrUpdate(timer, handler);
             timer.Elapsed += handler;
             timer.Interval = interval;
             timer.AutoReset = true;

@@ -58,9 +58,11 @@ namespace NordaVo.Tests.Views
             home.ContinueWalkthroughCommand.Execute("SKIP");
             await WaitUntil(() => Find<BiometricsLoginSetupPopup>(page).IsVisible);
 
-            var again = (HomeViewModel)(await fixture.SignInToHome("MWILLIAMS", "Manager#2024")).BindingContext;
+            HomeView pageAgain = await fixture.SignInToHome("MWILLIAMS", "Manager#2024");
+            var again = (HomeViewModel)pageAgain.BindingContext;
             Assert.False(again.IsNewUserWalkthroughVisible);
             Assert.True(again.IsDiamondClub);
+            await WaitUntil(() => Find<Label>(Find<DiamondClubWidget>(pageAgain), label => label.Text == "Diamond Club Service Line") != null);
         }
 
         [Fact]

@@ -89,8 +89,10 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
-        public async Task WhileSignedInTheLogTimerSendsTheActivitiesLogged()
+        public async Task WhileSignedInTheLogTimerSendsTheActivitiesLoggedOnce()
         {
+            // The app is opened a second time in the same process, as after Back from the sign-in page.
+            fixture.StartApp();
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
             int ViewedTrainings() => fixture.Store.Activities.TryGetValue("JSMITH", out var activities) ? activities.ToList().Count(item => (int)item["EventId"] == 301) : 0;
             int before = ViewedTrainings();
@@ -101,6 +103,8 @@ namespace NordaVo.Tests.Views
             try
             {
                 await WaitUntil(() => ViewedTrainings() > before);
+                await Task.Delay(500);
+                Assert.Equal(before + 1, ViewedTrainings());
             }
             finally
             {

@@ -5,6 +5,7 @@ using NordaVo.Platform;
 using NordaVo.Utilities;
 using NordaVo.ViewModels;
 using NordaVo.Views;
+using System.Text.Json.Nodes;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using Xunit;
@@ -17,13 +18,31 @@ namespace NordaVo.Tests.Views
     /// messages, the case tracker with eDelivery, and the policy promise, as the services stand-in keeps them.
     /// </summary>
     [Collection("App")]
-    public class NewBusinessCaseTests
+    public class NewBusinessCaseTests : IDisposable
     {
         private readonly AppFixture fixture;
+        private readonly JsonObject seededBusiness;
 
-        public NewBusinessCaseTests(AppFixture fixture) => this.fixture = fixture;
+        public NewBusinessCaseTests(AppFixture fixture)
+        {
+            this.fixture = fixture;
+            seededBusiness = fixture.Store.Business.DeepClone().AsObject();
+        }
+
+        /// <summary>
+        /// Seeds again what a test changed (requirements received, messages posted, an envelope unlocked), so that
+        /// each test, whatever their order, starts from the seeded cases.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (KeyValuePair<string, JsonNode> agent in seededBusiness.ToList())
+            {
+                fixture.Store.Business[agent.Key] = agent.Value.DeepClone();
+            }
+        }
 
         [Fact]
+        [OnDay("2026-12-14")]
         public async Task ACasesRequirementsAreSortedByWhoMustAct()
         {
             NewBusinessPolicyDetailsViewModel details = await OpenCase("L7000101", "Pending New Business");
@@ -36,6 +55,8 @@ namespace NordaVo.Tests.Views
             Assert.Equal("Alice Carter", details.ApplicationSummary["Owner Name"]);
 
             var overview = Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate;
+            Assert.Equal(new[] { "Due Since", "13 days" }, DueLabels(overview, amendment));
+            Assert.Equal(new[] { "Date Satisfied", "11/02/2026" }, DueLabels(overview, details.NBPolicyDetails.ActionCompletedList[0]));
             await WaitUntil(() => !details.Navigator.IsBusy);
             TapButton(Find<NBPolicyRequirementTemplate>(overview, template => template.BindingContext == amendment), "•••");
             TapButton(overview, "Download Form(s)");
@@ -58,7 +79,7 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
-        public async Task TwoPhotosOfARequirementAreUploadedAsOnePdfAndTheRequirementIsReceived()
+        public async Task PhotosOfARequirementAreUploadedAsOnePdfAndTheRequirementIsReceived()
         {
             NewBusinessPolicyDetailsViewModel details = await OpenCase("A8000202", "Pending New Business");
             Assert.True(Find<NBTransferDetails>(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate).IsVisible);
@@ -86,6 +107,9 @@ namespace NordaVo.Tests.Views
             TapButton(CurrentPage, "Continue");
             await WaitUntil(() => CurrentPage is NewBusinessPolicyDetailsView && details.UploadDocumentList?.Count == 1);
 
+            // An upload's PDF is read from a file stream that stays open until it is collected; as on a phone with
+            // memory to spare, nothing is collected before the next upload writes its PDF there.
+            Assert.True(GC.TryStartNoGCRegion(256 * 1024 * 1024));
             TapButton(Find<NBPolicyUploadDetails>(CurrentPage), "SEND");
             await WaitUntil(() => fixture.Store.Uploads.Count == 1);
             (string policyNumber, string documentName, byte[] pdf) = Assert.Single(fixture.Store.Uploads);
@@ -95,15 +119,33 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => !details.HasActionsRequired);
             Assert.False(Assert.Single(details.NBPolicyDetails.ActionInProgressList, item => item.Requirement == "Transfer Form").CanUploadForms);
 
+            // A second photo upload sends its own page.
             details = await OpenCase("L7000101", "Pending New Business");
-            PlatformHost.Device.NextFile = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "amendment.pdf");
-            File.WriteAllBytes(PlatformHost.Device.NextFile, pdf);
-            await Upload("Signed Amendment", "Files", () => details.UploadDocumentList?.Count == 1);
-            Assert.Equal("amendment.pdf", details.UploadDocumentList[0].FileName);
+            PlatformHost.Device.NextFile = Photo("amendment.png");
+            await Upload("Signed Amendment", "Photo Library", () => CurrentPage is PreviewDocumentView);
+            TapButton(CurrentPage, "Continue");
+            await WaitUntil(() => CurrentPage is NewBusinessPolicyDetailsView && details.UploadDocumentList?.Count == 1);
             TapButton(Find<NBPolicyUploadDetails>(CurrentPage), "SEND");
             await WaitUntil(() => fixture.Store.Uploads.Count == 2);
-            (policyNumber, documentName, byte[] sent) = fixture.Store.Uploads.Last();
+            (policyNumber, documentName, byte[] amendment) = fixture.Store.Uploads.Last();
             Assert.Equal(("L7000101", "Signed Amendment"), (policyNumber, documentName));
+            if (System.Runtime.GCSettings.LatencyMode == System.Runtime.GCLatencyMode.NoGCRegion)
+            {
+                GC.EndNoGCRegion();
+            }
+
+            using PdfSharpCore.Pdf.PdfDocument amendmentDocument = PdfSharpCore.Pdf.IO.PdfReader.Open(new MemoryStream(amendment), PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.ReadOnly);
+            Assert.Equal(1, amendmentDocument.PageCount);
+
+            details = await OpenCase("L7100404", "Pending New Business", "MWILLIAMS", "Manager#2024");
+            PlatformHost.Device.NextFile = Path.Combine(Microsoft.Maui.Storage.FileSystem.CacheDirectory, "illustration.pdf");
+            File.WriteAllBytes(PlatformHost.Device.NextFile, pdf);
+            await Upload("Signed Illustration", "Files", () => details.UploadDocumentList?.Count == 1);
+            Assert.Equal("illustration.pdf", details.UploadDocumentList[0].FileName);
+            TapButton(Find<NBPolicyUploadDetails>(CurrentPage), "SEND");
+            await WaitUntil(() => fixture.Store.Uploads.Count == 3);
+            (policyNumber, documentName, byte[] sent) = fixture.Store.Uploads.Last();
+            Assert.Equal(("L7100404", "Signed Illustration"), (policyNumber, documentName));
             Assert.Equal(pdf, sent);
         }
 
@@ -173,6 +215,11 @@ namespace NordaVo.Tests.Views
             TapButton(overview, "Resend");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal("Too Many Attempts", details.UnlockResendTitle);
+
+            // The case is not Resonant: its second tab holds its contacts and topics.
+            CarouselItemInfo communication = Find<TabbedCarouselView>(CurrentPage).ItemSource[1];
+            Assert.Equal("CASE COMMUNICATION", communication.Title);
+            Assert.All(new[] { "UNDERWRITER", "Omar Reed", "Underwriting decision" }, text => Assert.NotNull(Find<Label>(communication.CarouselItemTemplate, label => label.Text == text && label.IsVisible)));
         }
 
         [Fact]
@@ -184,9 +231,11 @@ namespace NordaVo.Tests.Views
             TapButton(Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate, "Unlock");
             await WaitUntil(() => details.IsUnlockResendPopupVisible);
             Assert.Equal("eDelivery Unlocked Successfully", details.UnlockResendTitle);
+            await WaitUntil(() => details.CurrentStatus == "Signed by Client");
 
             NewBusinessPolicyDetailsViewModel again = await OpenCase("L7100505", "All", "MWILLIAMS", "Manager#2024");
-            Assert.Equal("Resend", again.DeliveryButtonText);
+            Assert.Equal(("Resend", "Signed by Client"), (again.DeliveryButtonText, again.CurrentStatus));
+            Assert.Equal("The policy was sent to Dana Fox for eDelivery.", string.Concat(again.BannerDescription.Spans.Select(span => span.Text)));
         }
 
         [Fact]
@@ -236,10 +285,20 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => newBusiness.NBPolicySummaryList?.Any(policy => policy.PolicyNumber == policyNumber) == true && !newBusiness.IsCardsLoading);
 
             NBPolicySummary summary = newBusiness.NBPolicySummaryList.First(policy => policy.PolicyNumber == policyNumber);
-            await ActWhenFree(() => newBusiness.NavigateToNBPolicyDetails(summary), () => CurrentPage is NewBusinessPolicyDetailsView);
+            View policies = Find<TabbedCarouselView>(CurrentPage).ItemSource[0].CarouselItemTemplate;
+            await TapWhenFree(Find<NBPolicyCardTemplate>(policies, card => card.BindingContext == summary), () => CurrentPage is NewBusinessPolicyDetailsView);
             var details = (NewBusinessPolicyDetailsViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => details.NBPolicyDetails != null && !details.IsCardsLoading && !details.IsLoading);
             return details;
+        }
+
+        /// <summary>
+        /// The texts of the requirement's due or satisfied line, as shown.
+        /// </summary>
+        private static string[] DueLabels(View overview, NBPolicyRequirement requirement)
+        {
+            var line = (HorizontalStackLayout)Find<Label>(Find<NBPolicyRequirementTemplate>(overview, template => template.BindingContext == requirement), label => label.Parent is HorizontalStackLayout { IsVisible: true }).Parent;
+            return line.Children.Cast<Label>().Select(label => label.Text).ToArray();
         }
 
         /// <summary>
