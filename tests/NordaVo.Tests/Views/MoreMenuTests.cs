@@ -122,13 +122,17 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
 
             Assert.Equal(4, training.GroupedTrainingList.Values.Sum(list => list.Count));
-            await training.FillTrainingListForTheMonth(DateTime.Today.AddDays(2));
-            training.FillTrainingListForTheDate(DateTime.Today.AddDays(2));
-            Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
 
+            // The calendar opens on this month; the 16th, two days on, has one webinar.
             var calendar = Find<EventsCalendar>(CurrentPage);
             Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
             await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
+            CollectionView days = calendar.FindByName<CollectionView>("daysCollection");
+            var day = (View)days.ItemTemplate.CreateContent();
+            day.BindingContext = days.ItemsSource.Cast<CalendarCell>().First(cell => cell.Text == "16" && !cell.IsDisabled);
+            Tap(day);
+            Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
+
             Tap(Find<CircularImageButton>(calendar, arrow => Grid.GetColumn(arrow) == 2));
             DateTime nextMonth = DateTime.Today.AddMonths(1);
             await WaitUntil(() => !training.IsLoading && training.GroupedTrainingList.Values.SelectMany(list => list)
