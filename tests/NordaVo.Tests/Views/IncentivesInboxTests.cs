@@ -74,6 +74,8 @@ namespace NordaVo.Tests.Views
                 await WaitUntil(() => Messages().Count(message => (bool)message["IsRead"]) == 2);
                 Assert.Single(inbox.InboxMessageList);
 
+                // The inbox ignores the action while it is still loading, as a person sees it doing.
+                await WaitUntil(() => !inbox.IsCardsLoading);
                 await ActWhenFree(() => { inbox.RightNavigationCommand.Execute(null); return Task.CompletedTask; }, () => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
                 Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
                 WeakReferenceMessenger.Default.Send(new StringValueChangedMessage(NotificationString.UNREAD_MESSAGE, "change"));
