@@ -59,7 +59,7 @@ namespace NordaVo.Tests.Views
 
             // January 2027, picked through the header: the year's months, the next year, its January.
             CustomCalendar calendar = ((CommissionCalendarTab)carousel.ItemSource[3].CarouselItemTemplate).Calendar;
-            PickJanuaryOfTheNextYear(calendar);
+            await PickJanuaryOfTheNextYear(commissions, calendar);
             await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData?[0].CommissionCutOffDate == "2027-01-25");
             Assert.Equal(new DateTime(2027, 1, 1), calendar.DisplayedMonth.AddDays(1 - calendar.DisplayedMonth.Day).Date);
             Assert.Equal(("NordaVo Life", "2027-01-30"), (commissions.commissionCalenderData[0].Company, commissions.commissionCalenderData[0].CommissionPayDate));
@@ -69,17 +69,19 @@ namespace NordaVo.Tests.Views
             Assert.Equal(("2027-01-27", "Dec 31, 2026"), (commissions.commissionCalenderData[0].CommissionCutOffDate, commissions.NextPayDateString));
 
             // The calendar runs a year ahead: January 2028 has no days to mark.
-            PickJanuaryOfTheNextYear(calendar);
+            await PickJanuaryOfTheNextYear(commissions, calendar);
             await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData == null);
         }
 
         /// <summary>
-        /// Picks January of the year after the month shown, through the calendar's header.
+        /// Picks January of the year after the month shown, through the calendar's header: the year's arrow loads
+        /// that month of the next year, and JAN is tapped once it has.
         /// </summary>
-        private static void PickJanuaryOfTheNextYear(CustomCalendar calendar)
+        private static async Task PickJanuaryOfTheNextYear(CommissionsViewModel commissions, CustomCalendar calendar)
         {
             Tap(Find<Label>(calendar, label => label.StyleId == "headerLabel"));
             Tap(calendar.GetVisualTreeDescendants().OfType<CircularImageButton>().First(button => Grid.GetColumn(button) == 2));
+            await WaitUntil(() => !commissions.IsCalendarLoading);
             TapCell(calendar, "JAN");
         }
 
