@@ -72,7 +72,7 @@ namespace AgentServices
 
             commissions.MapGet("/calendar/companies", (HttpRequest request, Store store) =>
                 store.ActingAgent(request) is Agent agent
-                    ? Results.Json(new { CompanyList = Calendar(store, agent).Select(item => item.Text("Company")).Distinct() })
+                    ? Results.Json(new { CompanyList = store.BusinessOf(agent, "CommissionCalendar").Select(item => item.Text("Company")).Distinct() })
                     : Answers.Unauthorized());
 
             commissions.MapGet("/calendar", (string company, int month, int year, HttpRequest request, Store store) =>
@@ -122,8 +122,9 @@ namespace AgentServices
         public static List<JsonObject> Calendar(Store store, Agent agent)
         {
             var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            List<JsonObject> companies = store.BusinessOf(agent, "CommissionCalendar");
             return Enumerable.Range(-11, 25).Select(offset => month.AddMonths(offset).AddDays(-1))
-                .SelectMany(lastDay => store.BusinessOf(agent, "CommissionCalendar").Select(company => new JsonObject
+                .SelectMany(lastDay => companies.Select(company => new JsonObject
                 {
                     ["Company"] = company.Text("Company"),
                     ["CommissionCutOffDate"] = lastDay.AddDays(-company.Number("CutOffDaysBeforeMonthEnd")).ToString("yyyy-MM-dd"),
