@@ -163,6 +163,7 @@ namespace AgentServices
                 transfer["AmountofTransferExpected"] = transfer.Text("FundExpected");
                 transfer["AmountofTransferReceived"] = transfer.Text("FundReceived");
                 transfer["DateRequestReceived"] = item.Text("RequestedDate");
+                transfer["DateMoneyReceived"] = item.Text("ReceivedDate");
                 transfer["AnticipatedAnnualPremium"] = transfer.Text("AAP");
 
                 return transfer;

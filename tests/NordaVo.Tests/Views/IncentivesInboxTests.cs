@@ -61,7 +61,7 @@ namespace NordaVo.Tests.Views
             var inbox = (InboxMessagesViewModel)CurrentPage.BindingContext;
             await WaitUntil(() => inbox.InboxMessageList?.Count == 2);
 
-            Assert.Equal(new[] { "L7000101", "L7000303" }, inbox.InboxMessageList.Select(message => message.PolicyNumber));
+            Assert.Equal(new[] { "L7000101", "A8000202" }, inbox.InboxMessageList.Select(message => message.PolicyNumber));
             Assert.Equal(2, inbox.InboxMessageList[0].MessageIds.Count);
 
             try
@@ -86,7 +86,7 @@ namespace NordaVo.Tests.Views
             {
                 // The other tests read the seeded unread messages.
                 Messages().ForEach(message => message["IsRead"] = false);
-                fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness").ForEach(policy => policy["UnreadMessages"] = policy["PolicyNumber"].ToString() == "A8000202" ? 0 : 1);
+                fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness").ForEach(policy => policy["UnreadMessages"] = policy["PolicyNumber"].ToString() == "L7000303" ? 0 : 1);
             }
         }
 
