@@ -1,5 +1,6 @@
 using System.Reflection;
 using NordaVo.Controls;
+using NordaVo.Models;
 using NordaVo.Platform;
 using Xunit;
 
@@ -33,6 +34,19 @@ namespace NordaVo.Tests
             {
                 sendTapped.Invoke(tap, new object[] { view, null });
             }
+        }
+
+        /// <summary>
+        /// Taps the cell with the text in the calendar's grid shown, one that can be tapped, as the phone shows its cells.
+        /// </summary>
+        public static void TapCell(View calendar, string text)
+        {
+            Func<CalendarCell, bool> shown = cell => cell.Text == text && !cell.IsDisabled;
+            CollectionView grid = calendar.GetVisualTreeDescendants().OfType<CollectionView>().First(view => view.IsVisible && view.ItemsSource?.OfType<CalendarCell>().Any(shown) == true);
+            CalendarCell item = grid.ItemsSource.OfType<CalendarCell>().First(shown);
+            var cell = (View)(grid.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, grid) : grid.ItemTemplate).CreateContent();
+            cell.BindingContext = item;
+            Tap(cell);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using NordaVo.Controls;
-using NordaVo.Models;
 using NordaVo.ViewModels;
 using NordaVo.Views;
 using Xunit;
@@ -83,18 +82,6 @@ namespace NordaVo.Tests.Views
             Tap(calendar.GetVisualTreeDescendants().OfType<CircularImageButton>().First(button => Grid.GetColumn(button) == 2));
             await WaitUntil(() => !commissions.IsCalendarLoading);
             TapCell(calendar, "JAN");
-        }
-
-        /// <summary>
-        /// Taps the cell with the text in the calendar's grid shown, as the phone shows its cells.
-        /// </summary>
-        private static void TapCell(CustomCalendar calendar, string text)
-        {
-            CollectionView grid = calendar.GetVisualTreeDescendants().OfType<CollectionView>().First(view => view.IsVisible && view.ItemsSource?.Cast<CalendarCell>().Any(item => item.Text == text) == true);
-            CalendarCell item = grid.ItemsSource.Cast<CalendarCell>().First(cell => cell.Text == text);
-            var cell = (View)(grid.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, grid) : grid.ItemTemplate).CreateContent();
-            cell.BindingContext = item;
-            Tap(cell);
         }
 
         private async Task<CommissionsView> OpenCommissions(string widgetTitle)

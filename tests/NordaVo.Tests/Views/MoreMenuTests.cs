@@ -127,10 +127,7 @@ namespace NordaVo.Tests.Views
             var calendar = Find<EventsCalendar>(CurrentPage);
             Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
             await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
-            CollectionView days = calendar.FindByName<CollectionView>("daysCollection");
-            var day = (View)days.ItemTemplate.CreateContent();
-            day.BindingContext = days.ItemsSource.Cast<CalendarCell>().First(cell => cell.Text == "16" && !cell.IsDisabled);
-            Tap(day);
+            TapCell(calendar, "16");
             Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
 
             Tap(Find<CircularImageButton>(calendar, arrow => Grid.GetColumn(arrow) == 2));
