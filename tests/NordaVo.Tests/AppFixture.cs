@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using AgentServices;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -51,6 +52,18 @@ namespace NordaVo.Tests
 
             PlatformHost.UseServices(address, EncryptionKey);
             PlatformHost.Start();
+        }
+
+        /// <summary>
+        /// Seeds the stand-in's business again as its data file holds it, undoing what a test changed (requirements
+        /// received, messages read or posted, an envelope unlocked), so that each test, whatever their order, starts from it.
+        /// </summary>
+        public void SeedBusinessAgain()
+        {
+            foreach (KeyValuePair<string, JsonNode> agent in Store.ReadData("business.json").AsObject().ToList())
+            {
+                Store.Business[agent.Key] = agent.Value.DeepClone();
+            }
         }
 
         /// <summary>

@@ -85,8 +85,7 @@ namespace NordaVo.Tests.Views
             finally
             {
                 // The other tests read the seeded unread messages.
-                Messages().ForEach(message => message["IsRead"] = false);
-                fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness").ForEach(policy => policy["UnreadMessages"] = policy["PolicyNumber"].ToString() == "L7000303" ? 0 : 1);
+                fixture.SeedBusinessAgain();
             }
         }
 

@@ -5,7 +5,6 @@ using NordaVo.Platform;
 using NordaVo.Utilities;
 using NordaVo.ViewModels;
 using NordaVo.Views;
-using System.Text.Json.Nodes;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using Xunit;
@@ -21,25 +20,13 @@ namespace NordaVo.Tests.Views
     public class NewBusinessCaseTests : IDisposable
     {
         private readonly AppFixture fixture;
-        private readonly JsonObject seededBusiness;
 
-        public NewBusinessCaseTests(AppFixture fixture)
-        {
-            this.fixture = fixture;
-            seededBusiness = fixture.Store.Business.DeepClone().AsObject();
-        }
+        public NewBusinessCaseTests(AppFixture fixture) => this.fixture = fixture;
 
         /// <summary>
-        /// Seeds again what a test changed (requirements received, messages posted, an envelope unlocked), so that
-        /// each test, whatever their order, starts from the seeded cases.
+        /// Each test, whatever their order, starts from the seeded cases.
         /// </summary>
-        public void Dispose()
-        {
-            foreach (KeyValuePair<string, JsonNode> agent in seededBusiness.ToList())
-            {
-                fixture.Store.Business[agent.Key] = agent.Value.DeepClone();
-            }
-        }
+        public void Dispose() => fixture.SeedBusinessAgain();
 
         [Fact]
         [OnDay("2026-12-14")]
