@@ -33,7 +33,7 @@ public class APIService : IAPIService
         HttpClient httpClient;
         if (_httpHandler != null)
         {
-            httpClient = new HttpClient(_httpHandler);
+            httpClient = new HttpClient(_httpHandler, false);
         }
         else
         {
