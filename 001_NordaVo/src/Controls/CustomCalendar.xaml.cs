@@ -229,7 +229,7 @@ public partial class CustomCalendar : ContentView
         // row; Sunday maps to 0, so a month starting on Sunday gets no leading cells.
         int firstWeekofMonth = (int)currentDate.AddDays(1 - currentDate.Day).DayOfWeek + 1 - 1;
         int lastMonth = currentDate.Month == 1 ? 12 : currentDate.Month - 1;
-        int daysInLastMonth = DateTime.DaysInMonth(currentDate.Month == 1 ? currentDate.Year - 1 : currentDate.Year, lastMonth);
+        int daysInLastMonth = lastMonth == 12 ? 31 : DateTime.DaysInMonth(currentDate.Year, lastMonth);
         for (int i = 0; i < firstWeekofMonth; i++)
         {
             // Inserting at index 0 while counting down keeps the previous-month days in ascending
