@@ -92,13 +92,18 @@ namespace NordaVo.Framework
                         // above it, leaving the new page on top. Example: stack [A,B,C,D] asking
                         // for B pushes B' to give [A,B,C,D,B'], then removes indexes 3, 2 and 1 to
                         // give [A,B'].
+                        var countBeforePush = Navigation.NavigationStack.Count;
                         await NavigateToPage(page, args);
 
                         // Counts down so removing an entry does not shift the indexes still to
-                        // visit; Count - 2 skips the page just pushed.
-                        for (var i = Navigation.NavigationStack.Count - 2; i >= existingPageIndex; i--)
+                        // visit; Count - 2 skips the page just pushed. Nothing is removed unless
+                        // the push has already landed on the stack.
+                        if (Navigation.NavigationStack.Count > countBeforePush)
                         {
-                            Navigation.RemovePage(Navigation.NavigationStack[i]);
+                            for (var i = Navigation.NavigationStack.Count - 2; i >= existingPageIndex; i--)
+                            {
+                                Navigation.RemovePage(Navigation.NavigationStack[i]);
+                            }
                         }
                     }
                 }
