@@ -200,9 +200,9 @@ public class PlatformUtilities : IPlatformUtilities
         var chooserIntent = Intent.CreateChooser(intent, title ?? string.Empty);
         // Read permission lets the chosen app open the content URI of the shared file.
         chooserIntent!.AddFlags(ActivityFlags.GrantReadUriPermission);
-        // SetFlags replaces all flags, so only NewTask is left after the next line.
-        chooserIntent!.SetFlags(ActivityFlags.ClearTop);
-        chooserIntent!.SetFlags(ActivityFlags.NewTask);
+        // AddFlags keeps the read grant set alongside ClearTop and NewTask.
+        chooserIntent!.AddFlags(ActivityFlags.ClearTop);
+        chooserIntent!.AddFlags(ActivityFlags.NewTask);
 
         CurrentContext.StartActivity(chooserIntent);
     }
