@@ -29,7 +29,8 @@ public class PushNotificationService : FirebaseMessagingService
         var message = notification.GetNotification()?.Body ?? string.Empty;
         // The deep link comes from the data payload and stays encrypted; it is only passed on to
         // MainActivity.
-        var deepLinkExists = notification.Data is not null && notification.Data.TryGetValue("deepLink", out var encryptedDeepLink);
+        string? encryptedDeepLink = null;
+        var deepLinkExists = notification.Data is not null && notification.Data.TryGetValue("deepLink", out encryptedDeepLink);
         var deepLink = deepLinkExists ? encryptedDeepLink! : string.Empty;
         SendNotification(title, message, deepLink);
     }
