@@ -72,7 +72,7 @@ public partial class FilterLayout : ContentView
                     filterSeg.IsVisible = false;
                     filterPicker.IsVisible = true;
                     filterPicker.ItemsSource = FilterArray;
-                    filterPicker.SelectedItem = SelectCurrency;
+                    filterPicker.SelectedItem = FilterArray.FirstOrDefault(x => x?.ToString() == SelectCurrency);
 
                     // An empty saved currency, or the "Currency" placeholder, falls back to the
                     // matching enum name; otherwise the saved string is reported as is.
