@@ -65,9 +65,9 @@ namespace NordaVo.Droid.Platform
             // The immutable flag is added from API 23 onward, and recent Android versions require
             // it. OneShot means a tap works only once.
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
-                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot);
+                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable | PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             else
-                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
             var notificationBuilder = new AndroidX.Core.App.NotificationCompat.Builder(this, MainActivity.CHANNEL_ID)
                .SetSmallIcon(Resource.Drawable.icon_notification)
