@@ -357,10 +357,10 @@ namespace NordaVo.Droid.Platform
 
         public void SetAccessibilityFocus(Xamarin.Forms.View view)
         {
-            // A new renderer is created for the view, so the event is sent from that renderer's
-            // view rather than from any view already on screen.
-            var rendererView = Xamarin.Forms.Platform.Android.Platform.CreateRendererWithContext(view, ApplicationClass.Context);
-            rendererView.View.SendAccessibilityEvent(Android.Views.Accessibility.EventTypes.ViewAccessibilityFocused);
+            // The existing renderer of the view is used, so the event is sent from the view
+            // already on screen.
+            var rendererView = Xamarin.Forms.Platform.Android.Platform.GetRenderer(view);
+            rendererView?.View?.SendAccessibilityEvent(Android.Views.Accessibility.EventTypes.ViewAccessibilityFocused);
         }
 
         public void AnnounceAccessibility(string speakText)
