@@ -31,7 +31,7 @@ namespace NordaVo.Droid.Renderers
         protected override async void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             // Authenticate runs on every element change, including detach, and any failure inside
-            // it is swallowed.
+            // it is logged and reported to the user.
             base.OnElementChanged(e);
 
             await Authenticate();
@@ -84,9 +84,13 @@ namespace NordaVo.Droid.Renderers
                 MainActivity.AuthorizeState = await MainActivity.Auth0Client.PrepareLoginAsync(new { audience = "https://api.example/agent-portal" }, CancellationToken.None);
                 ((Auth0AuthenticationWebView)this.Element).Source = MainActivity.AuthorizeState.StartUrl;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log.Error(nameof(Auth0AuthenticationWebViewRenderer), ex.ToString());
+                if (this.Element != null && this.Context != null)
+                {
+                    Toast.MakeText(this.Context, "Unable to load the sign-in page. Please try again.", ToastLength.Long).Show();
+                }
             }
         }
     }
