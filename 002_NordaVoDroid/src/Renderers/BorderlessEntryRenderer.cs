@@ -42,7 +42,8 @@ namespace NordaVo.Droid.Renderers
             Control.CustomSelectionActionModeCallback = new Callback();
             Control.LongClickable = false;
             Control.SetPadding(0, 0, 0, 0);
-            // The handler is attached on every element change and is never detached.
+            // The handler is detached first so that a reused renderer attaches it only once.
+            Control.FocusChange -= OnControlFocusChanged;
             Control.FocusChange += OnControlFocusChanged;
 
             SetEntryReturnKeyProperties();
@@ -116,18 +117,26 @@ namespace NordaVo.Droid.Renderers
 
             SetReturnType(entryControl.KeypadReturnType);
 
-            Control.EditorAction += (sender, args) =>
-            {
-                // Any return key other than Next ends editing and hides the keyboard. Moving focus
-                // to the next field is left to the OnKeypadReturnKeyTapped handlers.
-                if (entryControl.KeypadReturnType != KeypadReturnType.Next)
-                {
-                    entryControl.Unfocus();
-                    IocContainer.Instance.Resolve<IUtilities>().DismissKeyboard();
-                }
+            Control.EditorAction -= OnControlEditorAction;
+            Control.EditorAction += OnControlEditorAction;
+        }
 
-                entryControl.OnKeypadReturnKeyTapped();
-            };
+        private void OnControlEditorAction(object sender, TextView.EditorActionEventArgs args)
+        {
+            if (!(Element is BorderlessEntry entryControl))
+            {
+                return;
+            }
+
+            // Any return key other than Next ends editing and hides the keyboard. Moving focus
+            // to the next field is left to the OnKeypadReturnKeyTapped handlers.
+            if (entryControl.KeypadReturnType != KeypadReturnType.Next)
+            {
+                entryControl.Unfocus();
+                IocContainer.Instance.Resolve<IUtilities>().DismissKeyboard();
+            }
+
+            entryControl.OnKeypadReturnKeyTapped();
         }
 
         private void SetReturnType(KeypadReturnType type)
