@@ -43,7 +43,7 @@ namespace NordaVo.Droid.Renderers
         {
             var pdfView = this.Element as CustomPDFWebView;
 
-            if (string.IsNullOrWhiteSpace(pdfView.FileName))
+            if (pdfView == null || string.IsNullOrWhiteSpace(pdfView.FileName))
             {
                 return;
             }
