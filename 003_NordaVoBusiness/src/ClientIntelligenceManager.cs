@@ -420,9 +420,10 @@ public class ClientIntelligenceManager : BaseManager, IClientIntelligenceManager
     {
         var dayOfWeek = (int)DateTime.Today.DayOfWeek;
         var month = 1;
-        // The loop ends only when the running count reaches the list size, so every feed must fall
-        // into one of the earlier groups or some month.
-        while (feedCountSoFar < activityFeedList.Count)
+        var oldestFeedDate = activityFeedList.Min(item => item.ActivityDateTime.Date);
+        // The loop ends when the running count reaches the list size or the month examined ends
+        // before the oldest feed, so feeds that fit no group do not keep it running.
+        while (feedCountSoFar < activityFeedList.Count && DateTime.Today.AddMonths(1 - month).AddDays(-DateTime.Today.Day).Date >= oldestFeedDate)
         {
             // These are the first and last days of the month that lies "month" months back. From
             // the 15th of March with month = 1: AddMonths(-1) gives 15 February, and subtracting
