@@ -65,13 +65,15 @@ namespace NordaVo.Business
 
                     // The Header Box section is hidden, so its fields reach the screen only by
                     // being copied into a new first "Basic Info" card of the Policy tab.
-                    // headerSection is used without a null check, so a response with a Policy
-                    // section but no hidden Header Box throws and returns the generic error.
-                    subSectionsList.Insert(0, new SubSection
+                    // Without a hidden Header Box section, no Basic Info card is added.
+                    if (headerSection != null)
                     {
-                        Title = "Basic Info",
-                        Fields = headerSection.Fields
-                    });
+                        subSectionsList.Insert(0, new SubSection
+                        {
+                            Title = "Basic Info",
+                            Fields = headerSection.Fields
+                        });
+                    }
                 }
 
                 #endregion
@@ -98,10 +100,9 @@ namespace NordaVo.Business
 
                         if (card != null)
                         {
-                            // Only the first visible non-FootNote card opens expanded. An empty
-                            // list here would throw and fall into the catch, returning the generic
-                            // error for the whole policy.
-                            card[0].IsExpanded = true;
+                            // Only the first visible non-FootNote card opens expanded, when there
+                            // is one.
+                            if (card.Count > 0) card[0].IsExpanded = true;
 
                             //To Avoid restricted cards data
                             card.ForEach(card =>
@@ -346,9 +347,8 @@ namespace NordaVo.Business
             // contract type "S" or by product class.
             if (policyDetails.ContractType?.ToUpper() == "S" || policyDetails.ProductClass?.Trim().ToUpper() == "SINGLE_PREMIUM_DEFERRED_ANNUITY") { return false; }
 
-            // InterestType is dereferenced without a null check, unlike the other fields checked
-            // here.
-            if (policyDetails.InterestType.ToUpper() == "FIXED") { return false; }
+            // InterestType is checked null-safely, like the other fields checked here.
+            if (policyDetails.InterestType?.ToUpper() == "FIXED") { return false; }
 
             if (Constants.UI.GLIR_RESTRICTED_PLAN_CODES.Contains(policyDetails.PlanCode)) { return false; }
 
