@@ -683,10 +683,10 @@ public class NewBusinessManager : BaseManager, INewBusinessManager
 
         try
         {
-            // This demo check is case-sensitive, while the other AGENTDEMO checks ignore case. The
+            // This demo check ignores case, like the other AGENTDEMO checks. The
             // cached list is returned without a service call once a policy's messages have been
             // stored.
-            if (BusinessFacade.Instance.LoggedInAgentUserId.Equals("AGENTDEMO", StringComparison.InvariantCulture))
+            if (BusinessFacade.Instance.LoggedInAgentUserId.Equals("AGENTDEMO", StringComparison.InvariantCultureIgnoreCase))
             {
                 if (BusinessFacade.Instance.NBMessageListForDemoUser.HasValidItem(false) && BusinessFacade.Instance.NBMessageListForDemoUser.ContainsKey(policyNumber))
                 {
