@@ -371,13 +371,12 @@ namespace NordaVo.Business
             bool isDaily = false, isWeekly = false, isSMSSelected = false, isEmailSelected = false;
 
             // Each lookup expects subtypes 28 to 31 to be present in the list. If one is missing,
-            // FirstOrDefault returns null and reading Optin throws. Nothing in this method catches
-            // that.
-            var isEmailDaily = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 28).Optin.IsEmailSelected;
-            var isEmailWeekly = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 29).Optin.IsEmailSelected;
+            // it is treated as not selected.
+            var isEmailDaily = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 28)?.Optin.IsEmailSelected ?? false;
+            var isEmailWeekly = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 29)?.Optin.IsEmailSelected ?? false;
 
-            var isSmsDaily = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 30).Optin.IsSMSSelected;
-            var isSmsWeekly = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 31).Optin.IsSMSSelected;
+            var isSmsDaily = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 30)?.Optin.IsSMSSelected ?? false;
+            var isSmsWeekly = ciCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 31)?.Optin.IsSMSSelected ?? false;
 
             // Daily wins whenever either channel is daily. Weekly selections are shown only when
             // no daily choice exists, so the digest never reports both frequencies at once.
