@@ -79,7 +79,7 @@ public class FundInformation
 	/// <summary>
 	/// Case-insensitive substring match on the fund name.
 	/// </summary>
-	public bool IsBasicStrategy => FundName.ToUpper().Contains("BASIC STRATEGY");
+	public bool IsBasicStrategy => FundName?.ToUpper().Contains("BASIC STRATEGY") ?? false;
 
 	public bool IsBasicStrategyDescVisible { get; set; }
 
