@@ -146,6 +146,7 @@ namespace NordaVo.ViewModel
         {
             try
             {
+                recordCountSoFar = 0;
                 var response = await FetchClientInformation();
                 // HasClients is set before ClientList, so the return value below reflects this
                 // fetch; if the fetch throws, both keep their earlier values.
@@ -261,8 +262,8 @@ namespace NordaVo.ViewModel
             base.AddSelectedFilterItem(item);
             if (item.ItemCellType == ItemCellType.SearchItem)
             {
-                // Matches on insured name, owner name or policy number; when nothing matches, a
-                // null entry is added to the list.
+                // Matches on insured name, owner name or policy number; when nothing matches,
+                // nothing is added to the list.
                 var searchResult = policySummarySearchResult.FirstOrDefault(c => c.InsuredClientName == item.Text || c.OwnerClientName == item.Text || c.PolicyNumber == item.Text);
 
                 if (selectedPolicySummarySearchResult == null)
@@ -270,7 +271,10 @@ namespace NordaVo.ViewModel
                     selectedPolicySummarySearchResult = new List<InforcePolicySummary>();
                 }
 
-                selectedPolicySummarySearchResult.Add(searchResult);
+                if (searchResult != null)
+                {
+                    selectedPolicySummarySearchResult.Add(searchResult);
+                }
             }
         }
 
