@@ -299,10 +299,13 @@ namespace NordaVo.ViewModel
         {
             HasBookmarks = bookmarkFeeds.Any();
 
-            // When the last bookmark is removed, the items and grouped list are not refreshed
-            // here; only HasBookmarks changes.
+            // When no bookmark is left, the items lose their bookmark flags and the grouped list
+            // is emptied.
             if (!bookmarkFeeds.HasValidItem())
             {
+                ciActionItemsCompleteList?.ForEach(item => item.IsBookMarked = false);
+                ActivityFeedList?.ForEach(item => item.IsBookMarked = false);
+                BookmarksList = new Dictionary<string, ObservableCollection<ActivityFeed>>();
                 return;
             }
 
