@@ -882,6 +882,7 @@ namespace NordaVo.ViewModel
             }
             catch (Exception)
             {
+                this.HasDocuments = false;
             }
 
             return this.HasDocuments;
@@ -1841,27 +1842,32 @@ namespace NordaVo.ViewModel
         private async Task RearrangeFilterScreen()
         {
             this.IsLoading = true;
+            try
+            {
+                // Setup the filter screen
+                if (this.currentTab == CarouselViewTab.DocumentsTab)
+                {
+                    await this.SetupDocumentsFilterScreen().ConfigureAwait(true);
+                }
+                else if (this.currentTab == CarouselViewTab.TransactionsTab)
+                {
+                    await this.SetupTransactionsFilterScreen().ConfigureAwait(true);
+                }
+                else if (this.currentTab == CarouselViewTab.CommissionsTab)
+                {
+                    this.SetupCommissionsFilterScreen();
+                }
 
-            // Setup the filter screen
-            if (this.currentTab == CarouselViewTab.DocumentsTab)
-            {
-                await this.SetupDocumentsFilterScreen().ConfigureAwait(true);
+                // Reset all filters to previously selected values
+                this.ResetFilters();
+                // The short pause lets the rebuilt filter screen bind before the loading overlay is
+                // dropped.
+                await Task.Delay(100).ConfigureAwait(true);
             }
-            else if (this.currentTab == CarouselViewTab.TransactionsTab)
+            finally
             {
-                await this.SetupTransactionsFilterScreen().ConfigureAwait(true);
+                this.IsLoading = false;
             }
-            else if (this.currentTab == CarouselViewTab.CommissionsTab)
-            {
-                this.SetupCommissionsFilterScreen();
-            }
-
-            // Reset all filters to previously selected values
-            this.ResetFilters();
-            // The short pause lets the rebuilt filter screen bind before the loading overlay is
-            // dropped.
-            await Task.Delay(100).ConfigureAwait(true);
-            this.IsLoading = false;
         }
 
         #endregion
