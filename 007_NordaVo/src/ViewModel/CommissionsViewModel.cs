@@ -230,6 +230,12 @@ namespace NordaVo.ViewModel
                 IsLoading = IsCalendarLoading = Animate = true;
 
                 await GetCommissionCalendarCompanyList();
+
+                if (CalendarCompanyList.HasValidItem() == false)
+                {
+                    IsLoading = IsCalendarLoading = Animate = false;
+                    return false;
+                }
                                
                 isCalendarTabLoaded = true;
                 return true;
@@ -325,7 +331,7 @@ namespace NordaVo.ViewModel
                     NextPayDate = activeNextPayDates.FirstOrDefault(p => p.ToDate().Date >= DateTime.Now.Date).ToDate();
                     // Stored rows hold the current month, so when its pay dates are past during
                     // the next-month lookup, the fetched month supplies the pay date.
-                    if (NextPayDate == DateTime.MinValue && DateTime.Now.Day >= 25 && currentDate.Month == DateTime.Now.Month && currentDate.Year == DateTime.Now.Year && isIgnoreUpdate)
+                    if (NextPayDate == DateTime.MinValue && DateTime.Now.Day >= 25 && currentDate.Month == DateTime.Now.AddMonths(1).Month && currentDate.Year == DateTime.Now.AddMonths(1).Year && isIgnoreUpdate)
                     {
                         activeNextPayDates = response.Result.CommissionCalenders.Select(p => p.CommissionPayDate);
 
