@@ -434,8 +434,7 @@ namespace NordaVo.ViewModel
                 if (!needMFA) return false;
 
                 // MFA is required only when the service asks for it and contacts can be found. A
-                // failed or throwing contacts lookup returns false, so MFA is skipped and the
-                // login succeeds.
+                // failed or throwing contacts lookup throws, so the login does not complete.
                 return await this.IsContactsAvailable();
             }
             catch (Exception ex)
@@ -453,13 +452,15 @@ namespace NordaVo.ViewModel
                 var contactsResponse = await this.AuthenticationHandler.GetUserContactInfo(ServiceType.GetMFAContactsForAuthentication, BusinessFacade.Instance.LoggedInAgentUserId, "");
                 var isSuccess = this.HandleServiceCallErrors(contactsResponse, true);
                 this.UserActivityLogHandler.LogUserActivity(280, isSuccess ? "MFA Contacts retrieved" : "MFA Contacts unsuccessful");
+                if (!isSuccess || contactsResponse == null || !contactsResponse.IsSuccess)
+                    throw new InvalidOperationException("MFA Contacts lookup failed");
                 // The handler result, the response flag and the boolean payload must all be true.
                 return isSuccess && contactsResponse.IsSuccess && contactsResponse.Result;
             }
             catch (Exception ex)
             {
                 this.UserActivityLogHandler.LogUserActivity(280, $"Error in getting MFA Contacts {ex.Message}");
-                return false;
+                throw;
             }
         }
 
