@@ -136,6 +136,7 @@ namespace NordaVo.ViewModel
             // Annuity throughout this class. When every number is one kind, the note names the
             // other kind as unassigned. With an empty Preferences list both All checks are true,
             // so the Annuity text overwrites the Life text.
+            MailingPreferenceNote1 = string.Empty;
             if (selectedAgencyDetails.Preferences.All(item => item.AgentNumber.Length == 5))
             {
                 MailingPreferenceNote1 = string.Format("Delivery settings are only available for {0} policies as you do not have {1} agent number assigned.", "Life", "an Annuity");
