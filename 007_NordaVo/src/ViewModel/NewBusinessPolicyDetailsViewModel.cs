@@ -893,8 +893,8 @@ namespace NordaVo.ViewModel
         private void FetchNBPolicyDocuments()
         {
             // Documents load in the background so the case tracker can finish without waiting for
-            // them. SetBannerContextMenuList blocks on this task before it reads
-            // policyDocumentList and policyPromiseDocument.
+            // them. SetBannerContextMenuList rebuilds its menu once this task finishes, because it
+            // reads policyDocumentList and policyPromiseDocument.
             nbPolicyDocumentsTask = Task.Factory.StartNew(() => NewBusinessHandler.GetNBPolicyDocuments(NBPolicyInfo.PolicyNumber,
                 "").Result).ContinueWith(serviceResponse =>
             {
@@ -992,8 +992,8 @@ namespace NordaVo.ViewModel
             if (nbPolicyDocumentsTask != null && !nbPolicyDocumentsTask.IsCompleted)
             {
                 // The Documents menu entries depend on the lists filled by the background fetch,
-                // so the fetch must finish before the menu is built.
-                Task.WaitAll(nbPolicyDocumentsTask);
+                // so the menu is built again on the main thread once the fetch finishes.
+                nbPolicyDocumentsTask.ContinueWith(t => Device.BeginInvokeOnMainThread(SetBannerContextMenuList));
             }
 
             // The menu is rebuilt from the full list each time, and unavailable entries are
@@ -2126,6 +2126,9 @@ namespace NordaVo.ViewModel
                     // Messages tab only for requirement replies.
                     await RefreshPage(false, this.IsRequirementReply);
                 }
+
+                this.UploadDocumentList = new ObservableCollection<DocumentInfo>();
+                SetUploadDocumentListHeight();
 
                 SitecoreUserLevelConfiguration configurations = await ConfigurationHandler.GetSitecoreUserLevelConfiguration();
                 string title = string.IsNullOrWhiteSpace(configurations?.NewBusinessConfiguration.SendMessageSuccessTitle) ? "Message Sent!"
