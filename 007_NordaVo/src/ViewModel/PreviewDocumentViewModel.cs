@@ -108,9 +108,12 @@ namespace NordaVo.ViewModel
             var imageList = new List<DocumentPageInfo>();
             imageStreams.ForEach(item =>
             {
+                var buffer = new MemoryStream();
+                item.CopyTo(buffer);
+                var bytes = buffer.ToArray();
                 imageList.Add(new DocumentPageInfo
                 {
-                    ImageSource = ImageSource.FromStream(() => item)
+                    ImageSource = ImageSource.FromStream(() => new MemoryStream(bytes))
                 });
             });
             DocumentPageList = new ObservableCollection<DocumentPageInfo>(imageList);
@@ -256,17 +259,18 @@ namespace NordaVo.ViewModel
                     var image = XImage.FromFile(item.ImageLocation);
                     var gfx = XGraphics.FromPdfPage(page);
                     gfx.DrawImage(image, 0, 0, page.Width, page.Height);
-
-                    // Only camera photos are deleted after use; gallery files are left in place.
-                    if(documentSource == "Scan")
-                        File.Delete(item.ImageLocation);
                 });
 
                 var filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), documentName);
                 document.Save(filePath);
+
+                // Only camera photos are deleted after use; gallery files are left in place.
+                if(documentSource == "Scan")
+                    DocumentPageList.ForEach(item => File.Delete(item.ImageLocation));
             }
             catch(Exception)
             {
+                throw;
             }
 
         }
