@@ -153,7 +153,7 @@ namespace NordaVo.ViewModel
 
                 // The number needs at least 10 characters after special characters are removed and
                 // must also pass IsNumeric; checks stop at the first failure.
-                if(string.IsNullOrWhiteSpace(ClientPhoneNumber) || ClientPhoneNumber.TrimSpecialCharacters().Length < 10 || !ClientPhoneNumber.IsNumeric())
+                if(string.IsNullOrWhiteSpace(ClientPhoneNumber) || ClientPhoneNumber.TrimSpecialCharacters().Length < 10 || !ClientPhoneNumber.TrimSpecialCharacters().IsNumeric())
                 {
                     ErrorText = "Please enter a valid phone number to receive the call back.";
                     return;
