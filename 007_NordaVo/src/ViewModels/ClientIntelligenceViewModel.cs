@@ -91,9 +91,8 @@ public class ClientIntelligenceViewModel : BaseViewModel
             }
             else
             {
-                // Throws when the category text is not one of the items; the error is only logged
-                // by Init.
-                this.FilterCategoryList[0].CategoryItemsList.FirstOrDefault(item => item.Text == category).IsSelected = true;
+                // When the category text is not one of the items, nothing is preselected.
+                this.FilterCategoryList[0].CategoryItemsList.FirstOrDefault(item => item.Text == category)?.IsSelected = true;
             }
 
             // Passing null makes the filter cast give null, so no option reaches ApplyCIFilters. The navigation
@@ -276,10 +275,7 @@ public class ClientIntelligenceViewModel : BaseViewModel
     {
         this.HasBookmarks = bookmarkFeeds.Any();
 
-        // With no bookmarks it returns early, so old flags and the old BookmarksList are not
-        // cleared when the last bookmark is removed.
-        if (!bookmarkFeeds.HasValidItem(checkIfActive: false)) return;
-
+        // With no bookmarks left, the old flags are cleared and BookmarksList is emptied too.
         ciActionItemsCompleteList.ForEach(item =>
         {
             item.IsBookMarked = bookmarkFeeds.Any(b => b.CaseId == item.CaseId);

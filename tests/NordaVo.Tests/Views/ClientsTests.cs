@@ -229,6 +229,23 @@ namespace NordaVo.Tests.Views
             var again = await OpenClientIntelligence("Payments");
             await WaitUntil(() => again.BookmarksList?.Values.SelectMany(list => list).Any(item => item.CaseId == "9002") == true);
             Assert.True(again.ActivityFeedList.First(item => item.CaseId == "9002").IsBookMarked);
+
+            // Each bookmark taken off in the bookmarks, the last one too, is unmarked in the feed.
+            try
+            {
+                foreach (string caseId in again.BookmarksList.Values.SelectMany(list => list).Select(item => item.CaseId).ToList())
+                {
+                    var bookmark = Find<CIActivityCardTemplate>(CurrentPage, card => card.BindingContext is ActivityFeed item && item.CaseId == caseId && again.BookmarksList.Values.Any(list => list.Contains(item)));
+                    Tap(Find<Image>(bookmark, image => image.IsVisible && AutomationProperties.GetHelpText(image).StartsWith("Bookmark is On")));
+                    await WaitUntil(() => !again.IsLoading && !again.ActivityFeedList.Any(item => item.CaseId == caseId && item.IsBookMarked));
+                }
+
+                Assert.False(again.HasBookmarks);
+            }
+            finally
+            {
+                fixture.SeedBusinessAgain();
+            }
         }
 
         private async Task<ClientIntelligenceViewModel> OpenClientIntelligence(string category)
