@@ -1018,16 +1018,15 @@ namespace NordaVo.ViewModels
                 return;
             }
 
-            Navigator.IsBusy = IsLoading = true;
+            var item = obj as CorrespondenceDocument;
 
-            var item = (CorrespondenceDocument)obj;
-
-            // This return happens after the busy flags have been set and outside the try, so the
-            // finally block that clears them does not run here.
+            // This return happens before the busy flags are set, so there is nothing to clear.
             if (item == null)
             {
                 return;
             }
+
+            Navigator.IsBusy = IsLoading = true;
 
             AnalyticsHelper.LogEventsToGoogleAnalytics("Documents Click", "Documents Tab", item.DocumentType, 0);
 
