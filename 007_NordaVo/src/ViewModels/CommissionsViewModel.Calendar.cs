@@ -115,7 +115,7 @@ namespace NordaVo.ViewModels
 
                     // Only in the next-month fallback are pay dates taken from the fetched next
                     // month when none remain in the stored one.
-                    if (NextPayDate == DateTime.MinValue && DateTime.Now.Day >= 25 && currentDate.Month == DateTime.Now.Month && currentDate.Year == DateTime.Now.Year && isIgnoreUpdate)
+                    if (NextPayDate == DateTime.MinValue && DateTime.Now.Day >= 25 && currentDate.Month == DateTime.Now.AddMonths(1).Month && currentDate.Year == DateTime.Now.AddMonths(1).Year && isIgnoreUpdate)
                     {
                         commissionCalenderList = response.Result.CommissionCalenders.Select(p => p.CommissionPayDate);
 

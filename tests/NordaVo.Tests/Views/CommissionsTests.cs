@@ -72,6 +72,17 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => !commissions.IsCalendarLoading && commissions.commissionCalenderData == null);
         }
 
+        [Fact]
+        [OnDay("2026-12-31")]
+        public async Task OnceThisMonthsCutOffAndPayDayHavePassedTheCalendarShowsNextMonths()
+        {
+            CommissionsView page = await OpenCommissions("Pending Commission");
+            var commissions = (CommissionsViewModel)page.BindingContext;
+            page.FindByName<TabbedCarouselView>("carouselView").CurrentPosition = 3;
+            await WaitUntil(() => commissions.CalendarCompanyList?.Count == 2 && !commissions.IsCalendarLoading);
+            Assert.Equal(("Jan 25, 2027", "Jan 30, 2027"), (commissions.NextCutOffDateString, commissions.NextPayDateString));
+        }
+
         /// <summary>
         /// Picks January of the year after the month shown, through the calendar's header: the year's arrow loads
         /// that month of the next year, and JAN is tapped once it has.
