@@ -105,8 +105,10 @@ namespace NordaVo.ViewModels
                 List<InboxMessage> currentRecordSet = [.. InboxMessageList];
                 int pageIndex = currentRecordSet.Count / 20;
                 List<InboxMessage> recordSet = await FetchInboxMessages(pageIndex);
+                // Messages marked read leave the services' list, so the page asked for may repeat
+                // messages already shown; only the policies not listed yet are added.
                 if (recordSet.HasValidItem(minCount: 1))
-                    currentRecordSet.AddRange(recordSet);
+                    currentRecordSet.AddRange(recordSet.ExceptBy(currentRecordSet.Select(item => item.PolicyNumber), item => item.PolicyNumber).ToList());
 
                 InboxMessageList = new ObservableCollection<InboxMessage>(currentRecordSet);
 
