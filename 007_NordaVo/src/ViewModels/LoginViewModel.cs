@@ -375,9 +375,9 @@ namespace NordaVo.ViewModels
             catch (Exception ex)
             {
                 Logger.LogError(ex, true);
-                // Any exception here counts as "no MFA", so the login goes on without a second
-                // factor.
-                return false;
+                // Any exception here is passed on, so the login stops instead of going on
+                // without a second factor.
+                throw;
             }
         }       
 
@@ -393,9 +393,9 @@ namespace NordaVo.ViewModels
             catch (Exception ex)
             {
                 // This error is logged with false, unlike most handlers in this class, and the
-                // result is treated as "no contacts".
+                // exception is passed on to the caller.
                 Logger.LogError(ex, false);
-                return false;
+                throw;
             }
         }        
 
