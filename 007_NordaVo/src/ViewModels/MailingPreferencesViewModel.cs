@@ -169,6 +169,7 @@ namespace NordaVo.ViewModels
             // FillSelectedAgencyDetails needs FillPageData to have finished and SelectedAgency to
             // name a loaded agency; otherwise selectedAgencyDetails is null.
             selectedAgencyDetails = agencyDetailsList.FirstOrDefault(item => item.AgencyName == SelectedAgency);
+            MailingPreferenceNote1 = string.Empty;
             // Agent numbers of exactly five characters count as Life and longer ones as Annuity;
             // the same split is used when updating and when filling the selections below.
             if (selectedAgencyDetails.Preferences.All(item => item.AgentNumber.Length == 5))
@@ -230,9 +231,12 @@ namespace NordaVo.ViewModels
         public async Task UpdateAddressPreferences(string product, string option)
         {
             IsLoading = true;
+            List<string> previousOptions = null;
+            var isSaved = false;
             try
             {
                 var addressPreferences = selectedAgencyDetails.Preferences;
+                previousOptions = addressPreferences.Select(item => item.Preference.MailingOptionId).ToList();
                 switch (product)
                 {
                     case "Life":
@@ -257,12 +261,13 @@ namespace NordaVo.ViewModels
                 }
 
                 // The options were already changed on the objects in selectedAgencyDetails, so
-                // they stay changed in memory even when this call fails.
+                // they are put back to their previous values when this call fails.
                 var updateMailingPreferencesResponse = await PreferenceHandler.UpdateMailingPreferences(addressPreferences);
                 if (!HandleServiceCallErrors(updateMailingPreferencesResponse, true, true))
                 {
                     return;
                 }
+                isSaved = true;
                 // The list is cloned before the selections are recomputed so that
                 // DeliveryAddressList gets a new reference and SetProperty raises a change
                 // notification; passing the same list would leave the bound view unaware of the
@@ -275,6 +280,13 @@ namespace NordaVo.ViewModels
             }
             finally
             {
+                if (!isSaved && previousOptions != null)
+                {
+                    for (var i = 0; i < previousOptions.Count; i++)
+                    {
+                        selectedAgencyDetails.Preferences[i].Preference.MailingOptionId = previousOptions[i];
+                    }
+                }
                 IsLoading = false;
             }
         }
