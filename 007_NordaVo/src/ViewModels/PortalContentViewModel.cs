@@ -77,7 +77,16 @@ public class PortalContentViewModel : BaseViewModel
 		// Runs the lookup on a worker thread and stores its result into suppressionDict in a
 		// continuation, which is the value CreateContentMenuFromHtml reads after waiting on this
 		// task.
-		suppressionConfigTask = Task.Factory.StartNew(() => ConfigurationHandler.GetPortalContentSuppressionConfig().Result, cancellationToken).ContinueWith(serviceResponse => suppressionDict = serviceResponse.Result);
+		suppressionConfigTask = Task.Factory.StartNew(() => ConfigurationHandler.GetPortalContentSuppressionConfig().Result, cancellationToken).ContinueWith(serviceResponse =>
+		{
+			// A failed lookup, or one with no configuration, suppresses nothing, so the menu is
+			// still built.
+			suppressionDict = (serviceResponse.IsCompletedSuccessfully ? serviceResponse.Result : null) ?? new Dictionary<string, List<string>>();
+			if (serviceResponse.Exception is not null)
+			{
+				Logger.LogError(serviceResponse.Exception);
+			}
+		});
 	}
 
 
