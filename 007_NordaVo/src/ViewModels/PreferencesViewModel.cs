@@ -515,7 +515,7 @@ namespace NordaVo.ViewModels
             // The digest sub-type 3 item is always appended to the saved New Business category,
             // taken from the digest list when digests are shown, otherwise from the category as
             // loaded. When both are absent nothing is added.
-            var downlineNotificationItem = (HasSummaryDigestNotifications ? SummaryDigestNotificationList : actualNBNotificationCategory.NotificationList).FirstOrDefault(item => item.NotificationSubTypeId == 3);
+            var downlineNotificationItem = (HasSummaryDigestNotifications ? SummaryDigestNotificationList : actualNBNotificationCategory?.NotificationList)?.FirstOrDefault(item => item.NotificationSubTypeId == 3);
             if (downlineNotificationItem != null)
                 nbNotificationCategory.NotificationList.Add(downlineNotificationItem);
 
