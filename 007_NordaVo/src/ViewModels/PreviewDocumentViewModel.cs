@@ -89,8 +89,8 @@ namespace NordaVo.ViewModels
         #region Functions
 
         /// <summary>
-        /// Each page's ImageSource returns the same stream instance every time it is asked, so
-        /// these pages carry no ImageLocation. That is why the continue command skips PDF
+        /// Each page's ImageSource returns a new stream over the scanned bytes every time it is
+        /// asked, and these pages carry no ImageLocation. That is why the continue command skips PDF
         /// generation for VisionKit pages.
         /// </summary>
         public void LoadScannedDocument(List<Stream> imageStreams)
@@ -98,7 +98,10 @@ namespace NordaVo.ViewModels
             List<DocumentPageInfo> imageList = new List<DocumentPageInfo>();
 
             imageStreams.ForEach(item => {
-                imageList.Add(new DocumentPageInfo() { ImageSource = ImageSource.FromStream(() => { return item; }) });
+                var buffer = new MemoryStream();
+                item.CopyTo(buffer);
+                var bytes = buffer.ToArray();
+                imageList.Add(new DocumentPageInfo() { ImageSource = ImageSource.FromStream(() => { return new MemoryStream(bytes); }) });
             });
 
             DocumentPageList = new ObservableCollection<DocumentPageInfo>(imageList);
@@ -131,10 +134,18 @@ namespace NordaVo.ViewModels
 
             // Only the source "Scan" opens the camera. Every other non-VisionKit source, such as a
             // picked file, opens the photo gallery.
-            if (documentSource == "Scan")
-                result = await MediaPicker.CapturePhotoAsync(new MediaPickerOptions() { Title = "" });
-            else
-                result = await MediaPicker.PickPhotoAsync(new MediaPickerOptions() { Title = "" });
+            try
+            {
+                if (documentSource == "Scan")
+                    result = await MediaPicker.CapturePhotoAsync(new MediaPickerOptions() { Title = "" });
+                else
+                    result = await MediaPicker.PickPhotoAsync(new MediaPickerOptions() { Title = "" });
+            }
+            catch (Exception e)
+            {
+                Logger.LogError(e);
+                return;
+            }
 
             // A null result means the user cancelled the picker or camera, so no page is added.
             if (result == null)
