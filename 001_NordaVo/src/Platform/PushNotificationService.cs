@@ -47,8 +47,8 @@ public class PushNotificationService : FirebaseMessagingService
         // Immutable is only set from API 23 (M) up, where the flag exists; newer Android versions
         // require a mutability flag.
         PendingIntent pendingIntent = Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M ?
-                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable)! :
-                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot)!;
+                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent)! :
+                pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent)!;
 
 
         // CHANNEL_ID must name a channel already made by MainActivity, or on API 26+ nothing is
