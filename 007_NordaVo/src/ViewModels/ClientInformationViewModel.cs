@@ -255,8 +255,8 @@ public class ClientInformationViewModel : BaseViewModel
 
             if (this.selectedPolicySummarySearchResult == null) this.selectedPolicySummarySearchResult = new List<InforcePolicySummary>();
 
-            // When nothing matches, null is added to the list.
-            this.selectedPolicySummarySearchResult.Add(policySummary);
+            // When nothing matches, nothing is added to the list.
+            if (policySummary != null) this.selectedPolicySummarySearchResult.Add(policySummary);
         }
     }
 
