@@ -917,11 +917,11 @@ namespace NordaVo.ViewModels
             catch (Exception ex)
             {
                 Logger.LogError(ex);
+                // Callers set HasDocuments to true just before this call, so a fetch that throws
+                // reports no documents.
+                HasDocuments = false;
             }
 
-            // If the fetch throws, HasDocuments keeps its earlier value. Callers have set it to
-            // true just before this call, so in that case the method reports documents as
-            // available.
             return HasDocuments;
         }
 
@@ -1957,26 +1957,31 @@ namespace NordaVo.ViewModels
         private async Task RearrangeFilterScreen()
         {
             IsLoading = true;
+            try
+            {
+                if (currentTab == CarouselViewTab.Documents)
+                {
+                    await SetupDocumentsFilterScreen();
+                }
+                else if (currentTab == CarouselViewTab.Transactions)
+                {
+                    await SetupTransactionsFilterScreen();
+                }
+                else if (currentTab == CarouselViewTab.Commissions)
+                {
+                    SetupCommissionsFilterScreen();
+                }
 
-            if (currentTab == CarouselViewTab.Documents)
-            {
-                await SetupDocumentsFilterScreen();
+                // The filters are reset after the screen is rebuilt, so the controls show the criteria
+                // this tab last applied.
+                ResetFilters();
+                // wait to complete binding of filter values
+                await Task.Delay(100);
             }
-            else if (currentTab == CarouselViewTab.Transactions)
+            finally
             {
-                await SetupTransactionsFilterScreen();
+                IsLoading = false;
             }
-            else if (currentTab == CarouselViewTab.Commissions)
-            {
-                SetupCommissionsFilterScreen();
-            }
-
-            // The filters are reset after the screen is rebuilt, so the controls show the criteria
-            // this tab last applied.
-            ResetFilters();
-            // wait to complete binding of filter values
-            await Task.Delay(100);
-            IsLoading = false;
         }
 
         /// <summary>
