@@ -5,8 +5,8 @@ namespace NordaVo.ViewModels
     public partial class CommissionsViewModel : BaseViewModel
     {
         /// <summary>
-        /// Loads the company list once; returns false if it is already loaded or loading, so the
-        /// caller knows whether to fetch calendar data.
+        /// Loads the company list once; returns false if it is already loaded or loading, or no
+        /// company came, so the caller knows whether to fetch calendar data.
         /// </summary>
         public async Task<bool> FillCalendarTab()
         {
@@ -18,6 +18,13 @@ namespace NordaVo.ViewModels
                 IsLoading = IsCalendarLoading = Animate = true;
 
                 await GetCommissionCalendarCompanyList();
+
+                // Without companies the tab is not marked loaded, so the next visit tries again.
+                if (!CalendarCompanyList.HasValidItem())
+                {
+                    IsLoading = IsCalendarLoading = Animate = false;
+                    return false;
+                }
 
                 // IsLoading and IsCalendarLoading stay true here; FillCommissionCalendarData
                 // clears them when it finishes.
