@@ -386,9 +386,11 @@ namespace NordaVo.ViewModels
             try
             {
                 var response = await AuthenticationHandler.GetUserContactInfo(ServiceType.GetUserContacts, BusinessFacade.Instance.LoggedInAgentUserId, "");
-                // All three must hold: no handled service error, a successful response and a true
-                // result.
-                return HandleServiceCallErrors(response, true, false) && response.IsSuccess && response.Result;
+                // A failed lookup throws, so the login stops instead of going on without a second
+                // factor. Otherwise the result says whether there are contacts.
+                if (!HandleServiceCallErrors(response, true, false))
+                    throw new InvalidOperationException("MFA contacts lookup failed");
+                return response.IsSuccess && response.Result;
             }
             catch (Exception ex)
             {
