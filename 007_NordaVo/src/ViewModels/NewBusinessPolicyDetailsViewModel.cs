@@ -535,8 +535,8 @@ namespace NordaVo.ViewModels
                 }
 
                 // Starts the documents request without awaiting it, so it runs while the banner is
-                // being prepared. SetBannerContextMenuList later waits for this task before it
-                // reads its results.
+                // being prepared. SetBannerContextMenuList builds its menu again once this task
+                // has finished.
                 FetchNBPolicyDocuments();
                 BannerDetails = serviceResponse.Result.DeliveryBannerDetails;
                 CaseTrackerStatusList = serviceResponse.Result.CaseTrackerStatusDetails;
@@ -608,7 +608,7 @@ namespace NordaVo.ViewModels
         private void FetchNBPolicyDocuments()
         {
             // The continuation runs on a thread-pool thread, not the UI thread. It only writes
-            // private fields; the banner menu reads them after waiting on this task.
+            // private fields; the banner menu reads them once this task has finished.
             nbPolicyDocumentsTask = Task.Factory
                     .StartNew(() => NewBusinessHandler.GetNBPolicyDocuments(NBPolicyInfo.PolicyNumber, "").Result)
                     .ContinueWith((serviceResponse) =>
@@ -703,13 +703,13 @@ namespace NordaVo.ViewModels
 
         private void SetBannerContextMenuList()
         {
-            // Blocks until the background document fetch has finished, so that
-            // policyPromiseDocument and policyDocumentList are set before the menu is built. Without
-            // the wait, View Policy Promise could be removed only because the fetch had not
-            // finished yet.
+            // While the background document fetch runs, the menu is built again on the main
+            // thread once it has finished, so that policyPromiseDocument and policyDocumentList
+            // are set by then. Without that, View Policy Promise could stay removed only because
+            // the fetch had not finished yet.
             if (nbPolicyDocumentsTask is not null && !nbPolicyDocumentsTask.IsCompleted)
             {
-                nbPolicyDocumentsTask.Wait();
+                nbPolicyDocumentsTask.ContinueWith(_ => MainThread.BeginInvokeOnMainThread(SetBannerContextMenuList));
             }
 
             // The menu is rebuilt from the full set each time, and entries that do not apply are
