@@ -947,7 +947,8 @@ public class NewBusinessManager : BaseManager, INewBusinessManager
         {
             var documentLocation = PlatformHelper.GetPdfFileLocation(documentName);
             // The document is closed before the writer is disposed, which writes out the PDF. An
-            // exception while adding images is logged and leaves a partial file.
+            // exception while adding images is logged and passed on, so no upload names the
+            // partial file.
             using var writer = new PdfWriter(documentLocation);
             PdfDocument pdfDocument = new PdfDocument(writer);
             iText.Layout.Document document = new iText.Layout.Document(pdfDocument);
@@ -963,6 +964,7 @@ public class NewBusinessManager : BaseManager, INewBusinessManager
         catch (Exception ex)
         {
             Logger.LogError(ex, false);
+            throw;
         }
     }
 
