@@ -147,13 +147,14 @@ namespace NordaVo.ViewModel
             {
                 var currentRecordSet = InboxMessageList.ToList();
                 // Pages are zero-based here and hold 20 messages each, so 40 loaded messages ask
-                // for page 2. A short last page leaves the count off a multiple of 20, and the
-                // division then requests the same page again.
+                // for page 2. Messages marked read leave the count off a multiple of 20, and the
+                // division then requests a page already shown; only the policies not listed yet
+                // are added.
                 var nextPageNumber = currentRecordSet.Count / 20;
 
                 //Source
                 var incomingMessages = await FetchInboxMessages(nextPageNumber);
-                if (incomingMessages.HasValidItem(true)) currentRecordSet.AddRange(incomingMessages);
+                if (incomingMessages.HasValidItem(true)) currentRecordSet.AddRange(incomingMessages.ExceptBy(currentRecordSet.Select(item => item.PolicyNumber), item => item.PolicyNumber).ToList());
 
                 InboxMessageList = new ObservableCollection<InboxMessage>(currentRecordSet);
 
