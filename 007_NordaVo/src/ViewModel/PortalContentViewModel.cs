@@ -100,9 +100,10 @@ namespace NordaVo.ViewModel
         void GetPortalContentSuppressionConfig()
         {
             // The continuation stores the config in suppressionDict, which
-            // CreateContentMenuFromHtml reads after waiting on this task.
+            // CreateContentMenuFromHtml reads after waiting on this task. A failed lookup, or one
+            // with no configuration, suppresses nothing, so the menu is still built.
             suppressionConfigTask = Task.Factory.StartNew(() => ConfigurationHandler.GetPortalContentSuppressionConfig().Result, cancellationToken)
-                                     .ContinueWith(serviceResponse => suppressionDict = serviceResponse.Result);
+                                     .ContinueWith(serviceResponse => suppressionDict = (serviceResponse.IsCompletedSuccessfully ? serviceResponse.Result : null) ?? new Dictionary<string, List<string>>());
         }
 
         public void CreateContentMenuFromHtml(string html)
