@@ -188,10 +188,13 @@ namespace NordaVo.ViewModel
         public async Task UpdateAddressPreferences(string product, string option)
         {
             IsLoading = true;
+            List<string> previousOptions = null;
+            var isSaved = false;
 
             try
             {
                 List<MailingPreference> request = selectedAgencyDetails.Preferences;
+                previousOptions = request.Select(item => item.Preference.MailingOptionId).ToList();
 
                 switch (product)
                 {
@@ -199,7 +202,7 @@ namespace NordaVo.ViewModel
                         // Where is deferred, so ToList below takes a snapshot of the matching
                         // items before they are changed. The items are the same objects held in
                         // selectedAgencyDetails, so the local state changes before the save and
-                        // stays changed if the save fails.
+                        // is put back if the save fails.
                         var lifeList = request.Where(item => item.AgentNumber.Length == 5);
                         if (lifeList.HasValidItem(false))
                         {
@@ -224,6 +227,7 @@ namespace NordaVo.ViewModel
                     return;
                 }
 
+                isSaved = true;
                 // A clone is passed so that DeliveryAddressList receives a new list instance,
                 // which lets the property setter report a change and the view redraw with the new
                 // selection.
@@ -234,6 +238,13 @@ namespace NordaVo.ViewModel
             }
             finally
             {
+                if (!isSaved && previousOptions != null)
+                {
+                    for (var i = 0; i < previousOptions.Count; i++)
+                    {
+                        selectedAgencyDetails.Preferences[i].Preference.MailingOptionId = previousOptions[i];
+                    }
+                }
                 IsLoading = false;
             }
         }
