@@ -132,16 +132,24 @@ namespace NordaVo.ViewModel
             await CrossMedia.Current.Initialize();
 
             // The "Scan" source adds pages with the camera; every other source picks from the
-            // gallery.
-            var selectedImageFile = documentSource == "Scan" ?
-                await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
-                {
-                    PhotoSize = PhotoSize.Medium,
-                }) :
-                await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
-                {
-                    PhotoSize = PhotoSize.Medium
-                });
+            // gallery. A denied permission or a missing camera adds no page.
+            MediaFile selectedImageFile;
+            try
+            {
+                selectedImageFile = documentSource == "Scan" ?
+                    await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                    {
+                        PhotoSize = PhotoSize.Medium,
+                    }) :
+                    await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                    {
+                        PhotoSize = PhotoSize.Medium
+                    });
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             // A null result means the agent cancelled, so nothing is added.
             if (selectedImageFile == null)
