@@ -500,7 +500,7 @@ namespace NordaVo.ViewModel
                 }
             }
 
-            NotificationItem newBusinessSummaryDigest = (HasSummaryDigestNotifications ? SummaryDigestNotificationList : NBCategory.NotificationList).FirstOrDefault(p => p.NotificationSubTypeId == 3);
+            NotificationItem newBusinessSummaryDigest = (HasSummaryDigestNotifications ? SummaryDigestNotificationList : NBCategory?.NotificationList)?.FirstOrDefault(p => p.NotificationSubTypeId == 3);
 
             if (newBusinessSummaryDigest != null)
                 newBusinessCategory.NotificationList.Add(newBusinessSummaryDigest);
