@@ -813,8 +813,8 @@ namespace NordaVo.Business
             if (policyDetails.SystemCode == "VTG")
             {
                 // For VTG, the presence of a fixed strategy fund anywhere makes the policy
-                // ineligible. FundName is upper-cased without a null check.
-                return !fundInfoList.Any(item => item.FundNumber == 105 || item.FundName.ToUpper() == "FIXED STRATEGY");
+                // ineligible. A fund with no name is not one.
+                return !fundInfoList.Any(item => item.FundNumber == 105 || item.FundName?.ToUpper() == "FIXED STRATEGY");
             }
 
             // For other systems, eligibility depends only on the loan count: 10 loans are allowed,
