@@ -118,7 +118,7 @@ namespace NordaVo.Model
         /// <summary>
         /// Throws when FundName is null, unlike the other name checks, which test for blank first.
         /// </summary>
-        public bool IsBasicStrategy { get => FundName.ToUpper().Contains("BASIC STRATEGY"); }
+        public bool IsBasicStrategy { get => FundName?.ToUpper().Contains("BASIC STRATEGY") ?? false; }
         public bool IsBasicStrategyDescVisible { get; set; }
         public bool IsFundUnitsVisible { get; set; }
         public Color IdentifierColor { get; set; }
