@@ -459,14 +459,14 @@ namespace NordaVo.ViewModels
                 ciAlertSMSOption.IsSMSSelected = summaryDigestAgentCI.Optin.IsSMSSelected;
             }
 
-            // Each of these lookups assumes the loaded CI category holds sub-types 28, 30, 29 and
-            // 31; a missing one makes FirstOrDefault return null and the assignment throws. Only
-            // one pair gets the agent's choices, the other pair is reset to fresh options, so a
-            // daily digest clears the alert options and vice versa.
-            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 28).Optin = ciEmailOption;
-            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 30).Optin = ciSMSOption;
-            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 29).Optin = ciAlertEmailOption;
-            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 31).Optin = ciAlertSMSOption;
+            // Each of the sub-types 28, 30, 29 and 31 that the loaded CI category holds gets its
+            // option; a missing one is skipped. Only one pair gets the agent's choices, the other
+            // pair is reset to fresh options, so a daily digest clears the alert options and vice
+            // versa.
+            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 28)?.Optin = ciEmailOption;
+            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 30)?.Optin = ciSMSOption;
+            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 29)?.Optin = ciAlertEmailOption;
+            ciNotificationCategory.NotificationList.FirstOrDefault(p => p.NotificationSubTypeId == 31)?.Optin = ciAlertSMSOption;
 
             return ciNotificationCategory;
         }
