@@ -125,8 +125,7 @@ public class PortalContentViewModel : BaseViewModel
 
 			if (navigateToAnnuityTraining)
 			{
-				var anuuityTrainingWballurformat = "agent/training/product-training/annuities";
-				DisplayWebContent("Things to Do - Annuity Training", anuuityTrainingWballurformat);
+				DisplayWebContent("Things to Do - Annuity Training", "agent/training/product-training/annuities");
 				UserActivityLogHandler.LogUserActivity(UserActivityEvent.ThingsToDo_AnnualTraining);
 			}
 		}
