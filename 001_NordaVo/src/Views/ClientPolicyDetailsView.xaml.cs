@@ -230,7 +230,7 @@ public partial class ClientPolicyDetailsView : LoggedInBaseView
 		//reset current view scrollers
 		SetPageScrollOnCarouselFlipped(currentTabItem);
 
-		UserActivityLogHandler.LogUserActivity((int)UserActivityType.SWIPE_CAROUSEL_VIEW, currentTabItem.Title);
+		UserActivityLogHandler.LogUserActivity(UserActivityType.SWIPE_CAROUSEL_VIEW, currentTabItem.Title);
 
 		//set tab data
 		await LoadTabData(currentTabItem.Title);

@@ -691,7 +691,7 @@ namespace NordaVo.ViewModels
             {
                 // The chart gets the exact split while the label gets a rounded one. For example,
                 // 1 of 3 done gives segments of 33.33 and 66.67 and a label of 33.
-                double completedValue = ((double)ThingsToDoCompletedCount / (double)ThingsToDoCount) * 100;
+                double completedValue = ((double)ThingsToDoCompletedCount / ThingsToDoCount) * 100;
                 double uncompletedValue = 100 - completedValue;
                 CompletedPercentage = Math.Round(completedValue);
                 ThingsToDoChartData = new List<ChartData>
