@@ -683,9 +683,8 @@ public class NewBusinessManager : BaseManager, INewBusinessManager
 
         try
         {
-            // This demo check ignores case, like the other AGENTDEMO checks. The
-            // cached list is returned without a service call once a policy's messages have been
-            // stored.
+            // This demo check ignores case, like the other AGENTDEMO checks. The cached list is
+            // returned without a service call once a policy's messages have been stored.
             if (BusinessFacade.Instance.LoggedInAgentUserId.Equals("AGENTDEMO", StringComparison.InvariantCultureIgnoreCase))
             {
                 if (BusinessFacade.Instance.NBMessageListForDemoUser.HasValidItem(false) && BusinessFacade.Instance.NBMessageListForDemoUser.ContainsKey(policyNumber))
