@@ -423,13 +423,17 @@ public class ClientIntelligenceManager : BaseManager, IClientIntelligenceManager
         var oldestFeedDate = activityFeedList.Min(item => item.ActivityDateTime.Date);
         // The loop ends when the running count reaches the list size or the month examined ends
         // before the oldest feed, so feeds that fit no group do not keep it running.
-        while (feedCountSoFar < activityFeedList.Count && DateTime.Today.AddMonths(1 - month).AddDays(-DateTime.Today.Day).Date >= oldestFeedDate)
+        while (feedCountSoFar < activityFeedList.Count)
         {
             // These are the first and last days of the month that lies "month" months back. From
             // the 15th of March with month = 1: AddMonths(-1) gives 15 February, and subtracting
             // 14 days gives 1 February. 15 March minus 15 days gives the last day of February.
             var firstDayOfMonth = DateTime.Today.AddMonths(-month).AddDays(1 - DateTime.Today.Day).Date;
             var lastDayOfMonth = DateTime.Today.AddMonths(1 - month).AddDays(-DateTime.Today.Day).Date;
+            if (lastDayOfMonth < oldestFeedDate)
+            {
+                break;
+            }
 
             var filteredFeeds = activityFeedList.Where(item => item.ActivityDateTime.Date >= firstDayOfMonth && item.ActivityDateTime.Date <= lastDayOfMonth);
             if (filteredFeeds.HasValidItem())
