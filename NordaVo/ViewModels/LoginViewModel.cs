@@ -390,7 +390,7 @@ namespace NordaVo.ViewModels
                 // factor. Otherwise the result says whether there are contacts.
                 if (!HandleServiceCallErrors(response, true, false))
                     throw new InvalidOperationException("MFA contacts lookup failed");
-                return response.IsSuccess && response.Result;
+                return response.Result;
             }
             catch (Exception ex)
             {
