@@ -116,7 +116,7 @@ namespace NordaVo.Model
         public bool IsInterestCreditedAvailable { get; set; }
         public bool IsRequestedAllocationVisible { get; set; }
         /// <summary>
-        /// Throws when FundName is null, unlike the other name checks, which test for blank first.
+        /// A fund with no name is not the basic strategy.
         /// </summary>
         public bool IsBasicStrategy { get => FundName?.ToUpper().Contains("BASIC STRATEGY") ?? false; }
         public bool IsBasicStrategyDescVisible { get; set; }
