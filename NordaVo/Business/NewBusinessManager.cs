@@ -1060,15 +1060,15 @@ public class NewBusinessManager : BaseManager, INewBusinessManager
                         ErrorMessage = response.ErrorMessage
                     };
                 }
-
-                if (!response.Result.HasValidItem(true) || !response.Result[0].SubmitStatus)
-                {
-                    return errorResponse;
-                }
             }
 
-            // When IsSuccess is true the result list is indexed without a check, so an empty list
-            // here throws and is caught as the generic error.
+            // As for a message alone, a reply that is successful overall is still treated as
+            // failed unless the first result reports SubmitStatus.
+            if (!response.IsSuccess || !response.Result.HasValidItem(true) || !response.Result[0].SubmitStatus)
+            {
+                return errorResponse;
+            }
+
             return new ServiceResponse<SendCaseCommunicationResponse>
             {
                 IsSuccess = true,
