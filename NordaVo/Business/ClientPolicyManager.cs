@@ -858,11 +858,10 @@ namespace NordaVo.Business
                     // previous values and flag.
                     if (fundLevelInterestInfo.TotalInterestEarnedFundlevel > 0 && fundLevelInterestInfo.CreditInterestPercentageFundlevel > 0)
                     {
-                        // The property names look crossed, but they are shown as the code assigns
-                        // them: the earned total gets "%", and the credit percentage gets amount
-                        // formatting.
-                        fund.InterestEarned = fundLevelInterestInfo.TotalInterestEarnedFundlevel + "%";
-                        fund.CreditedInterest = fundLevelInterestInfo.CreditInterestPercentageFundlevel.ToAmountFormat();
+                        // As for the zero values below, the earned total is an amount and the
+                        // credit a percentage.
+                        fund.InterestEarned = fundLevelInterestInfo.TotalInterestEarnedFundlevel.ToAmountFormat();
+                        fund.CreditedInterest = fundLevelInterestInfo.CreditInterestPercentageFundlevel + "%";
                         fund.IsInterestCreditedAvailable = true;
                     }
                 }

@@ -163,6 +163,7 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => policy.InterestEarned > 0 && !policy.IsInterestCreditedLoading);
             Assert.Equal((5400, 4.5, "15 Mar, 2027"), (policy.InterestEarned, policy.WeightedAverageCredit, policy.NextInterestCreditedDate));
             Assert.All(policy.FundInfoList, fund => Assert.True(fund.IsInterestCreditedAvailable));
+            Assert.Equal(new[] { ("$4,500.00", "5%"), ("$900.00", "3%") }, policy.FundInfoList.Select(fund => (fund.InterestEarned, fund.CreditedInterest)));
 
             policy.FilterStartDate = DateTime.Today.AddYears(-2).ToString("dd MMM, yyyy");
             policy.InterestCreditedCommand.Execute(null);
