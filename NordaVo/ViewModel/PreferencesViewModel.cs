@@ -397,6 +397,8 @@ namespace NordaVo.ViewModel
         {
             // With no phone number for the chosen source, nothing is sent, so changes made on this
             // visit are not saved.
+            mobileNumber = Helpers.GetContact(BusinessFacade.Instance.AgentProfile.Contacts, "MobilePhone");
+            esiApprovedNumber = Helpers.GetContact(BusinessFacade.Instance.AgentProfile.Contacts, "ApprovedESITextNumber");
             string newBusinessPhone = (isEsiNumber ? esiApprovedNumber : mobileNumber).TrimSpecialCharacters();
             if (string.IsNullOrWhiteSpace(newBusinessPhone))
                 return;
