@@ -117,8 +117,9 @@ namespace NordaVo.ViewModel
 
         public async Task FillNextTrainingRecordSet()
         {
-            // IsCardsLoading blocks paging while the first page or a month is loading.
-            if (!this.hasMoreRecords || IsCardsLoading || IsLoading)
+            // IsCardsLoading blocks paging while the first page or a month is loading, and a
+            // month held for the calendar keeps its day view from being replaced.
+            if (!this.hasMoreRecords || IsCardsLoading || IsLoading || trainingListForTheMonth != null)
                 return;
 
             IsLoading = true;
@@ -162,7 +163,7 @@ namespace NordaVo.ViewModel
                 Filters filters = new Filters()
                 {
                     StartDate = isCurrentMonth ? DateTime.Today.ToString("yyyy-MM-dd") : date.AddDays(1 - date.Day).ToString("yyyy-MM-dd"),
-                    EndDate = date.AddMonths(1).AddDays(-date.Day).ToString("yyyy-MM-dd")
+                    EndDate = date.AddDays(1 - date.Day).AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd")
                 };
 
                 // Up to 100 rows in one request; the month is not paged.
@@ -211,6 +212,7 @@ namespace NordaVo.ViewModel
         {
             GroupedTrainingList = AgentHandler.GetGroupedTrainingEventsList(trainingList);
             HasTrainings = trainingList.HasValidItem();
+            trainingListForTheMonth = null;
         }
 
         private async Task<List<TrainingEvent>> FetchTrainingList(Filters filters, int pageIndex = 1, int rowCount = 20)
@@ -221,8 +223,9 @@ namespace NordaVo.ViewModel
             if (!HandleServiceCallErrors(response, false, false) || !response.IsSuccess)
                 return null;
 
-            // Any value other than exactly "TRUE" stops further paging.
-            this.hasMoreRecords = (string)response.Result["HasMoreRecords"] == "TRUE";
+            // Any value other than exactly "TRUE" stops further paging; a month fetch leaves it.
+            if (filters == currentFilters)
+                this.hasMoreRecords = (string)response.Result["HasMoreRecords"] == "TRUE";
             return (List<TrainingEvent>)response.Result["TrainingList"];
         }
 

@@ -14,8 +14,8 @@ public class TrainingViewModel : BaseViewModel
     #region GLOBAL VARIABLES
 
     /// <summary>
-    /// Set from the service's "HasMoreRecords" flag on every fetch, so a month fetch also changes
-    /// whether the main list keeps paging.
+    /// Set from the service's "HasMoreRecords" flag on each fetch of the main list; a month fetch
+    /// leaves it as it is.
     /// </summary>
     private bool hasMoreRecords;
 
@@ -127,8 +127,9 @@ public class TrainingViewModel : BaseViewModel
     public async Task FillNextTrainingRecordSet()
     {
         // Skips the call while the first load or another page load is running, which stops the
-        // same page being fetched twice.
-        if (!hasMoreRecords || IsCardsLoading || IsLoading) return;
+        // same page being fetched twice, and while the calendar holds a month, whose day view
+        // stays.
+        if (!hasMoreRecords || IsCardsLoading || IsLoading || trainingListForTheMonth != null) return;
 
         IsLoading = true;
         try
@@ -181,7 +182,7 @@ public class TrainingViewModel : BaseViewModel
             Filters filters = new Filters()
             {
                 StartDate = isCurrentMonth ? DateTime.Today.ToString("yyyy-MM-dd") : date.AddDays(1 - date.Day).ToString("yyyy-MM-dd"),
-                EndDate = date.AddMonths(1).AddDays(-date.Day).ToString("yyyy-MM-dd"),
+                EndDate = date.AddDays(1 - date.Day).AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"),
             };
 
             // A single request of up to 100 rows; the month view does not page.
@@ -234,6 +235,7 @@ public class TrainingViewModel : BaseViewModel
     {
         GroupedTrainingList = AgentHandler.GetGroupedTrainingEventsList(trainingList);
         HasTrainings = trainingList.HasValidItem();
+        trainingListForTheMonth = null;
     }
 
     /// <summary>
@@ -250,7 +252,10 @@ public class TrainingViewModel : BaseViewModel
             return null;
         }
 
-        hasMoreRecords = (string)serviceResponse.Result["HasMoreRecords"] == "TRUE";
+        if (filters == currentFilters)
+        {
+            hasMoreRecords = (string)serviceResponse.Result["HasMoreRecords"] == "TRUE";
+        }
         return (List<TrainingEvent>)serviceResponse.Result["TrainingList"];
     }
 

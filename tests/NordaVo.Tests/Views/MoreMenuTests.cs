@@ -142,6 +142,21 @@ namespace NordaVo.Tests.Views
         }
 
         [Fact]
+        [OnDay("2027-01-30")]
+        public async Task OnTheThirtiethOfAMonthBeforeAShorterOneTheCalendarStillHoldsThatDaysWebinar()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
+            var training = (TrainingViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
+
+            var calendar = Find<EventsCalendar>(CurrentPage);
+            Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
+            await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
+            Assert.Equal("Indexed Universal Life Basics", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
+        }
+
+        [Fact]
         public async Task ACallBackRequestWithAnEmptyFieldIsRefusedAndAFullOneSent()
         {
             HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
