@@ -426,10 +426,10 @@ public class ClientIntelligenceManager : BaseManager, IClientIntelligenceManager
         while (feedCountSoFar < activityFeedList.Count)
         {
             // These are the first and last days of the month that lies "month" months back. From
-            // the 15th of March with month = 1: AddMonths(-1) gives 15 February, and subtracting
-            // 14 days gives 1 February. 15 March minus 15 days gives the last day of February.
-            var firstDayOfMonth = DateTime.Today.AddMonths(-month).AddDays(1 - DateTime.Today.Day).Date;
-            var lastDayOfMonth = DateTime.Today.AddMonths(1 - month).AddDays(-DateTime.Today.Day).Date;
+            // the 31st of March with month = 1: 1 March less one month gives 1 February, and 1 March
+            // less one day gives the last day of February.
+            var firstDayOfMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-month).Date;
+            var lastDayOfMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(1 - month).AddDays(-1).Date;
             if (lastDayOfMonth < oldestFeedDate)
             {
                 break;
