@@ -597,8 +597,12 @@ namespace NordaVo.ViewModels
                 .Register<StringValueChangedMessage>(this,
                 async (r, m) =>
                 {
+                    // The new count is also shown on the New Business widget's unread messages tile.
                     if (m.Identifier == "UNREAD_MESSAGE")
-                        await UpdateNBUnreadMessagePolicyCount();
+                    {
+                        string unreadMessagePolicyCount = await UpdateNBUnreadMessagePolicyCount();
+                        NBQuickFilters?.FirstOrDefault(filter => filter.FilterTitle == NB_QUICK_FILTER_UNREAD_MESSAGES)?.FilterCount = unreadMessagePolicyCount;
+                    }
 
                     if (m.Identifier == "THINGS_TO_DO_UPDATE")
                         await FillThingsToDoWidget();
@@ -1336,9 +1340,9 @@ namespace NordaVo.ViewModels
                 return null;
 
             // A full page of 10 is taken to mean more pages may exist. A page of fewer than 10
-            // stops further paging. The pinned-feed fetch writes this same field, so whichever of
-            // the two parallel fetches finishes last decides the value.
-            hasMoreNewsFeeds = (serviceResponse.Result.Count == 10);
+            // stops further paging. The pinned feeds are no page of the list and leave it.
+            if (!getPinnedFeeds)
+                hasMoreNewsFeeds = (serviceResponse.Result.Count == 10);
 
             return serviceResponse.Result;
         }

@@ -78,6 +78,7 @@ namespace NordaVo.Tests.Views
                 await WaitUntil(() => !inbox.IsCardsLoading);
                 await ActWhenFree(() => { inbox.RightNavigationCommand.Execute(null); return Task.CompletedTask; }, () => Messages().All(message => (bool)message["IsRead"]) && inbox.InboxMessageList.Count == 0);
                 Assert.All(fixture.Store.BusinessOf(fixture.Store.Agents["JSMITH"], "NewBusiness"), policy => Assert.Equal(0, (int)policy["UnreadMessages"]));
+                await WaitUntil(() => Find<QuickFilterItemTemplate>(home, tile => tile.Title == "Life Policies w/ Unread Messages").Count == "0");
                 WeakReferenceMessenger.Default.Send(new StringValueChangedMessage(NotificationString.UNREAD_MESSAGE, "change"));
                 await WaitUntil(() => !inbox.IsCardsLoading);
                 Assert.Equal(string.Empty, inbox.TitleCount);
