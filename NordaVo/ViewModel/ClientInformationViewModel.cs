@@ -147,6 +147,7 @@ namespace NordaVo.ViewModel
             try
             {
                 recordCountSoFar = 0;
+                hasMoreRecords = false;
                 var response = await FetchClientInformation();
                 // HasClients is set before ClientList, so the return value below reflects this
                 // fetch; if the fetch throws, both keep their earlier values.
@@ -206,7 +207,7 @@ namespace NordaVo.ViewModel
             var serviceData = await ClientInfoHandler.GetClientInformation(CurrentFilters, startIndex);
 
             // An error or an empty result returns an empty list and leaves hasMoreRecords and
-            // recordCountSoFar unchanged.
+            // recordCountSoFar as they are (FillClientList has reset them for a first page).
             if (!HandleServiceCallErrors(serviceData, (startIndex == 0), (startIndex == 0)) || !serviceData.Result.ClientInfoList.HasValidItem())
             {
                 return new List<ClientInformation>();

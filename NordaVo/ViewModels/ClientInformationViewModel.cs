@@ -192,7 +192,9 @@ public class ClientInformationViewModel : BaseViewModel
     {
         ServiceResponse<InforceClientListResponse> response = await ClientInfoHandler.GetClientInformation(this.CurrentFilters, startIndex);
 
-        // An error or an empty page returns an empty list and leaves the paging state unchanged.
+        // An error or an empty page returns an empty list. A first page (a filter applied or
+        // cleared) leaves nothing more to page; a later page leaves the paging state unchanged.
+        if (startIndex == 0) this.hasMoreRecords = false;
         if (!HandleServiceCallErrors(response, (startIndex == 0), (startIndex == 0)) || !response.Result.ClientInfoList.HasValidItem(checkIfActive: false))
         {
             return new List<ClientInformation>();
