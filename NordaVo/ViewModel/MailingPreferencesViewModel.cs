@@ -235,6 +235,7 @@ namespace NordaVo.ViewModel
             }
 			catch (System.Exception)
 			{
+                DisplayAlertPopup(string.Empty, string.Empty);
             }
             finally
             {

@@ -277,6 +277,7 @@ namespace NordaVo.ViewModels
             catch (Exception ex)
             {
                 Logger.LogError(ex);
+                DisplayAlertPopup(string.Empty, string.Empty);
             }
             finally
             {
