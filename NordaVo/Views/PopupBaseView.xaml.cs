@@ -283,11 +283,11 @@ public abstract partial class PopupBaseView : Grid
 
     /// <summary>
     /// The handlers read CloseTappedCommand when tapped, not when attached, so a tap runs whichever
-    /// command is current at that moment.
+    /// command is current at that moment; as in the handlers below, they are attached only once.
     /// </summary>
     private static void CloseTappedCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.CloseButtonTapped == null)
         {
             // Receives DataContext itself. The event and CloseButtonTappedCommand run the same
             // command with the same argument.
@@ -302,7 +302,7 @@ public abstract partial class PopupBaseView : Grid
     /// </summary>
     private static void SendResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.SendResponseButtonTapped == null)
         {
             // Calling ToString() explicitly throws NullReferenceException when DataContext is null
             // at tap time.
@@ -313,7 +313,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void ValidateCommissionCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.ValidateCommissionButtonTapped == null)
         {
             // Interpolating DataContext without ToString() turns null into an empty string. A null
             // DataContext therefore yields "tapped@" here instead of throwing.
@@ -324,7 +324,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void SendMailResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.SendMailResponseButtonTapped == null)
         {
             popupBaseViewImp.SendMailResponseButtonTapped += (sender, args) => popupBaseViewImp.SendMailResponseCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}");
             popupBaseViewImp.SendMailResponseCommandButtonTapped = new Command(() => popupBaseViewImp.SendMailResponseCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}"));
@@ -333,7 +333,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void MailResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.MailResponseButtonTapped == null)
         {
             // Commands in this group receive DataContext as an object, not the "tapped@" string.
             popupBaseViewImp.MailResponseButtonTapped += (sender, args) => popupBaseViewImp.MailResponseCommand.Execute(popupBaseViewImp.DataContext);
@@ -343,7 +343,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void FileUploadResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.FileUploadResponseButtonTapped == null)
         {
             popupBaseViewImp.FileUploadResponseButtonTapped += (sender, args) => popupBaseViewImp.FileUploadResponseCommand.Execute(popupBaseViewImp.DataContext);
             popupBaseViewImp.FileUploadResponseCommandButtonTapped = new Command(() => popupBaseViewImp.FileUploadResponseCommand.Execute(popupBaseViewImp.DataContext));
@@ -352,7 +352,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void AdditionalInfoResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.AdditionalInfoResponseButtonTapped == null)
         {
             popupBaseViewImp.AdditionalInfoResponseButtonTapped += (sender, args) => popupBaseViewImp.AdditionalInfoResponseCommand.Execute(popupBaseViewImp.DataContext);
             popupBaseViewImp.AdditionalInfoResponseCommandButtonTapped = new Command(() => popupBaseViewImp.AdditionalInfoResponseCommand.Execute(popupBaseViewImp.DataContext));
@@ -365,7 +365,7 @@ public abstract partial class PopupBaseView : Grid
     /// </summary>
     private static void AdditionalInfoSubmitCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.AdditionalInfoSubmitButtonTapped == null)
         {
             popupBaseViewImp.AdditionalInfoSubmitButtonTapped += (sender, args) => popupBaseViewImp.AdditionalInfoSubmitCommand.Execute(popupBaseViewImp.DataContext);
             popupBaseViewImp.AdditionalInfoSubmitCommandButtonTapped = new Command(() => popupBaseViewImp.AdditionalInfoSubmitCommand.Execute(popupBaseViewImp.DataContext));
@@ -374,7 +374,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void AddDocumentResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.AddDocumentResponseButtonTapped == null)
         {
             popupBaseViewImp.AddDocumentResponseButtonTapped += (sender, args) => popupBaseViewImp.AddDocumentResponseCommand.Execute(popupBaseViewImp.DataContext);
             popupBaseViewImp.AddDocumentResponseCommandButtonTapped = new Command(() => popupBaseViewImp.AddDocumentResponseCommand.Execute(popupBaseViewImp.DataContext));
@@ -383,7 +383,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void SalesSearchResponseCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.SalesSearchResponseButtonTapped == null)
         {
             popupBaseViewImp.SalesSearchResponseButtonTapped += (sender, args) => popupBaseViewImp.SalesSearchResponseCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}");
             popupBaseViewImp.SalesSearchResponseCommandButtonTapped = new Command(() => popupBaseViewImp.SalesSearchResponseCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}"));
@@ -395,7 +395,7 @@ public abstract partial class PopupBaseView : Grid
     /// </summary>
     private static void AppUpgradeCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.AppUpgradeButtonTapped == null)
         {
             popupBaseViewImp.AppUpgradeButtonTapped += (sender, args) => popupBaseViewImp.AppUpgradeCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}");
             popupBaseViewImp.AppUpgradeCommandButtonTapped = new Command(() => popupBaseViewImp.AppUpgradeCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}"));
@@ -408,7 +408,7 @@ public abstract partial class PopupBaseView : Grid
     /// </summary>
     private static void SkipAppUpgradeCommandCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.SkipAppUpgradeButtonTapped == null)
         {
             popupBaseViewImp.SkipAppUpgradeButtonTapped += (sender, args) => popupBaseViewImp.SkipAppUpgradeCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}");
             popupBaseViewImp.SkipAppUpgradeCommandButtonTapped = new Command(() => popupBaseViewImp.SkipAppUpgradeCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}"));
@@ -417,7 +417,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void BrochureCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.BrochureButtonTapped == null)
         {
             popupBaseViewImp.BrochureButtonTapped += (sender, args) => popupBaseViewImp.BrochureCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}");
             popupBaseViewImp.BrochureCommandButtonTapped = new Command(() => popupBaseViewImp.BrochureCommand.Execute($"tapped@{popupBaseViewImp.DataContext.ToString()}"));
@@ -426,7 +426,7 @@ public abstract partial class PopupBaseView : Grid
 
     private static void BrochureSubmitCommandChange(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is PopupBaseView popupBaseViewImp && newValue != null)
+        if (bindable is PopupBaseView popupBaseViewImp && newValue != null && popupBaseViewImp.BrochureSubmitButtonTapped == null)
         {
             // Like AdditionalInfoSubmitCommand, this command is typed for string but is passed
             // DataContext unchanged.
