@@ -116,17 +116,12 @@ namespace NordaVo.Tests.Views
         [OnDay("2026-12-14")]
         public async Task TrainingListsTheComingWebinarsAndThoseOfADay()
         {
-            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapWhenFree(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
-            var training = (TrainingViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
+            TrainingViewModel training = await OpenTraining();
 
             Assert.Equal(4, training.GroupedTrainingList.Values.Sum(list => list.Count));
 
             // The calendar opens on this month; the 16th, two days on, has one webinar.
-            var calendar = Find<EventsCalendar>(CurrentPage);
-            Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
-            await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
+            EventsCalendar calendar = await OpenTrainingCalendar(training);
             TapCell(calendar, "16");
             Assert.Equal("Annuity Suitability Refresher", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
 
@@ -145,14 +140,9 @@ namespace NordaVo.Tests.Views
         [OnDay("2027-01-30")]
         public async Task OnTheThirtiethOfAMonthBeforeAShorterOneTheCalendarStillHoldsThatDaysWebinar()
         {
-            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
-            await TapWhenFree(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
-            var training = (TrainingViewModel)CurrentPage.BindingContext;
-            await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
+            TrainingViewModel training = await OpenTraining();
 
-            var calendar = Find<EventsCalendar>(CurrentPage);
-            Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
-            await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
+            await OpenTrainingCalendar(training);
             Assert.Equal("Indexed Universal Life Basics", Assert.Single(training.GroupedTrainingList["TRAININGS"]).Title);
         }
 
@@ -248,6 +238,23 @@ namespace NordaVo.Tests.Views
             await WaitUntil(() => !portal.Navigator.IsBusy);
             await TapWhenFree(Find<Label>(CurrentPage, label => label.Text == "Sales & Marketing"), () => CurrentPage.BindingContext != portal);
             Assert.Equal("Sales & Marketing", ((PortalContentViewModel)CurrentPage.BindingContext).PageTitle);
+        }
+
+        private async Task<TrainingViewModel> OpenTraining()
+        {
+            HomeView home = await fixture.SignInToHome("JSMITH", "Agent#2024");
+            await TapWhenFree(Find<Label>(home, label => label.Text == "Training"), () => CurrentPage is TrainingView);
+            var training = (TrainingViewModel)CurrentPage.BindingContext;
+            await WaitUntil(() => training.GroupedTrainingList != null && !training.IsCardsLoading);
+            return training;
+        }
+
+        private static async Task<EventsCalendar> OpenTrainingCalendar(TrainingViewModel training)
+        {
+            var calendar = Find<EventsCalendar>(CurrentPage);
+            Tap(Find<Image>(CurrentPage, image => Grid.GetColumn(image) == 4 && image.GestureRecognizers.Count > 0));
+            await WaitUntil(() => calendar.IsVisible && !training.IsLoading);
+            return calendar;
         }
 
         private async Task<MailingPreferencesViewModel> OpenMailingPreferences()
