@@ -426,10 +426,10 @@ public class ClientIntelligenceManager : BaseManager, IClientIntelligenceManager
         while (feedCountSoFar < activityFeedList.Count)
         {
             // These are the first and last days of the month that lies "month" months back. From
-            // the 31st of March with month = 1: 1 March less one month gives 1 February, and 1 March
-            // less one day gives the last day of February.
+            // the 31st of March with month = 1: 1 March less one month gives 1 February, and a month
+            // on from that, less one day, gives the last day of February.
             var firstDayOfMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-month).Date;
-            var lastDayOfMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(1 - month).AddDays(-1).Date;
+            var lastDayOfMonth = firstDayOfMonth.AddMonths(1).AddDays(-1);
             if (lastDayOfMonth < oldestFeedDate)
             {
                 break;
